@@ -1,0 +1,17 @@
+/*
+ * Passes a string through ArabicFixer.Fix with both optional flags false and returns the
+ * display-ready result.
+ */
+using ArabicSupport;
+using Avatar;
+using UnityEngine;
+using UnityEngine.Networking;
+
+public class ArabicFixtUtil : Singleton<ArabicFixtUtil>
+{
+    public string GetArabicLag(string str)
+    {
+        string laggedFlipedStringFixed = ArabicSupport.ArabicFixer.Fix(str, false, false);
+        return laggedFlipedStringFixed;
+    }
+}

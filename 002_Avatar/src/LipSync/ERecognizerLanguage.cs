@@ -1,0 +1,7 @@
+namespace LipSync
+{
+    /// <summary>
+    /// Language options for the lip-sync recognizer.
+    /// </summary>
+    public enum ERecognizerLanguage   { Japanese, Chinese }
+}
