@@ -44,6 +44,7 @@ namespace MELDERIX
 		    cmdMap["MELDERIX.UpdateSstoken"] = 6420;
 			cmdMap["MELDERIX.JoinBot"] = 6421;
 			cmdMap["MELDERIX.OnGameFinish"] = 6422;
+			cmdMap["MELDERIX.Loaded"] = 6423;
 		}
 		
 		/// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using LitJson;
 using Mirror;
 using UnityEngine.SceneManagement;
-using ProtoMsg;
 
 namespace MELDERIX
 {

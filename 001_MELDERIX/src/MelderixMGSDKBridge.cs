@@ -5,8 +5,6 @@ using Melderix.MelderixMGSDK;
 using MELDERIX.Util;
 using LitJson;
 using UnityEngine;
-using Melderix.MELDERIX.Util;
-using MELDERIX.Game.Message;
 
 namespace MELDERIX
 {
@@ -183,7 +181,7 @@ namespace MELDERIX
         /// <summary>
         /// No-op outside the host. A null playerId means the local player from PlayerManager.
         /// </summary>
-        public static void NotifyAppChangePlayerStatus(String state, JsonData dataObject, String playerId, Action<bool, string> callBack = null)
+        public static void NotifyAppChangePlayerStatus(String state, JsonData dataObject, String playerId = null, Action<bool, string> callBack = null)
         {
             if (!PlatformUtil.IsMiniGame())
             {

@@ -233,7 +233,7 @@ namespace MELDERIX
     /// TypeName only names the element type in generated schema; wire tag 1 is what binds the
     /// field.
     /// </summary>
-    [global::ProtoBuf.ProtoMember(1, TypeName = "MELDERIX.Bot")]
+    [global::ProtoBuf.ProtoMember(1)]
     public global::System.Collections.Generic.List<Bot> bots
     {
       get { return _bots; }
@@ -365,6 +365,53 @@ namespace MELDERIX
     /// </summary>
     [global::ProtoBuf.ProtoMember(1)]
     public Game game { get; set; }
+  }
+
+  /// <summary>
+  /// The room's game as sent in the login and start notices: its players, captain, state and
+  /// round id.
+  /// </summary>
+  [global::ProtoBuf.ProtoContract()]
+  public class Game
+  {
+    private readonly global::System.Collections.Generic.List<Player> _players = new global::System.Collections.Generic.List<Player>();
+    [global::ProtoBuf.ProtoMember(1)]
+    public global::System.Collections.Generic.List<Player> players
+    {
+      get { return _players; }
+    }
+
+    private string __pbn__captain;
+    [global::ProtoBuf.ProtoMember(2)]
+    [global::System.ComponentModel.DefaultValue("")]
+    public string captain
+    {
+      get { return __pbn__captain ?? ""; }
+      set { __pbn__captain = value; }
+    }
+    public bool ShouldSerializecaptain() => __pbn__captain != null;
+    public void Resetcaptain() => __pbn__captain = null;
+
+    private uint? __pbn__state;
+    [global::ProtoBuf.ProtoMember(3)]
+    public uint state
+    {
+      get { return __pbn__state ?? default(uint); }
+      set { __pbn__state = value; }
+    }
+    public bool ShouldSerializestate() => __pbn__state != null;
+    public void Resetstate() => __pbn__state = null;
+
+    private string __pbn__roundId;
+    [global::ProtoBuf.ProtoMember(4)]
+    [global::System.ComponentModel.DefaultValue("")]
+    public string roundId
+    {
+      get { return __pbn__roundId ?? ""; }
+      set { __pbn__roundId = value; }
+    }
+    public bool ShouldSerializeroundId() => __pbn__roundId != null;
+    public void ResetroundId() => __pbn__roundId = null;
   }
 
   /// <summary>
@@ -514,7 +561,7 @@ namespace MELDERIX
     /// wire order.
     /// </summary>
     private readonly global::System.Collections.Generic.List<Result> _results = new global::System.Collections.Generic.List<Result>();
-    [global::ProtoBuf.ProtoMember(1, TypeName = "MELDERIX.Result")]
+    [global::ProtoBuf.ProtoMember(1)]
     public global::System.Collections.Generic.List<Result> results
     {
       get { return _results; }
@@ -552,7 +599,7 @@ namespace MELDERIX
     /// Getter-only auto-property with an initializer; protobuf-net fills the existing list rather
     /// than assigning a new one.
     /// </summary>
-    [global::ProtoBuf.ProtoMember(1, TypeName = "MELDERIX.NftPayload")]
+    [global::ProtoBuf.ProtoMember(1)]
     public List<NftPayload> nftPayloads { get; } = new List<NftPayload>();
   }
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using LitJson;
 using Mirror;
 using UnityEngine.SceneManagement;
-using ProtoMsg;
 using MELDERIX;
 
 

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-using AssetBundles;
+using QUANORIXFramework;
 
 using DG.Tweening;
 

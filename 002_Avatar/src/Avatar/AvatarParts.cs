@@ -479,7 +479,7 @@ namespace Avatar {
                     partName = "empty";
                 }
 
-                Singleton<AvatarMgr>.Instance.ChangePart(_avatar, partName, part);
+                Singleton<AvatarMgr>.Instance.ChangePart(_avatar, partName, part, colorMap);
             }
         }
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using LitJson;
-using MELDERIX.Avatar;
-using MELDERIX.Anim;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AssetBundles;
+using Framework;
 using DG.Tweening;
 using QUANORIXFramework;
 using LitJson;

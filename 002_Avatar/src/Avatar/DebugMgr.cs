@@ -16,6 +16,14 @@ namespace Avatar
 
         public long CostTime { get { return _costTime; } }
 
+        /// <summary>
+        /// Log tags passed as the info argument of Log and LogError.
+        /// </summary>
+        public static class DebugType
+        {
+            public const string AVATAR = INFO;
+        }
+
 
         public void Init()
         {

@@ -6,7 +6,6 @@ using System.Text;
 using System.IO;
 using UnityEngine;
 using Framework;
-using MelderixMG;
 using LitJson;
 using UnityEngine.Networking;
 using Object = System.Object;

@@ -164,6 +164,73 @@ public class HttpClient
 }
 
 /// <summary>
+/// One request to send through HttpClient: url, method, headers, body and timeout. AddHeader and
+/// Post return this, so calls can be chained. A new request is a GET with no body.
+/// </summary>
+public class HttpRequest
+{
+    private string url;
+    private string method;
+    private int timeout;
+    private Dictionary<string, string> headers;
+    private HttpRequestBody body;
+
+    public HttpRequest(string url)
+    {
+        this.url = url;
+        this.method = UnityWebRequest.kHttpVerbGET;
+        // 超时时间, 单位秒
+        this.timeout = 10;
+        this.headers = new Dictionary<string, string>();
+        this.body = null;
+    }
+
+    public HttpRequest AddHeader(string name, string value)
+    {
+        // A second header with the same name replaces the first.
+        this.headers[name] = value;
+        return this;
+    }
+
+    public HttpRequest Post(HttpRequestBody body)
+    {
+        this.method = UnityWebRequest.kHttpVerbPOST;
+        this.body = body;
+        return this;
+    }
+
+    public string Url() { return this.url; }
+    public string Method() { return this.method; }
+    public int Timeout() { return this.timeout; }
+    public Dictionary<string, string> Headers() { return this.headers; }
+    public HttpRequestBody Body() { return this.body; }
+}
+
+/// <summary>
+/// The status code and body text of a finished request, copied out of the UnityWebRequest so
+/// they stay readable after it is disposed.
+/// </summary>
+public class HttpResponse
+{
+    private long code;
+    private string text;
+
+    private HttpResponse(long code, string text)
+    {
+        this.code = code;
+        this.text = text;
+    }
+
+    public static HttpResponse From(UnityWebRequest request)
+    {
+        return new HttpResponse(request.responseCode, request.downloadHandler.text);
+    }
+
+    public long Code() { return this.code; }
+    public string Text() { return this.text; }
+}
+
+/// <summary>
 /// Collects multipart sections. Each Add method returns this, so calls can be chained.
 /// </summary>
 public class HttpFormData

@@ -7,7 +7,7 @@ namespace Avatar
     {
         public MicroPhoneType CurrentMicrophoneType;
 
-        public override void Load(BaseAvatar avatar,string microphoneName,bool init)
+        public override void Load(BaseAvatar avatar,string microphoneName,bool init = false)
         {
             Singleton<AssetBundleMgr>.Instance.LoadPropAsync("microphone", "microphone", delegate (Material mat)
             {

@@ -284,7 +284,7 @@ namespace Avatar
 		/// <param name="eventName">事件名</param>
 		/// <param name="data">json内容</param>
 		/// <param name="callback">回调</param>
-		public void SendNativeMessage(string eventName, JsonData data, Action<Boolean, string> callback = null)
+		public void SendNativeMessage(string eventName, JsonData data = null, Action<Boolean, string> callback = null)
 		{
 			if (data == null)
 			{

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using Framework;
-using GemDataDefine;
 using LitJson;
 using UnityEngine;
-using static Avatar.UserData;
+using static UserData;
 
 namespace Avatar
 {

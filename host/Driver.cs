@@ -1,0 +1,166 @@
+// The host app's part: sets the paths, starts the game through main.Main, hands it host states, input and frames, and collects what it sends to the host.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Melderix.MelderixMGSDK;
+using UnityEngine;
+
+namespace Host
+{
+    public class Driver
+    {
+        /// <summary>Every message the game sent to the host, as "state json".</summary>
+        public readonly List<string> Sent = new List<string>();
+        /// <summary>Where each sent message and dump line is written (the example prints them).</summary>
+        public Action<string> Output = line => { };
+
+        /// <summary>The project root: the folder that holds 002_Avatar.</summary>
+        public static string Root
+        {
+            get
+            {
+                for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+                    if (Directory.Exists(Path.Combine(d.FullName, "002_Avatar"))) return d.FullName;
+                return Directory.GetCurrentDirectory();
+            }
+        }
+
+        /// <summary>Sets the paths and the host SDK's outlet, then calls main.Main as the host app does.</summary>
+        public void Start(string persistentPath, string paramsJson = "{}")
+        {
+            EngineLoop.Install();
+            Application.streamingAssetsPath = Path.Combine(Root, "002_Avatar", "StreamingAssets");
+            Application.persistentDataPath = Path.GetFullPath(persistentPath);
+            Directory.CreateDirectory(Application.persistentDataPath);
+            PlayerPrefs.Reload();
+            MelderixMGSDK.OnNotify = (state, json, playerId) =>
+            {
+                string line = state + " " + json;
+                lock (Sent) Sent.Add(line);
+                Output("> " + line);
+            };
+            main.Main(paramsJson, new ILRuntime.Runtime.Enviorment.AppDomain());
+            Frames(1);
+        }
+
+        /// <summary>Runs frames, each taking a few real milliseconds so that network replies and timers can arrive.</summary>
+        public void Frames(int n)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                EngineLoop.RunFrames(1);
+                Thread.Sleep(2);
+            }
+        }
+
+        public void Wait(float seconds) { Frames(Math.Max(1, (int)Math.Ceiling(seconds * 30 - 1e-3))); }
+
+        /// <summary>Runs one line of the host script; returns false on quit.</summary>
+        public bool Run(string line)
+        {
+            line = line.Trim();
+            if (line == "" || line.StartsWith("#")) return true;
+            int sp = line.IndexOf(' ');
+            string cmd = sp < 0 ? line : line.Substring(0, sp), arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+            var inv = System.Globalization.CultureInfo.InvariantCulture;
+            switch (cmd)
+            {
+                case "wait": Wait(float.Parse(arg, inv)); break;
+                case "tap": Touch(arg, 2); break;
+                case "hold": Touch(arg, 45); break;
+                case "drag":
+                    var d = arg.Split(' ');
+                    Drag(float.Parse(d[0], inv), float.Parse(d[1], inv));
+                    break;
+                case "pause": MelderixMGSDK.Pause("{}"); Frames(1); break;
+                case "resume": MelderixMGSDK.Resume("{}"); Frames(1); break;
+                case "dump": foreach (var l in Dump(arg)) Output(l); break;
+                case "quit": main.Quit("{}"); Frames(1); return false;
+                default: MelderixMGSDK.StateChange(cmd, arg == "" ? "{}" : arg); Frames(1); break;
+            }
+            return true;
+        }
+
+        /// <summary>One finger on the named object for some frames: Began, Stationary while held, Ended; a UI button is pressed.</summary>
+        public void Touch(string target, int frames)
+        {
+            var go = GameObject.Find(target) ?? UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == target);
+            var pos = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            Physics.TouchTarget = target;
+            UnityEngine.Input.SetTouches(new UnityEngine.Touch { phase = TouchPhase.Began, position = pos });
+            Frames(1);
+            for (int i = 1; i < frames - 1; i++)
+            {
+                UnityEngine.Input.SetTouches(new UnityEngine.Touch { phase = TouchPhase.Stationary, position = pos });
+                Frames(1);
+            }
+            UnityEngine.Input.SetTouches(new UnityEngine.Touch { phase = TouchPhase.Ended, position = pos });
+            go?.GetComponent<UnityEngine.UI.Button>()?.Press();
+            Frames(1);
+            UnityEngine.Input.SetTouches();
+            Physics.TouchTarget = null;
+            Frames(1);
+        }
+
+        /// <summary>One finger moved by (dx, dy) pixels over ten frames.</summary>
+        public void Drag(float dx, float dy)
+        {
+            var pos = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            var step = new Vector2(dx / 10, dy / 10);
+            UnityEngine.Input.SetTouches(new UnityEngine.Touch { phase = TouchPhase.Began, position = pos });
+            Frames(1);
+            for (int i = 0; i < 10; i++)
+            {
+                pos += step;
+                UnityEngine.Input.SetTouches(new UnityEngine.Touch { phase = TouchPhase.Moved, position = pos, deltaPosition = step });
+                Frames(1);
+            }
+            UnityEngine.Input.SetTouches(new UnityEngine.Touch { phase = TouchPhase.Ended, position = pos });
+            Frames(1);
+            UnityEngine.Input.SetTouches();
+            Frames(1);
+        }
+
+        /// <summary>The hierarchy below the path (all roots when empty), one object a line, with what a person would see of it.</summary>
+        public IEnumerable<string> Dump(string path)
+        {
+            var roots = string.IsNullOrEmpty(path)
+                ? UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject)
+                : new[] { GameObject.Find(path) }.Where(g => g != null);
+            var lines = new List<string>();
+            foreach (var r in roots) DumpTree(r.transform, 0, lines);
+            return lines;
+        }
+
+        private static void DumpTree(Transform t, int depth, List<string> lines)
+        {
+            var sb = new StringBuilder(new string(' ', depth * 2));
+            sb.Append(t.gameObject.activeSelf ? "+ " : "- ").Append(t.name);
+            foreach (var c in t.gameObject.GetComponents<Component>())
+            {
+                switch (c)
+                {
+                    case UnityEngine.UI.Text x: sb.Append(" text=\"").Append(x.text).Append('"'); break;
+                    case UnityEngine.UI.Image x: sb.Append(" sprite=").Append(x.sprite != null ? x.sprite.name : "none").Append(" color=").Append(x.color); break;
+                    case Camera x: sb.Append(" camera bg=").Append(x.backgroundColor).Append(" mask=").Append(x.cullingMask); break;
+                    case Animator x: sb.Append(" animator=").Append(x.CurrentStateName); break;
+                    case SkinnedMeshRenderer x when x.sharedMesh != null:
+                        sb.Append(" mesh=").Append(x.sharedMesh.name);
+                        for (int i = 0; i < x.sharedMesh.blendShapeCount; i++)
+                            if (x.GetBlendShapeWeight(i) != 0) sb.Append(' ').Append(x.sharedMesh.GetBlendShapeName(i)).Append('=').Append(x.GetBlendShapeWeight(i));
+                        break;
+                    case Transform _: break;
+                    default:
+                        var text = c.GetType().GetProperty("text")?.GetValue(c) as string;
+                        sb.Append(" [").Append(c.GetType().Name).Append(text != null ? " \"" + text + "\"" : "").Append(']');
+                        break;
+                }
+            }
+            lines.Add(sb.ToString());
+            foreach (Transform child in t) DumpTree(child, depth + 1, lines);
+        }
+    }
+}

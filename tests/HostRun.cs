@@ -1,0 +1,48 @@
+// Shared fixture: runs the example host in its own process (the game's managers are static singletons) with a script of host states.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    public class HostRun
+    {
+        public readonly List<string> Lines = new List<string>();
+        public string Persistent;
+
+        /// <summary>Starts the host on a persistent folder (a new one unless given), feeds the script, and keeps what it printed.</summary>
+        public static HostRun Start(string script, string persistent = null, string sdkJson = null)
+        {
+            var run = new HostRun { Persistent = persistent ?? Path.Combine(Path.GetTempPath(), "avatar-test-" + Guid.NewGuid().ToString("N")) };
+            var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" \"" + run.Persistent + "\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            if (sdkJson != null) psi.Environment["HOST_SDK_JSON"] = sdkJson;
+            using (var p = Process.Start(psi))
+            {
+                p.ErrorDataReceived += (s, e) => { };
+                p.BeginErrorReadLine();
+                p.StandardInput.Write(script.Replace("\r", ""));
+                p.StandardInput.Close();
+                string line;
+                while ((line = p.StandardOutput.ReadLine()) != null) run.Lines.Add(line);
+                Assert.True(p.WaitForExit(120000), "host did not stop");
+            }
+            return run;
+        }
+
+        /// <summary>The messages sent to the host, as "state json".</summary>
+        public List<string> Sent => Lines.Where(l => l.StartsWith("> ")).Select(l => l.Substring(2)).ToList();
+
+        public List<string> SentState(string state) => Sent.Where(l => l.StartsWith(state + " ")).Select(l => l.Substring(state.Length + 1)).ToList();
+    }
+}
