@@ -153,6 +153,10 @@ namespace Host
                             if (x.GetBlendShapeWeight(i) != 0) sb.Append(' ').Append(x.sharedMesh.GetBlendShapeName(i)).Append('=').Append(x.GetBlendShapeWeight(i));
                         break;
                     case Transform _: break;
+                    case DynamicInfinityItem x:
+                        var fields = x.Data?.GetType().GetFields().Select(f => f.GetValue(x.Data)).Where(v => v != null && v.ToString() != "");
+                        sb.Append(" item=\"").Append(fields == null ? "" : string.Join(" | ", fields)).Append('"');
+                        break;
                     default:
                         var text = c.GetType().GetProperty("text")?.GetValue(c) as string;
                         sb.Append(" [").Append(c.GetType().Name).Append(text != null ? " \"" + text + "\"" : "").Append(']');

@@ -1013,11 +1013,11 @@ namespace MELDERIX
         }
 
         /// <summary>
-        /// The data object is serialized to a JSON string before it is handed to the bridge.
+        /// The bridge serializes the data object; a null playerId means the local player.
         /// </summary>
         public new static void NotifyAppChangePlayerStatus(string playerId, string state, JsonData dataObject, Action<bool, string> callBack)
         {
-            MelderixMGSDKBridge.NotifyAppChangePlayerStatus(playerId, state, JsonMapper.ToJson(dataObject), callBack);
+            MelderixMGSDKBridge.NotifyAppChangePlayerStatus(state, dataObject, playerId, callBack);
         }
 
         public new static void NotifyAppChangeGameStatus(string state, JsonData data, Action<bool, string> callBack)

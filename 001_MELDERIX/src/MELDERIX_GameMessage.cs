@@ -317,7 +317,11 @@ namespace MELDERIX
         /// 是否准备
         /// </summary>
         [ProtoMember(1, IsRequired = false, Name="isReady", DataFormat = DataFormat.TwosComplement)]
-        public uint isReady { get;set; }
+        public uint isReady
+        {
+            get { return __pbn__isReady ?? default(uint); }
+            set { __pbn__isReady = value; }
+        }
         public bool ShouldSerializeisReady() => __pbn__isReady != null;
         public void ResetisReady() => __pbn__isReady = null;
 
@@ -570,7 +574,11 @@ namespace MELDERIX
         /// 玩家编号
         /// </summary>
         [ProtoMember(1, IsRequired = false, Name="seatIndex", DataFormat = DataFormat.TwosComplement)]
-        public uint seatIndex { get;set; }
+        public uint seatIndex
+        {
+            get { return __pbn__seatIndex ?? default(uint); }
+            set { __pbn__seatIndex = value; }
+        }
         public bool ShouldSerializeseatIndex() => __pbn__seatIndex != null;
         public void ResetseatIndex() => __pbn__seatIndex = null;
 

@@ -135,6 +135,7 @@ namespace Avatar
         {
             if (mainView != null)
                 mainView.Update();
+            Singleton<LogViewMgr>.Instance.Update();
         }
 
 
