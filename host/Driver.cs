@@ -28,9 +28,14 @@ namespace Host
             }
         }
 
+        /// <summary>The resource server stand-in, on loopback; the code's resource host name is pointed at it.</summary>
+        public static StandIn.ResourceServer Resources;
+
         /// <summary>Sets the paths and the host SDK's outlet, then calls main.Main as the host app does.</summary>
         public void Start(string persistentPath, string paramsJson = "{}")
         {
+            Resources = new StandIn.ResourceServer(Path.Combine(Root, "stubs", "Host", "resources"));
+            UnityEngine.Networking.UnityWebRequest.HostMap["static.example"] = "127.0.0.1:" + Resources.Port;
             EngineLoop.Install();
             Application.streamingAssetsPath = Path.Combine(Root, "002_Avatar", "StreamingAssets");
             Application.persistentDataPath = Path.GetFullPath(persistentPath);
@@ -79,7 +84,12 @@ namespace Host
                 case "resume": MelderixMGSDK.Resume("{}"); Frames(1); break;
                 case "dump": foreach (var l in Dump(arg)) Output(l); break;
                 case "quit": main.Quit("{}"); Frames(1); return false;
-                default: MelderixMGSDK.StateChange(cmd, arg == "" ? "{}" : arg); Frames(1); break;
+                default:
+                    // As in the engine, an exception in a call from the host app is logged, not fatal.
+                    try { MelderixMGSDK.StateChange(cmd, arg == "" ? "{}" : arg); }
+                    catch (Exception e) { Debug.LogException(e); }
+                    Frames(1);
+                    break;
             }
             return true;
         }
@@ -139,19 +149,31 @@ namespace Host
         {
             var sb = new StringBuilder(new string(' ', depth * 2));
             sb.Append(t.gameObject.activeSelf ? "+ " : "- ").Append(t.name);
+            if (t.localEulerAngles != Vector3.zero) sb.Append(" euler=").Append(t.localEulerAngles);
             foreach (var c in t.gameObject.GetComponents<Component>())
             {
+                if (c is Behaviour off && !off.enabled) sb.Append(" !").Append(c.GetType().Name);
                 switch (c)
                 {
                     case UnityEngine.UI.Text x: sb.Append(" text=\"").Append(x.text).Append('"'); break;
-                    case UnityEngine.UI.Image x: sb.Append(" sprite=").Append(x.sprite != null ? x.sprite.name : "none").Append(" color=").Append(x.color); break;
-                    case Camera x: sb.Append(" camera bg=").Append(x.backgroundColor).Append(" mask=").Append(x.cullingMask); break;
+                    case UnityEngine.UI.Image x: sb.Append(" sprite=").Append(x.sprite == null ? "none" : x.sprite.name != "" ? x.sprite.name : x.sprite.rect.width + "x" + x.sprite.rect.height).Append(" color=").Append(x.color); break;
+                    case MeshRenderer x: sb.Append(" renderer ").Append(x.enabled ? "on" : "off").Append(" color=").Append(x.sharedMaterial != null ? x.sharedMaterial.color.ToString() : "none"); break;
+                    case Camera x: sb.Append(" camera bg=").Append(x.backgroundColor).Append(" mask=").Append(x.cullingMask).Append(" aspect=").Append(x.aspect.ToString("F3")); break;
+                    case UnityEngine.Video.VideoPlayer x: sb.Append(" video=").Append(x.url).Append(x.isPlaying ? " playing" : " stopped"); break;
+                    case Spine.Unity.SkeletonGraphic x when x.IsValid:
+                        sb.Append(" [SkeletonGraphic ").Append(x.AnimationState.GetCurrent(0)?.Animation.Name ?? "-").Append(" skin=").Append(x.Skeleton.Skin?.Name ?? "-");
+                        if (x.material != null) sb.Append(" mat=").Append(x.material.name);
+                        sb.Append(']');
+                        break;
                     case Animator x: sb.Append(" animator=").Append(x.CurrentStateName); break;
                     case SkinnedMeshRenderer x when x.sharedMesh != null:
                         sb.Append(" mesh=").Append(x.sharedMesh.name);
                         for (int i = 0; i < x.sharedMesh.blendShapeCount; i++)
                             if (x.GetBlendShapeWeight(i) != 0) sb.Append(' ').Append(x.sharedMesh.GetBlendShapeName(i)).Append('=').Append(x.GetBlendShapeWeight(i));
+                        foreach (var m in x.sharedMaterials.Where(m => m != null)) Material(sb, m);
+                        if (x.rootBone != null) sb.Append(" root=").Append(x.rootBone.parent?.name).Append('/').Append(x.rootBone.name);
                         break;
+                    case Cinemachine.CinemachineVirtualCamera x: sb.Append(" [CinemachineVirtualCamera] priority=").Append(x.Priority); break;
                     case Transform _: break;
                     case DynamicInfinityItem x:
                         var fields = x.Data?.GetType().GetFields().Select(f => f.GetValue(x.Data)).Where(v => v != null && v.ToString() != "");
@@ -165,6 +187,22 @@ namespace Host
             }
             lines.Add(sb.ToString());
             foreach (Transform child in t) DumpTree(child, depth + 1, lines);
+        }
+
+        /// <summary>A material's name and those of the avatar's shader properties that it has.</summary>
+        private static void Material(StringBuilder sb, Material m)
+        {
+            sb.Append(" mat=").Append(m.name).Append('(');
+            string Hex(float v) => ((int)Math.Round(v * 255)).ToString("X2");
+            foreach (var n in new[] { "_Color", "_BaseColor", "_HairMaskColor", "_EyeMaskColor", "_MouthColor", "_MouthColorIntensity", "_MouthSmoothIntensity", "_LiveryMap", "_liverMetallic" }.Where(m.HasProperty))
+            {
+                Color c = m.GetColor(n);
+                var tex = m.GetTexture(n);
+                string v = n.EndsWith("Color") ? "#" + Hex(c.r) + Hex(c.g) + Hex(c.b) : n == "_LiveryMap" ? (tex != null ? tex.name : "none") : m.GetFloat(n).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                sb.Append(n).Append('=').Append(v).Append(' ');
+            }
+            if (sb[sb.Length - 1] == ' ') sb.Length--;
+            sb.Append(')');
         }
     }
 }

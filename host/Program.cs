@@ -6,7 +6,8 @@ namespace Host
 {
     public static class Program
     {
-        /// <summary>Usage: Host [persistent folder] [params json]; then one command a line on standard input.</summary>
+        /// <summary>Usage: Host [persistent folder] [params json]; then one command a line on standard input.
+        /// Host --sdk-example [persistent folder] runs the SDK example instead.</summary>
         public static int Main(string[] args)
         {
             string persistent = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "avatar-persistent");
@@ -15,6 +16,7 @@ namespace Host
             string sdkJson = Environment.GetEnvironmentVariable("HOST_SDK_JSON");
             if (!string.IsNullOrEmpty(sdkJson)) Melderix.MelderixMGSDK.MelderixMGSDK.JsonPath = sdkJson;
             UnityEngine.Debug.Sink = (type, text) => Console.Error.WriteLine("[" + type + "] " + text);
+            if (args.Length > 0 && args[0] == "--sdk-example") return SdkExample.Run(args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "sdk-example"));
             driver.Start(persistent, args.Length > 1 ? args[1] : "{}");
             string line;
             while ((line = Console.ReadLine()) != null)

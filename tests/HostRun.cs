@@ -13,13 +13,16 @@ namespace Game.Tests
     public class HostRun
     {
         public readonly List<string> Lines = new List<string>();
+        /// <summary>The game's log (the host's standard error).</summary>
+        public readonly List<string> Log = new List<string>();
         public string Persistent;
 
-        /// <summary>Starts the host on a persistent folder (a new one unless given), feeds the script, and keeps what it printed.</summary>
-        public static HostRun Start(string script, string persistent = null, string sdkJson = null)
+        /// <summary>Starts the host on a persistent folder (a new one unless given), feeds the script, and keeps what it printed.
+        /// An option (--sdk-example) goes before the folder.</summary>
+        public static HostRun Start(string script, string persistent = null, string sdkJson = null, string option = null)
         {
             var run = new HostRun { Persistent = persistent ?? Path.Combine(Path.GetTempPath(), "avatar-test-" + Guid.NewGuid().ToString("N")) };
-            var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" \"" + run.Persistent + "\"")
+            var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" " + (option != null ? option + " " : "") + "\"" + run.Persistent + "\"")
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
@@ -29,13 +32,14 @@ namespace Game.Tests
             if (sdkJson != null) psi.Environment["HOST_SDK_JSON"] = sdkJson;
             using (var p = Process.Start(psi))
             {
-                p.ErrorDataReceived += (s, e) => { };
+                p.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (run.Log) run.Log.Add(e.Data); };
                 p.BeginErrorReadLine();
                 p.StandardInput.Write(script.Replace("\r", ""));
                 p.StandardInput.Close();
                 string line;
                 while ((line = p.StandardOutput.ReadLine()) != null) run.Lines.Add(line);
                 Assert.True(p.WaitForExit(120000), "host did not stop");
+                p.WaitForExit();
             }
             return run;
         }

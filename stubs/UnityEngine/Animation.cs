@@ -20,12 +20,14 @@ namespace UnityEngine
         public int nameHash => Animator.StringToHash(name);
     }
 
-    /// <summary>One state of a controller: its clip and, for a clip that ends, the state that follows.</summary>
+    /// <summary>One state of a controller: its clip and, for a clip that ends, the state that follows
+    /// (the first of "exits" whose bool is true, else "next").</summary>
     public class AnimatorState
     {
         public string name;
         public AnimationClip clip;
         public string next;
+        public Dictionary<string, string> exits;
     }
 
     /// <summary>
@@ -143,9 +145,10 @@ namespace UnityEngine
             if (current == null) return;
             stateTime += dt * speed;
             var clip = current.clip;
-            if (clip != null && !clip.isLooping && stateTime >= clip.length && current.next != null && controller.State(current.next) != null)
+            string to = current.exits?.FirstOrDefault(e => GetBool(e.Key)).Value ?? current.next;
+            if (clip != null && !clip.isLooping && stateTime >= clip.length && to != null && controller.State(to) != null)
             {
-                current = controller.State(current.next);
+                current = controller.State(to);
                 stateTime = 0;
             }
         }

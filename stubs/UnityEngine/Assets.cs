@@ -14,7 +14,7 @@ namespace UnityEngine
     /// main bundle, "manifest" (bundle -> its dependencies). An asset has a "type": GameObject (a
     /// prefab: name, active, tag, layer, position, euler, scale, components, children), Material
     /// (shader, props), Mesh (blendShapes, bones), Texture2D/Sprite (width, height),
-    /// RuntimeAnimatorController (parameters, states, transitions, default), AnimationClip (length,
+    /// RuntimeAnimatorController (parameters, states with clip/length/loop/next/exits, transitions, default), AnimationClip (length,
     /// loop), TextAsset (text), or any other stand-in type whose fields it sets. In a component or
     /// asset, "@name" names another asset of the bundle (or of a loaded bundle) and "~a/b" an object
     /// below the prefab's root.
@@ -226,6 +226,7 @@ namespace UnityEngine
                 foreach (var s in ss.EnumerateObject())
                 {
                     var st = new AnimatorState { name = s.Name, next = Str(s.Value, "next") };
+                    if (s.Value.TryGetProperty("exits", out var ex)) st.exits = ex.EnumerateObject().ToDictionary(x => x.Name, x => x.Value.GetString());
                     string clip = Str(s.Value, "clip") ?? s.Name;
                     st.clip = c.states.Select(x => x.clip).FirstOrDefault(x => x != null && x.name == clip)
                         ?? new AnimationClip { name = clip, length = s.Value.TryGetProperty("length", out var l) ? l.GetSingle() : 1f, isLooping = s.Value.TryGetProperty("loop", out var lp) && lp.GetBoolean() };

@@ -128,6 +128,9 @@ namespace UnityEngine.Networking
             this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler;
         }
 
+        /// <summary>Stand-in setting: host name -> "address:port" that requests to it go to instead, over plain HTTP.</summary>
+        public static readonly Dictionary<string, string> HostMap = new Dictionary<string, string>();
+
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
         public static UnityWebRequest Get(Uri uri) => Get(uri.IsFile ? uri.AbsoluteUri : uri.OriginalString);
 
@@ -171,6 +174,7 @@ namespace UnityEngine.Networking
                     Finish(Result.Success, null);
                     return;
                 }
+                if (HostMap.TryGetValue(uri.Host, out var to)) uri = new Uri("http://" + to + uri.PathAndQuery);
                 var msg = new HttpRequestMessage(new HttpMethod(method), uri);
                 if (uploadHandler?.payload != null)
                 {

@@ -304,10 +304,12 @@ namespace UnityEngine
         public Component GetComponent(string type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        /// <summary>The object itself is always searched; includeInactive decides which children are (as the engine documents).</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
-            Collect(transform, includeInactive, list);
+            list.AddRange(gameObject.GetComponents<T>());
+            foreach (var child in transform.children) Collect(child, includeInactive, list);
             return list.ToArray();
         }
         public T GetComponentInParent<T>()
