@@ -61,7 +61,7 @@ namespace Host
             }
         }
 
-        public void Wait(float seconds) { Frames(Math.Max(1, (int)Math.Ceiling(seconds * 30 - 1e-3))); }
+        public void Wait(float seconds) { Frames(Math.Max(1, (int)Math.Ceiling(seconds / EngineLoop.FrameTime - 1e-3))); }
 
         /// <summary>Runs one line of the host script; returns false on quit.</summary>
         public bool Run(string line)
@@ -138,7 +138,7 @@ namespace Host
         public IEnumerable<string> Dump(string path)
         {
             var roots = string.IsNullOrEmpty(path)
-                ? UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject)
+                ? UnityEngine.Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null).Select(t => t.gameObject)
                 : new[] { GameObject.Find(path) }.Where(g => g != null);
             var lines = new List<string>();
             foreach (var r in roots) DumpTree(r.transform, 0, lines);

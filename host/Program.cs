@@ -15,6 +15,9 @@ namespace Host
             // The host SDK's answers (getSDKInfo, getGameCfg, getGameViewInfo) come from this file.
             string sdkJson = Environment.GetEnvironmentVariable("HOST_SDK_JSON");
             if (!string.IsNullOrEmpty(sdkJson)) Melderix.MelderixMGSDK.MelderixMGSDK.JsonPath = sdkJson;
+            // A slow device: the engine time each frame takes, in seconds.
+            string frame = Environment.GetEnvironmentVariable("HOST_FRAME_SECONDS");
+            if (!string.IsNullOrEmpty(frame)) UnityEngine.EngineLoop.FrameTime = float.Parse(frame, System.Globalization.CultureInfo.InvariantCulture);
             UnityEngine.Debug.Sink = (type, text) => Console.Error.WriteLine("[" + type + "] " + text);
             if (args.Length > 0 && args[0] == "--sdk-example") return SdkExample.Run(args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "sdk-example"));
             driver.Start(persistent, args.Length > 1 ? args[1] : "{}");

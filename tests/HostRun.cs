@@ -19,7 +19,7 @@ namespace Game.Tests
 
         /// <summary>Starts the host on a persistent folder (a new one unless given), feeds the script, and keeps what it printed.
         /// An option (--sdk-example) goes before the folder.</summary>
-        public static HostRun Start(string script, string persistent = null, string sdkJson = null, string option = null)
+        public static HostRun Start(string script, string persistent = null, string sdkJson = null, string option = null, IDictionary<string, string> env = null)
         {
             var run = new HostRun { Persistent = persistent ?? Path.Combine(Path.GetTempPath(), "avatar-test-" + Guid.NewGuid().ToString("N")) };
             var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" " + (option != null ? option + " " : "") + "\"" + run.Persistent + "\"")
@@ -30,6 +30,7 @@ namespace Game.Tests
                 UseShellExecute = false,
             };
             if (sdkJson != null) psi.Environment["HOST_SDK_JSON"] = sdkJson;
+            if (env != null) foreach (var e in env) psi.Environment[e.Key] = e.Value;
             using (var p = Process.Start(psi))
             {
                 p.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (run.Log) run.Log.Add(e.Data); };

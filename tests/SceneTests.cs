@@ -78,8 +78,10 @@ namespace Game.Tests
             Assert.Contains(run.Lines, l => l.Contains("item=\"Log | [AVATAR]:CameraMgr Init"));
             Assert.Contains(run.SentState("dummy_default_error"), m => m.Contains("\"error_code\":500"));
 
-            var quiet = HostRun.Start(Scene("1") + "wait 1\ndump GameRoot/Canvas\nquit\n");
+            var slow = new System.Collections.Generic.Dictionary<string, string> { ["HOST_FRAME_SECONDS"] = "0.1" };
+            var quiet = HostRun.Start(Scene("9") + "wait 65\ndump GameRoot/Canvas\nquit\n", env: slow);
             Assert.Contains(quiet.Lines, l => l.Trim().StartsWith("- Version"));
+            Assert.Contains(quiet.SentState("dummy_default_error"), m => m.StartsWith("{\"message\":\"FPS:10 ") && m.EndsWith("\"error_code\":501}"));
         }
 
         [Fact]

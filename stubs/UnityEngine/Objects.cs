@@ -109,6 +109,14 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
+        {
+            var list = new List<T>();
+            foreach (var root in SceneRoots.All)
+                if (includeInactive || root.activeSelf) list.AddRange(root.GetComponentsInChildren<Component>(includeInactive).OfType<T>());
+            return list.ToArray();
+        }
     }
 
     /// <summary>The objects that have no parent, in creation order (the loaded scenes' roots and new objects).</summary>

@@ -15,7 +15,8 @@ namespace UnityEngine
     /// </summary>
     public static class EngineLoop
     {
-        public const float FrameTime = 1f / 30f;
+        /// <summary>Engine time one frame takes (a setting; 1/30 s unless a driver simulates a slow device).</summary>
+        public static float FrameTime = 1f / 30f;
         private static readonly List<Coroutine> running = new List<Coroutine>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static readonly List<KeyValuePair<float, Object>> delayedDestroy = new List<KeyValuePair<float, Object>>();
