@@ -100,6 +100,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ScreenshotWritesABlankPictureOfTheViewSize()
+        {
+            const string user = "{\"hairstyle\":\"m_hairstyle_1_00\",\"suit\":\"n_suit_empty\",\"top\":\"n_top_1_00\",\"bottom\":\"n_bottom_1_00\",\"shoe\":\"n_shoe_1_00\",\"body\":\"n_body_1\",\"skin_color_values\":[\"#F8CFC7\"],\"eye_type\":\"eye_1\",\"mouth_type\":\"mouth_1\",\"nose_type\":\"nose_1\",\"face_type\":\"face_1\",\"pose\":\"n_idle_1\"}";
+            var run = HostRun.Start(Scene("1") + "wait 1\nuser_dummy_info {\"user_dummy_info\":" + user + "}\nwait 1\nscreen_shot_file_path {}\nwait 1\nquit\n");
+            string path = Path.Combine(run.Persistent, "screenshot.png");
+            Assert.Contains("{\"file_path\":\"" + path + "\"}", run.SentState("screen_shot_file_path"));
+            byte[] png = File.ReadAllBytes(path);
+            Assert.Equal(1080, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
+            Assert.Equal(1920, png[20] << 24 | png[21] << 16 | png[22] << 8 | png[23]);
+        }
+
+        [Fact]
         public void QuitAfterASceneDisposesTheManagers()
         {
             var run = HostRun.Start(Scene("2", "2") + "wait 1\nquit\n");

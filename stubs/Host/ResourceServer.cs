@@ -44,7 +44,7 @@ namespace StandIn
                 {
                     byte[] body = Answer(Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath));
                     ctx.Response.StatusCode = body == null ? 404 : 200;
-                    if (body != null) ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    if (body != null) { ctx.Response.ContentLength64 = body.Length; ctx.Response.OutputStream.Write(body, 0, body.Length); }
                 }
                 catch (Exception) { ctx.Response.StatusCode = 500; }
                 ctx.Response.Close();

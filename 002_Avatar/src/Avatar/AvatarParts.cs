@@ -1231,6 +1231,9 @@ namespace Avatar {
                 if (_avatarParts.ContainsKey(part)) {
                     SkinnedMeshRenderer smr = _avatarParts[part].GetComponentInChildren<SkinnedMeshRenderer>();
                     smr.material.color = color;
+                    if (!_avatarPartColors.ContainsKey(part)) {
+                        _avatarPartColors[part] = new Dictionary<UserData.ColorKeyEnum, string>();
+                    }
                     _avatarPartColors[part][UserData.ColorKeyEnum._BaseColor] = hexColor;
                 }
                 else {
@@ -1296,6 +1299,7 @@ namespace Avatar {
                     float.Parse(mouthColorIntensity));
                 mat.SetFloat(UserData.ColorKeyEnum._MouthSmoothIntensity.ToString(),
                     float.Parse(mouthSmoothIntensity));
+                _avatarPartColors[UserData.Part.Mouth] = new Dictionary<UserData.ColorKeyEnum, string>(colorMap);
             }
             else {
                 Singleton<DebugMgr>.Instance.LogError(

@@ -47,7 +47,7 @@ namespace Avatar
                 // or type goes through the replacement path below.
                 if(PropGameObject == null || CurrentMicrophoneType != MicroPhoneType.Standing)
                 {
-                    if(CurrentMicrophoneType == MicroPhoneType.Standing)
+                    if(CurrentMicrophoneType == MicroPhoneType.Handled)
                     {
                         // DestroyImmediate rather than Destroy so the old standing prop is gone
                         // before its replacement is parented in the same frame.
