@@ -57,7 +57,8 @@ namespace Host
             for (int i = 0; i < n; i++)
             {
                 EngineLoop.RunFrames(1);
-                Thread.Sleep(2);
+                // A frame takes real time while a web request is out, as on a device.
+                Thread.Sleep(UnityEngine.Networking.UnityWebRequest.InFlight > 0 ? (int)(EngineLoop.FrameTime * 1000) : 2);
             }
         }
 

@@ -57,6 +57,7 @@ namespace Game.Tests
                 Assert.Equal(Md5(Path.Combine(Server, b)), Md5(Path.Combine(update, b)));
             Assert.Equal(4, File.ReadAllLines(Path.Combine(run.Persistent, "unity_downlist_files", "101", "downlist.cfg")).Length);
             Assert.Contains(run.Lines, l => l.Contains("mesh=n_top_3_mesh mat=n_top_3_00("));
+            Assert.Contains(run.Log, l => l.Contains("HotfixRefreshAvatarModel data.userJson"));
             Assert.Single(run.Log, l => l.Contains("下载依赖文件成功:https://static.example/prod/resources/1.0.0.1/ios/101/assetbundles/mesh/n_top"));
             Assert.Equal(2, run.Log.Count(l => l.Contains("房间内热更新开始")));
             Assert.DoesNotContain(run.Sent, l => l.StartsWith("dummy_default_error "));
@@ -66,6 +67,7 @@ namespace Game.Tests
         public void HotfixListCallsParseCompareMergeAndDownload()
         {
             var host = new Host.Driver();
+            var saved = System.Threading.SynchronizationContext.Current;
             string dir = Path.Combine(Path.GetTempPath(), "download-test-" + Guid.NewGuid().ToString("N"));
             host.Start(dir);
             try
@@ -89,8 +91,8 @@ namespace Game.Tests
 
                 var part = server[2];
                 part.typeCode = "2";
-                CoroutineHelper(hotfix.DownloadSingleFile(part), host);
-                CoroutineHelper(hotfix.DownloadSingleFile(new HotfixMgr.DLCInfo(baseUrl + "/parts/none", "", "", 0, "2")), host);
+                Download(host, hotfix.DownloadSingleFile(part));
+                Download(host, hotfix.DownloadSingleFile(new HotfixMgr.DLCInfo(baseUrl + "/parts/none", "", "", 0, "2")));
                 Assert.Equal("{\"type_code\":\"2\",\"resource_name\":\"n_top_3_00\",\"progress\":100}", host.Sent.Last(l => l.Contains("n_top_3_00")).Substring("dummy_download_progress ".Length));
                 Assert.Equal("dummy_download_progress {\"type_code\":\"2\",\"resource_name\":\"none\",\"progress\":-1}", host.Sent.Last());
 
@@ -102,15 +104,22 @@ namespace Game.Tests
             }
             finally
             {
+                // The game runs in this process here: quit it and leave a fresh engine for the next test.
                 host.Run("quit");
                 Host.Driver.Resources.Dispose();
+                UnityWebRequest.HostMap.Remove("static.example");
+                UnityEngine.EngineLoop.Reset();
+                UnityEngine.AssetBundle.ResetLoaded();
+                System.Threading.SynchronizationContext.SetSynchronizationContext(saved);
             }
         }
 
-        private static void CoroutineHelper(System.Collections.IEnumerator routine, Host.Driver host)
+        /// <summary>Runs the download on the game's coroutines until its last report (100 or -1) has come.</summary>
+        private static void Download(Host.Driver host, System.Collections.IEnumerator routine)
         {
+            int before = host.Sent.Count;
             Framework.CoroutineHelper.instance.DoFunc("DownloadSingleFile", routine);
-            host.Wait(1);
+            for (int i = 0; i < 5000 && !host.Sent.Skip(before).Any(l => l.EndsWith("100}") || l.EndsWith("-1}")); i++) host.Frames(1);
         }
 
         // ---- rules ----

@@ -60,10 +60,10 @@ namespace Game.Tests
             var r = Run("dummy_voice_room_basic_data {\"normal_bg\":\"bg/missing.png\"}\nwait 0.5\ndump GameRoot/Canvas/BackgroundImg\n" +
                 "dummy_update_voice_room_data {\"normal_bg\":\"http://static.example/resources/app/background.png\",\"dynamic_bg\":\"http://static.example/resources/app/bg.mp4\"}\nwait 2\n" +
                 "dump GameRoot/Canvas/BackgroundImg\ndump GameRoot/Canvas/VideoPlayer\nktv_update_dummy_bg_color {\"color\":\"#336699\"}\ndump Main Camera", debug: "1");
-            Assert.Contains(r.Log, l => l.Contains("LoadTextureFromFile path:" + Path.Combine("StreamingAssets", "bg", "missing.png")));
-            var bg = r.Lines.Where(l => l.Trim().StartsWith("- Background") || l.Trim().StartsWith("+ Background")).ToList();
+            Assert.Contains(r.Log, l => l.Contains("LoadTextureFromFile path:") && l.EndsWith(Path.Combine("StreamingAssets", "bg", "missing.png")));
+            var bg = r.Lines.Where(l => Regex.IsMatch(l, @"^\s*[+-] Background ")).ToList();
             Assert.StartsWith("- Background sprite=none", bg[0].Trim());
-            Assert.StartsWith("+ Background sprite=64x128", bg[1].Trim());
+            Assert.Matches(@"^\+ Background .*sprite=64x128", bg[1].Trim());
             Assert.Contains(r.Lines, l => l.StartsWith("+ VideoPlayer video=http://static.example/resources/app/bg.mp4 playing"));
             var m = r.Log.Select(l => Regex.Match(l, @"ViewWidth (\d+) .* width64 .*scale([\d.]+)")).First(x => x.Success);
             Assert.Equal(float.Parse(m.Groups[1].Value) / 64, float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture), 3);

@@ -155,6 +155,7 @@ namespace UnityEngine.Networking
         {
             cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
             var op = new UnityWebRequestAsyncOperation { request = this };
+            Interlocked.Increment(ref inFlight);
             Task.Run(Run);
             return op;
         }
@@ -206,7 +207,11 @@ namespace UnityEngine.Networking
 
         private bool aborted;
         private void Fail(Result r, string message) { Finish(r, message); }
-        private void Finish(Result r, string message) { error = message; result = r; done = true; }
+        private void Finish(Result r, string message) { error = message; result = r; done = true; Interlocked.Decrement(ref inFlight); }
+
+        private static int inFlight;
+        /// <summary>Requests sent and not finished (a driver gives them real time, as a device's frames would).</summary>
+        public static int InFlight => Volatile.Read(ref inFlight);
 
         public void Abort() { aborted = true; cancel?.Cancel(); }
         public void Dispose() { }
