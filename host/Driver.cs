@@ -86,9 +86,9 @@ namespace Host
                 case "dump": foreach (var l in Dump(arg)) Output(l); break;
                 case "quit": main.Quit("{}"); Frames(1); return false;
                 default:
-                    // As in the engine, an exception in a call from the host app is logged, not fatal.
-                    try { MelderixMGSDK.StateChange(cmd, arg == "" ? "{}" : arg); }
-                    catch (Exception e) { Debug.LogException(e); }
+                    // As in the engine, a message from the host app is handled at the start of the next
+                    // frame, and an exception in it is logged, not fatal.
+                    SynchronizationContext.Current.Post(_ => MelderixMGSDK.StateChange(cmd, arg == "" ? "{}" : arg), null);
                     Frames(1);
                     break;
             }

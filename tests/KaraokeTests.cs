@@ -117,7 +117,7 @@ namespace Game.Tests
             Assert.Contains(Part(r, 0), l => l.StartsWith("  + microphone_1(Clone)"));
             Assert.Contains(Part(r, 1), l => l.StartsWith("+ microphone_2(Clone)"));
             Assert.DoesNotContain(Part(r, 1), l => l.Contains("microphone_1"));
-            Assert.StartsWith("n_idle_", States(r)[3]);
+            Assert.Equal("f_ktv_slow_01", States(r)[3]);
             Assert.Equal("n_idle_ktv_sit_1", States(r)[4]);
         }
 
