@@ -49,7 +49,7 @@ namespace Avatar
                 {
                     if(CurrentMicrophoneType == MicroPhoneType.Handled)
                     {
-                        // DestroyImmediate rather than Destroy so the old standing prop is gone
+                        // DestroyImmediate rather than Destroy so the old hand-held prop is gone
                         // before its replacement is parented in the same frame.
                         GameObject.DestroyImmediate(PropGameObject);
                     }
