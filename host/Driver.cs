@@ -34,7 +34,7 @@ namespace Host
         /// <summary>Sets the paths and the host SDK's outlet, then calls main.Main as the host app does.</summary>
         public void Start(string persistentPath, string paramsJson = "{}")
         {
-            Resources = new StandIn.ResourceServer(Path.Combine(Root, "stubs", "Host", "resources"));
+            Resources = new StandIn.ResourceServer(Path.Combine(Root, "stubs", "Host", "resources"), Path.Combine(Root, "002_Avatar", "StreamingAssets", "assetbundles"));
             UnityEngine.Networking.UnityWebRequest.HostMap["static.example"] = "127.0.0.1:" + Resources.Port;
             EngineLoop.Install();
             Application.streamingAssetsPath = Path.Combine(Root, "002_Avatar", "StreamingAssets");

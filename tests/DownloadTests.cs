@@ -55,7 +55,7 @@ namespace Game.Tests
             string update = Path.Combine(run.Persistent, "update", "assetbundles");
             foreach (var b in new[] { "parts/n_top_3_00", "texture/n_top_3", "mesh/n_top", "assetbundles" })
                 Assert.Equal(Md5(Path.Combine(Server, b)), Md5(Path.Combine(update, b)));
-            Assert.Equal(4, File.ReadAllLines(Path.Combine(run.Persistent, "unity_downlist_files", "101", "downlist.cfg")).Length);
+            Assert.Contains(File.ReadAllLines(Path.Combine(run.Persistent, "unity_downlist_files", "101", "downlist.cfg")), l => l.StartsWith("parts/n_top_3_00#"));
             Assert.Contains(run.Lines, l => l.Contains("mesh=n_top_3_mesh mat=n_top_3_00("));
             Assert.Contains(run.Log, l => l.Contains("HotfixRefreshAvatarModel data.userJson"));
             Assert.Single(run.Log, l => l.Contains("下载依赖文件成功:https://static.example/prod/resources/1.0.0.1/ios/101/assetbundles/mesh/n_top"));
@@ -85,11 +85,11 @@ namespace Game.Tests
                 www.SendWebRequest();
                 while (!www.isDone) host.Frames(1);
                 var server = hotfix.ParseResFile(www.downloadHandler.data, baseUrl);
-                Assert.Equal(new[] { "assetbundles", "mesh/n_top", "parts/n_top_3_00", "texture/n_top_3" }, server.Select(e => e.name));
-                Assert.Equal(baseUrl + "/mesh/n_top", server[1].url);
+                Assert.Subset(server.Select(e => e.name).ToHashSet(), new HashSet<string> { "assetbundles", "mesh/n_top", "parts/n_top_3_00", "texture/n_top_3", "scene/main" });
+                Assert.Equal(baseUrl + "/mesh/n_top", server.First(e => e.name == "mesh/n_top").url);
                 Assert.Equal(server, hotfix.GetFullDownloadResList(server));
 
-                var part = server[2];
+                var part = server.First(e => e.name == "parts/n_top_3_00");
                 part.typeCode = "2";
                 Download(host, hotfix.DownloadSingleFile(part));
                 Download(host, hotfix.DownloadSingleFile(new HotfixMgr.DLCInfo(baseUrl + "/parts/none", "", "", 0, "2")));

@@ -1,5 +1,6 @@
 // Stand-in for the game's resource server (clientResVersion.txt, downlist.cfg, asset bundles): plain HTTP on loopback over a folder.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -14,16 +15,18 @@ namespace StandIn
     /// &lt;base&gt;/&lt;platform&gt;/&lt;version&gt;/assetbundles/&lt;file&gt; from &lt;root&gt;/&lt;base&gt;/&lt;version&gt;/assetbundles
     /// (one copy for every platform), and &lt;base&gt;/&lt;platform&gt;/&lt;version&gt;/downlist.cfg computed from
     /// that folder's files, one "name#md5#size" line each, the md5 in Base64 as the game writes it.
+    /// A version holds the shipped bundles (the baseline folder) with its own files over them.
     /// </summary>
     public class ResourceServer : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
-        private readonly string root;
+        private readonly string root, baseline;
         public int Port { get; }
 
-        public ResourceServer(string root)
+        public ResourceServer(string root, string baseline)
         {
             this.root = root;
+            this.baseline = baseline;
             var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -58,19 +61,25 @@ namespace StandIn
             var parts = path.Substring(at + "/resources/".Length).Split('/').Where(p => p != "" && p != "..").ToList();
             if (parts.Count > 2 && (parts[1] == "ios" || parts[1] == "android")) parts.RemoveAt(1);
             string file = Path.Combine(root, Path.Combine(parts.ToArray()));
-            if (parts.Count == 3 && parts[2] == "downlist.cfg") return DownList(Path.Combine(root, parts[0], parts[1], "assetbundles"));
-            return File.Exists(file) ? File.ReadAllBytes(file) : null;
+            string version = parts.Count > 1 ? Path.Combine(root, parts[0], parts[1]) : null;
+            if (version == null || !Directory.Exists(version)) return File.Exists(file) ? File.ReadAllBytes(file) : null;
+            if (parts.Count == 3 && parts[2] == "downlist.cfg") return DownList(Path.Combine(version, "assetbundles"), baseline);
+            if (File.Exists(file)) return File.ReadAllBytes(file);
+            string shipped = Path.Combine(baseline, Path.Combine(parts.Skip(3).ToArray()));
+            return parts.Count > 3 && parts[2] == "assetbundles" && File.Exists(shipped) ? File.ReadAllBytes(shipped) : null;
         }
 
-        private static byte[] DownList(string dir)
+        private static byte[] DownList(string dir, string baseline)
         {
-            if (!Directory.Exists(dir)) return null;
+            var files = new SortedDictionary<string, string>(StringComparer.Ordinal);
+            foreach (var d in new[] { baseline, dir })
+                if (Directory.Exists(d))
+                    foreach (var f in Directory.GetFiles(d, "*", SearchOption.AllDirectories)) files[Path.GetRelativePath(d, f).Replace('\\', '/')] = f;
             var sb = new StringBuilder();
             using (var md5 = MD5.Create())
-                foreach (var f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
+                foreach (var (name, f) in files.Select(p => (p.Key, p.Value)))
                 {
                     byte[] data = File.ReadAllBytes(f);
-                    string name = Path.GetRelativePath(dir, f).Replace('\\', '/');
                     sb.Append(name).Append('#').Append(Convert.ToBase64String(md5.ComputeHash(data))).Append('#').Append(data.Length).Append('\n');
                 }
             return Encoding.UTF8.GetBytes(sb.ToString());
