@@ -50,13 +50,6 @@ namespace UnityEngine
         public float weight { get; internal set; }
     }
 
-    public struct AnimatorStateInfo
-    {
-        internal string stateName;
-        public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-        public bool IsName(string n) => stateName == n;
-    }
 
     public class Animator : Behaviour
     {
@@ -90,12 +83,10 @@ namespace UnityEngine
         private AnimatorControllerParameter Param(string n) => controller?.parameters.FirstOrDefault(p => p.name == n);
 
         public void SetTrigger(string n) { if (Param(n) != null) triggers.Add(n); }
-        public void ResetTrigger(string n) { triggers.Remove(n); }
         public void SetBool(string n, bool v) { if (Param(n) != null) { bool was = GetBool(n); values[n] = v ? 1 : 0; if (v && !was) Go(n); } }
         public bool GetBool(string n) => values.TryGetValue(n, out var v) && v != 0;
         public void SetFloat(string n, float v) { if (Param(n) != null) values[n] = v; }
         public float GetFloat(string n) => values.TryGetValue(n, out var v) ? v : 0;
-        public void SetInteger(string n, int v) { if (Param(n) != null) values[n] = v; }
 
         public void Play(string stateName) { Play(stateName, 0, 0); }
         public void Play(string stateName, int layer) { Play(stateName, layer, 0); }
@@ -109,7 +100,6 @@ namespace UnityEngine
         public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName, 0, 0); }
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { Play(stateName, layer, 0); }
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) { Play(stateName, layer, normalizedTimeOffset); }
-        public bool HasState(int layer, int stateId) => controller != null && controller.states.Any(s => StringToHash(s.name) == stateId);
 
         /// <summary>Name of the state now playing (stand-in's own, for the driver's dump).</summary>
         public string CurrentStateName => current?.name;
@@ -120,11 +110,6 @@ namespace UnityEngine
             return new[] { new AnimatorClipInfo { clip = current.clip, weight = 1 } };
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
-        {
-            float len = current?.clip != null ? current.clip.length : 0;
-            return new AnimatorStateInfo { stateName = current?.name, length = len, normalizedTime = len > 0 ? stateTime / len : 0 };
-        }
 
         private void Go(string param)
         {

@@ -69,10 +69,6 @@ namespace UnityEngine
             destroyed = true;
         }
 
-        public static void UnloadAllAssetBundles(bool unloadAllObjects)
-        {
-            foreach (var b in loaded.Values.ToList()) b.Unload(unloadAllObjects);
-        }
 
         private JsonElement Section(string n) => root.ValueKind == JsonValueKind.Object && root.TryGetProperty(n, out var s) ? s : default(JsonElement);
 
@@ -383,7 +379,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         internal static readonly List<string> loadedScenes = new List<string>();
-        public static int sceneCount => loadedScenes.Count;
 
         public static Scene GetSceneByName(string n) => loadedScenes.Contains(n) ? new Scene { name = n } : new Scene();
 

@@ -193,11 +193,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static string ToHtmlStringRGB(Color c)
-        {
-            Color32 c32 = c;
-            return c32.r.ToString("X2") + c32.g.ToString("X2") + c32.b.ToString("X2");
-        }
     }
 
     public static class Mathf
@@ -254,8 +249,6 @@ namespace UnityEngine
     public static class Random
     {
         private static System.Random rng = new System.Random();
-        /// <summary>Seeds the generator (driver setting, for repeatable runs).</summary>
-        public static void InitState(int seed) { rng = new System.Random(seed); }
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
         public static float value => (float)rng.NextDouble();

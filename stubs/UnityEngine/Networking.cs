@@ -40,7 +40,6 @@ namespace UnityEngine.Networking
         private Texture2D texture;
         public DownloadHandlerTexture() { }
         public DownloadHandlerTexture(bool readable) { }
-        public Texture2D texture2D => texture;
         internal override void Receive(byte[] bytes)
         {
             base.Receive(bytes);
@@ -91,7 +90,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         internal UnityWebRequest request;
-        public UnityWebRequest webRequest => request;
         public override bool isDone => request.isDone;
     }
 
@@ -117,8 +115,6 @@ namespace UnityEngine.Networking
         public Result result { get; private set; } = Result.InProgress;
         public bool isDone => done;
         public float downloadProgress => done ? 1f : expected > 0 ? (float)received / expected : 0f;
-        public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
 
         public UnityWebRequest() { }
         public UnityWebRequest(string url) { this.url = url; }
@@ -149,7 +145,6 @@ namespace UnityEngine.Networking
         }
 
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
-        public string GetResponseHeader(string name) => null;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

@@ -108,7 +108,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
         {
@@ -131,7 +130,6 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         private bool _activeSelf = true;
-        internal bool awoken;
         /// <summary>A prefab held by a bundle: never in a scene, never active.</summary>
         internal bool asset;
         public int layer;
@@ -146,7 +144,6 @@ namespace UnityEngine
             var t = new Transform();
             AttachComponent(t);
             SceneRoots.Add(this);
-            awoken = true;
         }
         public GameObject(string name, params Type[] components) : this(name)
         {
@@ -174,7 +171,6 @@ namespace UnityEngine
         /// <summary>Runs Awake/OnEnable or OnDisable down the hierarchy when the object's effective state changes.</summary>
         internal void ActiveChanged(bool now)
         {
-            if (now && !awoken) { awoken = true; }
             foreach (var c in components.ToArray())
             {
                 if (c is Behaviour b)
@@ -320,15 +316,6 @@ namespace UnityEngine
             foreach (var child in transform.children) Collect(child, includeInactive, list);
             return list.ToArray();
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T c = t.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
 
         private static void Collect<T>(Transform t, bool includeInactive, List<T> list)
         {
@@ -415,10 +402,7 @@ namespace UnityEngine
             bool now = gameObject.activeInHierarchy;
             if (was != now) gameObject.ActiveChanged(now);
         }
-        public int GetSiblingIndex() => parentInternal == null ? SceneRoots.All.IndexOf(gameObject) : parentInternal.children.IndexOf(this);
         public void SetSiblingIndex(int i) { if (parentInternal != null) { parentInternal.children.Remove(this); parentInternal.children.Insert(Math.Min(i, parentInternal.children.Count), this); } }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         /// <summary>Child by name, or by path "a/b/c" below this transform; inactive children are found too.</summary>
         public Transform Find(string n)
@@ -463,7 +447,6 @@ namespace UnityEngine
         public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
         public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentInternal) if (t == p) return true; return false; }
     }
 
     public class Behaviour : Component
@@ -540,13 +523,8 @@ namespace UnityEngine
         {
             foreach (var c in coroutines.Where(c => c.routine == routine).ToList()) StopCoroutine(c);
         }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Class)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 }

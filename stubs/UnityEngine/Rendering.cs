@@ -43,7 +43,6 @@ namespace UnityEngine
         public void SetBuffer(int id, ComputeBuffer b) { }
         public void EnableKeyword(string k) { keywords.Add(k); }
         public void DisableKeyword(string k) { keywords.Remove(k); }
-        public bool IsKeywordEnabled(string k) => keywords.Contains(k);
     }
 
     public class MaterialPropertyBlock
@@ -310,8 +309,6 @@ namespace UnityEngine
         public void Play() { isPlaying = clip != null; time = 0; }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
-        /// <summary>No audio device: the spectrum is silent.</summary>
-        public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { Array.Clear(samples, 0, samples.Length); }
         public void GetOutputData(float[] samples, int channel) { Array.Clear(samples, 0, samples.Length); }
     }
 

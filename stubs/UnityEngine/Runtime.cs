@@ -30,8 +30,6 @@ namespace UnityEngine
         /// <summary>Makes the calling thread the frame thread: await continuations come back here.</summary>
         public static void Install() { SynchronizationContext.SetSynchronizationContext(context); }
 
-        /// <summary>Runs continuations that other threads posted, without advancing time.</summary>
-        public static void Pump() { context.Run(); }
 
         public static void RunFrames(int count)
         {
@@ -39,8 +37,6 @@ namespace UnityEngine
             for (int i = 0; i < count; i++) Frame();
         }
 
-        /// <summary>Runs frames until the engine clock has moved on by the given seconds.</summary>
-        public static void RunSeconds(float seconds) { RunFrames(Math.Max(1, (int)Math.Ceiling(seconds / FrameTime - 1e-4))); }
 
         private static readonly List<Action> later = new List<Action>();
 
@@ -228,7 +224,6 @@ namespace UnityEngine
         public static string streamingAssetsPath { get; set; } = Path.GetFullPath("StreamingAssets");
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "persistent");
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isEditor => platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor;
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
@@ -256,7 +251,6 @@ namespace UnityEngine
         public static void LogError(object message) { Write(LogType.Error, message, Environment.StackTrace); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception e) { Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? ""); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
     }
 
     /// <summary>Key-value store kept in a JSON-free text file under the persistent path, one "key\tvalue" a line.</summary>
@@ -283,11 +277,8 @@ namespace UnityEngine
 
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out var v) ? v : defaultValue;
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue;
         public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
         public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
