@@ -175,6 +175,9 @@ namespace Host
             Room();
             Host("app_common_self_ready", "{\"isReady\":false}");
             Host("app_common_self_kick", "{\"kickedUID\":\"20001\"}");
+            Host("app_common_self_kick", "{\"kickedUID\":\"30001\"}");
+            Host("app_common_self_captain", "{\"curCaptainUID\":\"30001\"}");
+            Host("app_common_game_add_ai_players", "{\"aiPlayers\":[]}");
             Host("app_common_self_playing", "{\"isPlaying\":false}");
             Host("app_common_self_in", "{\"isIn\":false}");
             Host("app_common_self_end", "{}");

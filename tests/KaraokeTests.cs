@@ -110,15 +110,17 @@ namespace Game.Tests
         public void ActionsWaitForTheEntranceSingingSwapsTheMicrophoneAndPosesChange()
         {
             const string heart = "dummy_do_action {\"resource_name\":\"n_hand_heart_gesture_l\"}\n";
-            var r = Run(Switch(2, 0) + "wait 0.5\n" + heart + "wait 0.2\ndump avatar\nwait 3.5\n" + Mark +
+            // The guest's action, started on later and later frames, each time ends in the default idle.
+            string again = string.Concat(Enumerable.Repeat(heart + "wait 2.1\ndump avatar/n_body_1\n", 24));
+            var r = Run(Switch(2, 0) + "wait 0.5\n" + heart + "wait 0.2\ndump avatar\nwait 3.5\n" + again + Mark +
                 "dummy_do_action {\"resource_name\":\"f_ktv_slow_01\"}\nwait 0.5\ndump\n" + Mark + heart + "wait 0.5\ndump avatar/n_body_1\nwait 2\ndump avatar/n_body_1\n" +
                 "dummy_switch_pose {\"resource_name\":\"n_idle_ktv_sit_1\"}\ndump avatar/n_body_1");
-            Assert.Equal(new[] { "n_ktv_stand_enter_2", "f_ktv_slow_01", "n_hand_heart_gesture_l" }, States(r).Take(3));
+            Assert.Equal("n_ktv_stand_enter_2", States(r)[0]);
+            Assert.Equal(Enumerable.Repeat("n_idle_ktv_stand_2_1", 24), States(r).Skip(1).Take(24));
             Assert.Contains(Part(r, 0), l => l.StartsWith("  + microphone_1(Clone)"));
             Assert.Contains(Part(r, 1), l => l.StartsWith("+ microphone_2(Clone)"));
             Assert.DoesNotContain(Part(r, 1), l => l.Contains("microphone_1"));
-            Assert.Equal("f_ktv_slow_01", States(r)[3]);
-            Assert.Equal("n_idle_ktv_sit_1", States(r)[4]);
+            Assert.Equal(new[] { "f_ktv_slow_01", "n_hand_heart_gesture_l", "f_ktv_slow_01", "n_idle_ktv_sit_1" }, States(r).Skip(25));
         }
 
         [Fact]
@@ -234,7 +236,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HexToColorReadsHtmlColoursAndGivesBlackForOthers()
+        public void HexToColorReadsHtmlColoursAndGivesTransparentBlackForOthers()
         {
             var hex = typeof(KaraokeRoomView).GetMethod("HexToColor", BindingFlags.NonPublic | BindingFlags.Instance);
             Color C(string s) => (Color)hex.Invoke(new KaraokeRoomView(), new object[] { s });
@@ -242,7 +244,7 @@ namespace Game.Tests
             Assert.Equal(128 / 255f, C("#33669980").a, 3);
             Assert.Equal(new Color(1, 0, 0, 1), C("red"));
             var bad = C("336699");
-            Assert.Equal(new[] { 0f, 0f, 0f }, new[] { bad.r, bad.g, bad.b });
+            Assert.Equal(new[] { 0f, 0f, 0f, 0f }, new[] { bad.r, bad.g, bad.b, bad.a });
         }
     }
 }

@@ -122,14 +122,14 @@ namespace Game.Tests
         [Fact]
         public void PosesAndActionsSetTheirExpressionsAndTheAvatarBlinksAfterFourSeconds()
         {
-            var r = Run("user_dummy_info {\"user_dummy_info\":$U}\nwait 3.3\ndump avatar/n_body_1\ndummy_do_action {\"resource_name\":\"n_hand_heart_gesture_l\"}\nwait 1.2\ndump avatar/n_body_1\n"
+            var r = Run("user_dummy_info {\"user_dummy_info\":$U}\nwait 3.3\ndump avatar/n_body_1\ndummy_do_action {\"resource_name\":\"n_hand_heart_gesture_l\"}\nwait 0.8\ndump avatar/n_body_1\n"
                 + "dummy_switch_pose {\"resource_name\":\"n_idle_2\"}\ndump avatar/n_body_1/n_body1\n");
             var body = Obj(r, "n_body1");
             Assert.Contains("n_expression_smile=100", body[0]);
             Assert.DoesNotContain("blink_", body[0]);
             Assert.Contains("n_expression_wink_l=100", body[1]);
             Assert.Contains("n_expression_wink_l=100", Obj(r, "n_eyelash_l_1")[1]);
-            Assert.Contains(" blink_r=", body[1]);
+            Assert.InRange(float.Parse(body[1].Split(" blink_r=")[1].Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture), 90, 101);
             Assert.DoesNotContain("blink_l", body[1]);
             Assert.DoesNotContain("n_expression", body[2]);
         }

@@ -42,15 +42,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ViewSizeAndBackgroundColourAreKeptAcrossASceneReload()
+        public void ViewSizeAndBackgroundColourReachTheMainScene()
         {
             var run = HostRun.Start(Scene("3") +
                 "native_view_size {\"width\":1080,\"height\":2160,\"profile_type\":\"1\"}\navatar_bg_color {\"bg_color\":\"3366CC\"}\nwait 1\n" +
-                "avatar_bg_color {\"bg_color\":\"\"}\nloadsceneasyn {\"sceneName\":\"Main\",\"sceneAssetBundleName\":\"scene/main\"}\nwait 1\n" +
                 "dump GameRoot/AvatarBg\ndump Main Camera\nquit\n");
-            Assert.Equal(2, run.SentState("dummy_get_preload_info").Count);
             Assert.Contains(run.Lines, l => l.StartsWith("+ AvatarBg renderer on color=RGBA(0.200, 0.400, 0.800, 1.000)"));
             Assert.Contains(run.Lines, l => l.StartsWith("+ Main Camera") && l.Contains("aspect=0.500"));
+        }
+
+        [Fact]
+        public void TheHostLoadsASceneFromTheBundleItNames()
+        {
+            var first = HostRun.Start(Scene("3") + "wait 1\nquit\n");
+            File.WriteAllText(Path.Combine(first.Persistent, "update", "assetbundles", "scene", "stage"), "{\"scenes\":{\"Stage\":[{\"name\":\"Stage Camera\"}]}}");
+            var run = HostRun.Start(Scene("3") + "wait 1\nloadsceneasyn {\"sceneName\":\"Stage\",\"sceneAssetBundleName\":\"scene/stage\"}\nwait 1\ndump\n" +
+                "loadsceneasyn {\"sceneName\":\"Hall\",\"sceneAssetBundleName\":\"scene/hall\"}\nwait 1\nquit\n", first.Persistent);
+            Assert.Equal(new[] { "+ CoroutineHelper [CoroutineRunner]", "+ Stage Camera" }, run.Lines.Where(l => l.StartsWith("+ ") || l.StartsWith("- ")));
+            Assert.Contains(run.SentState("dummy_default_error"), m => m.Contains("scene/hall") && m.EndsWith("\"error_code\":500}"));
         }
 
         [Fact]

@@ -78,6 +78,8 @@ namespace Game.Tests
                 "< app_common_game_add_ai_players", "[server] JoinBot {1:(", "> mg_common_game_add_ai_players {\"resultCode\":0,\"userIds\":[\"20001\"]}",
                 "< app_common_self_captain", "[server] ChangeCaptain {1:0}", "< app_common_self_playing {\"isPlaying\":true", "[server] Start {1:\"\" 2:\"\"}",
                 "< app_common_self_ready {\"isReady\":false}", "[server] Ready {1:0}", "< app_common_self_kick", "[server] Kickout {1:0}",
+                "< app_common_self_kick", "[server] Kickout {1:999}", "< app_common_self_captain", "[server] ChangeCaptain {1:999}",
+                "< app_common_game_add_ai_players", "> mg_common_game_add_ai_players {\"resultCode\":0,\"userIds\":[]}",
                 "< app_common_self_playing {\"isPlaying\":false}", "[server] Escape {}", "< app_common_self_in {\"isIn\":false}", "[server] Leave {}",
                 "< app_common_self_end", "[server] Disband {}", "< app_common_game_reconnect", "OnReConnect");
             Assert.DoesNotContain(lines, l => l.Contains("mg_common_app_common_self_x_resp"));

@@ -314,7 +314,8 @@ namespace MELDERIX
             else if ("app_common_self_captain" == status)//设置房主
             {
                 // Seat 999 is sent when the uid has no player entry.
-                Player p = (Player)playerDatas[(string)_data["curCaptainUID"]];
+                Player p;
+                playerDatas.TryGetValue((string)_data["curCaptainUID"], out p);
                 int seatIndex = 999;      //座位位置
                 if (p != null)
                 {
@@ -341,7 +342,8 @@ namespace MELDERIX
             }
             else if ("app_common_self_kick" == status)//移除玩家队伍
             {
-                Player p = (Player)playerDatas[(string)_data["kickedUID"]];
+                Player p;
+                playerDatas.TryGetValue((string)_data["kickedUID"], out p);
                 int seatIndex = 999;      //座位位置
                 if (p != null)
                 {

@@ -263,6 +263,7 @@ namespace MELDERIX
                     var result = new JsonData();
                     result["resultCode"] = (long)reply.resultCode;
                     result["userIds"] = new JsonData();
+                    result["userIds"].SetJsonType(JsonType.Array);
                     // userIds starts empty, so on a failure with no ids the app gets an empty
                     // array.
                     for (int i = 0; i < reply.playerIds.Count; i++)

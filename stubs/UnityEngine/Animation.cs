@@ -57,7 +57,7 @@ namespace UnityEngine
         private Dictionary<string, float> values = new Dictionary<string, float>();
         private HashSet<string> triggers = new HashSet<string>();
         private AnimatorState current;
-        private float stateTime;
+        private double stateTime;
         public float speed = 1f;
 
         static Animator() { EngineLoop.OnFrameInternal += TickAll; }

@@ -173,7 +173,7 @@ namespace UnityEngine
         /// <summary>Reads #RGB, #RRGGBB, #RRGGBBAA (and the CSS colour names the engine knows, of which red, green, blue, white, black).</summary>
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
-            color = new Color(0, 0, 0, 1);
+            color = default(Color);
             if (string.IsNullOrEmpty(htmlString)) return false;
             switch (htmlString.ToLowerInvariant())
             {

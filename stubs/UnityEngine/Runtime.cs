@@ -83,7 +83,7 @@ namespace UnityEngine
             if (c.stopped || c.owner != null && (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy)) { Finish(c); return; }
             object w = c.waitingFor;
             if (endOfFrame != w is WaitForEndOfFrame) return;
-            if (w is WaitForSeconds s && Time.time < s.until) return;
+            if (w is WaitForSeconds s && Time.timeAsDouble < s.until) return;
             if (w is Coroutine inner && !inner.done) return;
             if (w is AsyncOperation op && !op.isDone) return;
             if (w is CustomYieldInstruction cy && cy.keepWaiting) return;
@@ -108,7 +108,7 @@ namespace UnityEngine
                 }
                 object y = top.Current;
                 if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
-                if (y is WaitForSeconds s) s.until = Time.time + s.seconds;
+                if (y is WaitForSeconds s) s.until = Time.timeAsDouble + s.seconds;
                 c.waitingFor = y;
                 c.lastAdvanceFrame = Time.frameCount;
                 return;
@@ -171,7 +171,7 @@ namespace UnityEngine
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
-        internal float until;
+        internal double until;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
@@ -204,13 +204,15 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time { get; private set; }
+        /// <summary>Kept in double, as the Animator's state time is, so a wait of a clip's length ends with the clip.</summary>
+        public static double timeAsDouble { get; private set; }
+        public static float time => (float)timeAsDouble;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime => deltaTime;
         public static float realtimeSinceStartup => time;
         public static float fixedTime => time;
         public static int frameCount { get; internal set; }
-        internal static void Advance(float dt) { deltaTime = dt; time += dt; }
+        internal static void Advance(float dt) { deltaTime = dt; timeAsDouble += dt; }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }

@@ -19,7 +19,7 @@ namespace Avatar
 
         public string AnimatorName = "animator";
 
-        private bool _isBlink = false;
+        private bool _isBlink = true;
         private float _blinkValue = 0;
         /// <summary>
         /// Blink weights ramp toward _maxBlinkValue (default 101) and back toward -1. Both targets

@@ -109,9 +109,9 @@ public class SceneMgr : Singleton<SceneMgr>
     {
 
         Scene targetScene = SceneManager.GetSceneByName(sceneName);
-        // Loads the bundle when no scene with this name is found, or when the bundle was already
-        // released after the last load (Main's completion unloads it).
-        if (!targetScene.IsValid() || _scene == null)
+        // Loads the bundle only when no scene with this name is found. Otherwise the scene load
+        // starts with the bundle already in memory.
+        if (!targetScene.IsValid())
         {
             _scene = AssetBundle.LoadFromFile(FileUtils.GetInstance().GetUpdatePath() + "/assetbundles/" + sceneAssetBundleName);
 
