@@ -3,8 +3,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using Avatar;
@@ -292,20 +290,7 @@ namespace Host
 
         static void Helpers(string host, string loginUrl)
         {
-            // The far end of BaseNetMgr's socket: sends back each message it gets.
-            var peer = new TcpListener(IPAddress.Parse(host), 0);
-            peer.Start();
-            new Thread(() =>
-            {
-                using (var c = peer.AcceptTcpClient())
-                {
-                    var s = c.GetStream();
-                    var buf = new byte[4096];
-                    int n = s.Read(buf, 0, buf.Length);
-                    s.Write(buf, 0, n);
-                    Thread.Sleep(1000);
-                }
-            }) { IsBackground = true }.Start();
+            var peer = new EchoServer(host);
             BaseNetMgr.GetInstance().Init();
             MelderixSocket socket = BaseNetMgr.GetInstance().GetGameSocket();
             bool echoed = false;
@@ -316,10 +301,10 @@ namespace Host
                 Print("GetMessage " + J(m) + " GetDecodeData -> " + BitConverter.ToString(BaseNetMgr.GetInstance().GetDecodeData(m.data)));
                 echoed = true;
             };
-            socket.Connect(host, ((IPEndPoint)peer.LocalEndpoint).Port);
+            socket.Connect(host, peer.Port);
             Wait(5, () => echoed);
             BaseNetMgr.GetInstance().Dispose();
-            peer.Stop();
+            peer.Dispose();
 
             bool got = false;
             HttpMgr.GetInstance().RequestGet(loginUrl, (status, body) => { got = true; Print("RequestGet callback " + status + " " + (body ?? "null")); });

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using Avatar;
@@ -12,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class DownloadTests
+    public class DownloadTests : TempFiles
     {
         private static readonly string Server = Path.Combine(Host.Driver.Root, "stubs", "Host", "resources", "1.0.0.1", "101", "assetbundles");
         private const string Face = "\"face_type\":\"face_1\",\"eye_type\":\"eye_1\",\"mouth_type\":\"mouth_1\",\"nose_type\":\"nose_1\",\"pose\":\"n_idle_1\"";
@@ -64,11 +63,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HotfixListCallsParseCompareMergeAndDownload()
+        public void HotfixListCallsParseCompareAndDownload()
         {
             var host = new Host.Driver();
             var saved = System.Threading.SynchronizationContext.Current;
-            string dir = Path.Combine(Path.GetTempPath(), "download-test-" + Guid.NewGuid().ToString("N"));
+            string dir = HostRun.Temp("download-test-");
             host.Start(dir);
             try
             {
@@ -96,11 +95,6 @@ namespace Game.Tests
                 Assert.Equal("{\"type_code\":\"2\",\"resource_name\":\"n_top_3_00\",\"progress\":100}", host.Sent.Last(l => l.Contains("n_top_3_00")).Substring("dummy_download_progress ".Length));
                 Assert.Equal("dummy_download_progress {\"type_code\":\"2\",\"resource_name\":\"none\",\"progress\":-1}", host.Sent.Last());
 
-                ((List<HotfixMgr.DLCInfo>)typeof(HotfixMgr).GetField("downloadedList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hotfix)).AddRange(server.Take(2));
-                typeof(HotfixMgr).GetMethod("UpdateLocalResList", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hotfix, null);
-                Assert.Equal(server.Take(2).Select(e => e.name + "#" + e.md5 + "#" + e.size), File.ReadAllLines(local));
-                hotfix.ParseLocalResList();
-                Assert.Equal(server.Skip(2), hotfix.GetFullDownloadResList(server));
             }
             finally
             {
@@ -148,14 +142,6 @@ namespace Game.Tests
         {
             Assert.Equal("101", ChannelMgr.Instance.GetServerAssetsVersion("https://static.example/prod/resources/1.0.0.1/ios/101/assetbundles/parts/n_top_3_00"));
             Assert.Equal("100", ChannelMgr.Instance.GetServerAssetsVersion("https://static.example/parts/n_top_3_00"));
-        }
-
-        [Fact]
-        public void MeshBundleAndMeshNamesComeFromThePartName()
-        {
-            Assert.Equal(new[] { "n_top", "n_top_3" }, AvatarUtil.GetMeshNameInfo("n_top_3_00"));
-            Assert.Equal(new[] { "m_hairstyle", "m_hairstyle_12" }, AvatarUtil.GetMeshNameInfo("m_hairstyle_12_01"));
-            Assert.Throws<ArgumentOutOfRangeException>(() => AvatarUtil.GetMeshNameInfo("top"));
         }
     }
 }

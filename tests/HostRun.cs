@@ -17,11 +17,22 @@ namespace Game.Tests
         public readonly List<string> Log = new List<string>();
         public string Persistent;
 
+        /// <summary>The temporary files and folders made for the running test; TempFiles removes them after it.</summary>
+        public static readonly List<string> Made = new List<string>();
+
+        /// <summary>A new path in the temporary folder, removed after the test.</summary>
+        public static string Temp(string prefix, string extension = "")
+        {
+            string path = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N") + extension);
+            Made.Add(path);
+            return path;
+        }
+
         /// <summary>Starts the host on a persistent folder (a new one unless given), feeds the script, and keeps what it printed.
         /// An option (--sdk-example) goes before the folder.</summary>
         public static HostRun Start(string script, string persistent = null, string sdkJson = null, string option = null, IDictionary<string, string> env = null)
         {
-            var run = new HostRun { Persistent = persistent ?? Path.Combine(Path.GetTempPath(), "avatar-test-" + Guid.NewGuid().ToString("N")) };
+            var run = new HostRun { Persistent = persistent ?? Temp("avatar-test-") };
             var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" " + (option != null ? option + " " : "") + "\"" + run.Persistent + "\"")
             {
                 RedirectStandardInput = true,
@@ -49,5 +60,17 @@ namespace Game.Tests
         public List<string> Sent => Lines.Where(l => l.StartsWith("> ")).Select(l => l.Substring(2)).ToList();
 
         public List<string> SentState(string state) => Sent.Where(l => l.StartsWith(state + " ")).Select(l => l.Substring(state.Length + 1)).ToList();
+    }
+
+    /// <summary>A test class whose tests each remove, when done, the temporary files and folders they made.</summary>
+    public abstract class TempFiles : IDisposable
+    {
+        public void Dispose()
+        {
+            foreach (string path in HostRun.Made)
+                if (Directory.Exists(path)) Directory.Delete(path, true);
+                else File.Delete(path);
+            HostRun.Made.Clear();
+        }
     }
 }

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class KaraokeTests
+    public class KaraokeTests : TempFiles
     {
         private const string User = """{"hairstyle":"m_hairstyle_1_00","suit":"n_suit_empty","top":"n_top_1_00","bottom":"n_bottom_1_00","shoe":"n_shoe_1_00","beard":"n_beard_1_00","body":"n_body_1","eye_type":"eye_1","mouth_type":"mouth_1","nose_type":"nose_1","face_type":"face_1","pose":"n_idle_1"}""";
 

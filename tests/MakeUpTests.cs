@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class MakeUpTests
+    public class MakeUpTests : TempFiles
     {
         private const string User = """{"hairstyle":"m_hairstyle_1_00","hair_color_values":["#332211,#AA8844"],"suit":"n_suit_empty","top":"n_top_1_00","bottom":"n_bottom_1_00","shoe":"n_shoe_1_00","beard":"n_beard_1_00","beard_color_values":["#221100"],"body":"n_body_1","skin_color_values":["#F8CFC7"],"eye_color_values":["#3366CC"],"mouth_color_values":["{\"mouthColor\":\"#CC3344\",\"mouthColorIntensity\":\"0.5\",\"mouthSmoothIntensity\":\"0.3\"}"],"eye_type":"eye_1","mouth_type":"mouth_1","nose_type":"nose_1","face_type":"face_1","pose":"n_idle_1"}""";
         private const string One = "user_dummy_info {\"user_dummy_info\":$U}\nwait 1\n";

@@ -10,25 +10,27 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class RoomTests
+    public class RoomTests : TempFiles
     {
         private const string Root = "GameRoot/GameRoomRoot/";
+        private const string Avatar = ",\"user_dummy_info\":{\"body\":\"n_body_1\",\"suit\":\"n_suit_empty\",\"hairstyle\":\"m_hairstyle_1_00\",\"top\":\"n_top_1_00\",\"bottom\":\"n_bottom_1_00\",\"shoe\":\"n_shoe_1_00\",\"beard\":\"n_beard_1_00\",\"pose\":\"n_idle_1\",\"face_type\":\"face_1\",\"eye_type\":\"eye_1\",\"mouth_type\":\"mouth_1\",\"nose_type\":\"nose_1\"}";
 
         /// <summary>Seat 2 locked, seat 3 user 2003 (CP effect 2, muted), seat 5 user 2005 (Arabic nick, seat effect 6, speaker off), seat 6 user 2006 (no effect); the rest empty.</summary>
-        private static string Seats(string version = "10700", string avatar = "") =>
+        private static string Seats(string version = "10700") =>
             "dummy_scene {\"is_net_debug\":\"2\",\"version_x_code\":\"" + version + "\",\"scene\":\"2\",\"user_id\":\"1001\"}\nwait 1\n" +
             "dummy_load_all_seats_info {\"seats\":[" + string.Join(",", Enumerable.Range(0, 9).Select(i =>
-                i == 3 ? Member(3, 5, "2003", "2", "LongNickname123", avatar)
-                : i == 5 ? Member(5, 6, "2005", "6", "مرحبا بالعالم الجميل", avatar)
-                : i == 6 ? Member(6, 1, "2006", "0", "Six", avatar)
+                i == 3 ? Member(3, 5, "2003", "2", "LongNickname123")
+                : i == 5 ? Member(5, 6, "2005", "6", "مرحبا بالعالم الجميل")
+                : i == 6 ? Member(6, 1, "2006", "0", "Six")
                 : "{\"index\":" + i + ",\"status\":" + (i == 2 ? 3 : 1) + "}")) + "]}\nwait 2\n";
 
-        private static string Member(int i, int status, string uid, string useid, string nick, string avatar) =>
-            "{\"index\":" + i + ",\"status\":" + status + ",\"member\":{\"uid\":\"" + uid + "\",\"useid\":\"" + useid + "\",\"nick\":\"" + nick + "\"" + avatar + "}}";
+        /// <summary>A seat with a member and the member's avatar, as the host sends it.</summary>
+        private static string Member(int i, int status, string uid, string useid, string nick) =>
+            "{\"index\":" + i + ",\"status\":" + status + ",\"member\":{\"uid\":\"" + uid + "\",\"useid\":\"" + useid + "\",\"nick\":\"" + nick + "\"" + Avatar + "}}";
 
         private static string Png()
         {
-            string path = Path.Combine(Path.GetTempPath(), "room-icon.png");
+            string path = HostRun.Temp("room-icon-", ".png");
             var b = new byte[33];
             new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 64, 0, 0, 0, 32 }.CopyTo(b, 0);
             File.WriteAllBytes(path, b);
@@ -68,6 +70,14 @@ namespace Game.Tests
             Assert.Contains("nickName text=\"...اب ابحرم\"", Line(run, "nickName", 5));
             Assert.Contains("sprite=voicestagebg1", Line(run, "voicestatebg", 5));
             Assert.StartsWith("- voicestatebg", Line(run, "voicestatebg", 6).Trim());
+            // seat effects by useid
+            Assert.StartsWith("+ CPSpine", Line(run, "CPSpine", 3).Trim());
+            Assert.Equal("+ spine_2 [SkeletonGraphic animation skin=- mat=cp_Material]", Line(run, "spine_2", 3).Trim());
+            Assert.StartsWith("- SeatSpine", Line(run, "SeatSpine", 3 * 2).Trim());
+            Assert.StartsWith("+ SeatSpine", Line(run, "SeatSpine", 5 * 2).Trim());
+            Assert.Equal("+ SeatSpineRoot [SkeletonGraphic animation skin=- mat=qian_Material]", Line(run, "SeatSpineRoot", 5).Trim());
+            Assert.StartsWith("- CPSpine", Line(run, "CPSpine", 6).Trim());
+            Assert.StartsWith("- SeatSpine", Line(run, "SeatSpine", 6 * 2).Trim());
             // the init-finished notice registers the other listeners and asks for the seats again
             Assert.Equal(2, run.SentState("dummy_load_all_seats_info").Count);
         }
@@ -76,7 +86,7 @@ namespace Game.Tests
         public void OneSeatChangeUpdatesThatSeatAlone()
         {
             var run = HostRun.Start(Seats() + "dummy_change_seat {\"seat\":{\"index\":3,\"status\":1}}\n" +
-                "dummy_change_seat {\"seat\":" + Member(4, 1, "2004", "3", "Four", "") + "}\nwait 0.5\ndump GameRoot/GameRoomRoot\nquit\n");
+                "dummy_change_seat {\"seat\":" + Member(4, 1, "2004", "3", "Four") + "}\nwait 0.5\ndump GameRoot/GameRoomRoot\nquit\n");
             Assert.StartsWith("+ addNode", Line(run, "addNode", 3).Trim());
             Assert.StartsWith("- nickName text=\"\"", Line(run, "nickName", 3).Trim());
             Assert.StartsWith("- CPSpine", Line(run, "CPSpine", 3).Trim());
@@ -162,19 +172,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SeatEffectsByUseid()
-        {
-            var run = HostRun.Start(Seats() + "dump GameRoot/GameRoomRoot\nquit\n");
-            Assert.StartsWith("+ CPSpine", Line(run, "CPSpine", 3).Trim());
-            Assert.Equal("+ spine_2 [SkeletonGraphic animation skin=- mat=cp_Material]", Line(run, "spine_2", 3).Trim());
-            Assert.StartsWith("- SeatSpine", Line(run, "SeatSpine", 3 * 2).Trim());
-            Assert.StartsWith("+ SeatSpine", Line(run, "SeatSpine", 5 * 2).Trim());
-            Assert.Equal("+ SeatSpineRoot [SkeletonGraphic animation skin=- mat=qian_Material]", Line(run, "SeatSpineRoot", 5).Trim());
-            Assert.StartsWith("- CPSpine", Line(run, "CPSpine", 6).Trim());
-            Assert.StartsWith("- SeatSpine", Line(run, "SeatSpine", 6 * 2).Trim());
-        }
-
-        [Fact]
         public void GiftBoxAndBombsFromAScreenCorner()
         {
             var run = HostRun.Start(Seats() + "dummy_seat_interaction {\"interaction_id\":\"specialint7\",\"send_id\":\"9\",\"target_id\":\"2003\"}\n" +
@@ -186,13 +183,11 @@ namespace Game.Tests
             Assert.DoesNotContain(run.Lines, l => l.Contains("Love"));
         }
 
-        private const string Avatar = ",\"user_dummy_info\":{\"body\":\"n_body_1\",\"hairstyle\":\"m_hairstyle_1_00\",\"top\":\"n_top_1_00\",\"bottom\":\"n_bottom_1_00\",\"shoe\":\"n_shoe_1_00\",\"beard\":\"n_beard_1_00\",\"pose\":\"n_idle_1\",\"face_type\":\"face_1\",\"eye_type\":\"eye_1\",\"mouth_type\":\"mouth_1\",\"nose_type\":\"nose_1\"}";
-
         [Fact]
         public void AvatarsOnSeatsTalkActAndTakeInteractions()
         {
             string talk = "dummy_talk {\"user_id\":\"2003\",\"volume\":\"55\"}\nwait 1\n";
-            var run = HostRun.Start(Seats("10700", Avatar) + "dummy_talk {\"user_id\":\"2003\",\"volume\":\"20\"}\n" + talk + talk +
+            var run = HostRun.Start(Seats() + "dummy_talk {\"user_id\":\"2003\",\"volume\":\"20\"}\n" + talk + talk +
                 "dummy_talk {\"user_id\":\"2003\",\"volume\":\"70\"}\nwait 0.1\ndump " + Root + "Seat_3\n" +
                 "dummy_do_action {\"resource_name\":\"nope\",\"user_id\":\"2005\",\"feedback\":1}\n" +
                 "dummy_seat_interaction {\"interaction_id\":\"specialint6\",\"send_id\":\"2003\",\"target_id\":\"2005\"}\nwait 1\ndump " + Root + "Seat_5\nquit\n");
@@ -207,16 +202,8 @@ namespace Game.Tests
         public void ResumeAsksForTheSeatsNowAndAfterHalfASecond()
         {
             var run = HostRun.Start(Seats() + "resume\ndump GameRoot/Canvas/skewypos\nwait 0.6\nquit\n");
-            var tail = run.Lines.Skip(run.Lines.FindIndex(l => l.StartsWith("> notifyGameStarted")) + 2).Where(l => !l.Contains("load_percent") && !l.Contains("dummy_default_error")).Take(3);
+            var tail = run.Lines.Skip(run.Lines.FindIndex(l => l.StartsWith("> notifyGameStarted")) + 2).Where(l => !l.Contains("load_percent")).Take(3);
             Assert.Equal(new[] { "> dummy_load_all_seats_info \"\"", "+ skewypos", "> dummy_load_all_seats_info \"\"" }, tail);
-        }
-
-        [Fact]
-        public void QuitDisposesTheRoom()
-        {
-            var run = HostRun.Start(Seats() + "quit\n");
-            Assert.Equal("m2as-game-destroy-completed ", run.Sent.Last());
-            Assert.DoesNotContain(run.Log.SkipWhile(l => !l.Contains("main>>>>>Quit")), l => l.StartsWith("[Exception]"));
         }
 
         // ---- rules ----

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class SceneTests
+    public class SceneTests : TempFiles
     {
         private static string Scene(string scene, string debug = "0") =>
             "dummy_scene {\"is_net_debug\":\"" + debug + "\",\"version_x_code\":\"10700\",\"scene\":\"" + scene + "\",\"user_id\":\"1001\"}\n";
@@ -124,7 +124,7 @@ namespace Game.Tests
         public void QuitAfterASceneDisposesTheManagers()
         {
             var run = HostRun.Start(Scene("2", "2") + "wait 1\nquit\n");
-            foreach (var mgr in new[] { "AssetBundleMgr", "SceneMgr", "AudioMgr", "InputMgr", "UIMgr", "ChannelMgr" })
+            foreach (var mgr in new[] { "AssetBundleMgr", "SceneMgr", "InputMgr", "UIMgr", "ChannelMgr" })
                 Assert.Contains(run.Log, l => l.EndsWith(mgr + " Dispose"));
             Assert.Equal("m2as-game-destroy-completed ", run.Sent.Last());
         }

@@ -38,7 +38,7 @@ namespace Game.Tests
         }
     }
 
-    public class SdkJobTests : IClassFixture<SdkExampleRun>
+    public class SdkJobTests : TempFiles, IClassFixture<SdkExampleRun>
     {
         private readonly SdkExampleRun run;
         public SdkJobTests(SdkExampleRun run) { this.run = run; }
@@ -134,9 +134,13 @@ namespace Game.Tests
         [Fact]
         public void PauseResumeOwnCommandAndDisconnectReachTheGame()
         {
-            SdkExampleRun.InOrder(run.Section("7 Lifecycle"), "OnPauseGame", "> mg_common_game_pause_completed", "OnResumeGame", "> mg_common_game_resume_completed",
-                "[server] cmd 7001 {1:42}", "Request callback ScoreReply {\"resultCode\":0}", "OnDisconnectNetwork",
+            var lines = run.Section("7 Lifecycle");
+            SdkExampleRun.InOrder(lines, "OnPauseGame", "> mg_common_game_pause_completed", "OnResumeGame", "> mg_common_game_resume_completed",
+                "[server] cmd 7001 {1:42}", "Request callback ScoreReply {\"resultCode\":0}",
+                "-- the server stops answering heartbeats", "[server] Heartbeat {}", "OnDisconnectNetwork", "socket closed ",
                 "-- a new code from the host logs in again, then ForceDisconnect", "[server] Login {}", "OnPlayerLogin", "OnDisconnectNetwork");
+            double after = double.Parse(Regex.Match(lines.First(l => l.StartsWith("socket closed ")), @"[\d.]+").Value, CultureInfo.InvariantCulture);
+            Assert.InRange(after, 7.5, 9.5);
         }
 
         [Fact]
@@ -148,19 +152,10 @@ namespace Game.Tests
                 "[login] POST /login {\"code\":\"host-code-0003\"", "RequestPost callback IsSuccessful=True Error=null Code=200 Text={\"resultCode\":0,",
                 "ConfigManager volume -> 7; commom_config.cfg: 10001_music:on | 10001_volume:7 |");
         }
-
-        [Fact]
-        public void AServerThatStopsAnsweringHeartbeatsIsCutOffAfterEightSeconds()
-        {
-            var lines = run.Section("7 Lifecycle");
-            SdkExampleRun.InOrder(lines, "-- the server stops answering heartbeats", "[server] Heartbeat {}", "OnDisconnectNetwork", "socket closed ");
-            double after = double.Parse(Regex.Match(lines.First(l => l.StartsWith("socket closed ")), @"[\d.]+").Value, CultureInfo.InvariantCulture);
-            Assert.InRange(after, 7.5, 9.5);
-        }
     }
 
     /// <summary>The rules, in process: the stand-in servers on free loopback ports that a copy of the host SDK's answers file names.</summary>
-    public class SdkRuleTests
+    public class SdkRuleTests : TempFiles
     {
         private sealed class Session : IDisposable
         {
@@ -171,11 +166,12 @@ namespace Game.Tests
             public readonly int GamePort = FreePort();
             private readonly SynchronizationContext saved = SynchronizationContext.Current;
             private readonly RuntimePlatform platform = Application.platform;
+            private readonly string jsonPath = MelderixMGSDK.JsonPath;
 
             public Session(bool login = true, bool game = true)
             {
                 int loginPort = FreePort();
-                string json = Path.GetTempFileName();
+                string json = HostRun.Temp("sdk-test-", ".json");
                 File.WriteAllText(json, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "host_sdk.json"))
                     .Replace("18080", loginPort.ToString()).Replace("18081", GamePort.ToString()));
                 MelderixMGSDK.JsonPath = json;
@@ -183,7 +179,7 @@ namespace Game.Tests
                 if (game) Game = new GameServer(GamePort) { Log = s => { lock (Requests) Requests.Add(Regex.Replace(s, @" sn=\d+", "")); } };
                 EngineLoop.Install();
                 Application.platform = RuntimePlatform.Android;
-                Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "sdk-test-" + Guid.NewGuid().ToString("N"));
+                Application.persistentDataPath = HostRun.Temp("sdk-test-");
                 PlayerPrefs.Reload();
                 MelderixMGSDK.OnNotify = (state, data, player) => { lock (Notices) Notices.Add(state + " " + data + (player != null ? " @" + player : "")); };
                 CPP.Init(JsonMapper.ToObject("{\"game_path\":\"\",\"game_notify_url\":\"\",\"game_gateway_url\":\"\"}"), ok => Assert.True(ok));
@@ -243,6 +239,7 @@ namespace Game.Tests
                 Game?.Dispose();
                 Login?.Dispose();
                 MelderixMGSDK.Reset();
+                MelderixMGSDK.JsonPath = jsonPath;
                 Application.platform = platform;
                 SynchronizationContext.SetSynchronizationContext(saved);
             }

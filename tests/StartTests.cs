@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class StartTests
+    public class StartTests : TempFiles
     {
         private const string Scene = "dummy_scene {\"is_net_debug\":\"0\",\"version_x_code\":\"10700\",\"scene\":\"2\",\"user_id\":\"1001\"}";
 
@@ -23,7 +23,7 @@ namespace Game.Tests
         [Fact]
         public void WithoutSdkInfoNothingIsSent()
         {
-            string json = Path.GetTempFileName();
+            string json = HostRun.Temp("avatar-test-", ".json");
             File.WriteAllText(json, "{\"game_cfg\":{}}");
             var run = HostRun.Start(Scene + "\nwait 0.5\n", sdkJson: json);
             Assert.Empty(run.Sent);

@@ -229,10 +229,6 @@ namespace MELDERIX
     /// list.
     /// </summary>
     private readonly global::System.Collections.Generic.List<Bot> _bots = new global::System.Collections.Generic.List<Bot>();
-    /// <summary>
-    /// TypeName only names the element type in generated schema; wire tag 1 is what binds the
-    /// field.
-    /// </summary>
     [global::ProtoBuf.ProtoMember(1)]
     public global::System.Collections.Generic.List<Bot> bots
     {

@@ -1,6 +1,4 @@
-// Stand-in for the script interpreter's host API (ILRuntime AppDomain and DelegateManager): registrations are only recorded.
-using System;
-using System.Collections.Generic;
+// Stand-in for the script interpreter's host API (ILRuntime AppDomain and DelegateManager): registrations are accepted and change nothing.
 
 namespace ILRuntime.Runtime.Enviorment
 {
@@ -11,10 +9,7 @@ namespace ILRuntime.Runtime.Enviorment
 
     public class DelegateManager
     {
-        /// <summary>The delegate types registered so far.</summary>
-        public readonly List<Type> Registered = new List<Type>();
-
-        public void RegisterFunctionDelegate<T1, TResult>() { Registered.Add(typeof(Func<T1, TResult>)); }
+        public void RegisterFunctionDelegate<T1, TResult>() { }
     }
 }
 

@@ -33,8 +33,6 @@ namespace Melderix.MelderixMGSDK
         public static void Resume(string json) { onResumeGame?.Invoke(json); }
         public static void Pause(string json) { onPauseGame?.Invoke(json); }
         public static void UpdateCode(string json) { onUpdateCode?.Invoke(json); }
-        public static void NetStatus(string json) { onNotifyNetStatus?.Invoke(json); }
-        public static void DestroyGame(string json) { onNotifyDestroyGame?.Invoke(json); }
 
         /// <summary>Drops the handlers the game set and the driver's OnNotify.</summary>
         public static void Reset()
@@ -104,7 +102,6 @@ namespace Melderix.MelderixMGSDK
 
     public static class MelderixLogger
     {
-        public static int LogLevel;
-        public static void setLogLevel(int logLevel) { LogLevel = logLevel; }
+        public static void setLogLevel(int logLevel) { }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the game server: one room on loopback TCP, speaking NetManager's frames with protobuf payloads of the MELDERIX contracts.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using ProtoBuf;
 
 namespace Servers
 {
@@ -42,7 +44,7 @@ namespace Servers
         uint gameState;
         int rounds;
 
-        public int Seats = 9;
+        const int Seats = 9;
         /// <summary>False: heartbeats go unanswered, as from a server that has gone quiet.</summary>
         public bool AnswerHeartbeat = true;
         /// <summary>How many more Login requests are answered 100100 (login error).</summary>
@@ -84,7 +86,7 @@ namespace Servers
                     int sn = (frame[3] << 24) | (frame[4] << 16) | (frame[5] << 8) | frame[6];
                     int cmd = frame[7] << 8 | frame[8];
                     byte[] data = frame.Skip(11).Take(frame[9] << 8 | frame[10]).ToArray();
-                    lock (gate) Handle(c, sn, cmd, Pb.Read(data));
+                    lock (gate) Handle(c, sn, cmd, Read(data));
                 }
             }
             catch (Exception) { }
@@ -108,38 +110,38 @@ namespace Servers
             Log?.Invoke((names.TryGetValue(cmd, out name) ? name : "cmd " + cmd) + " sn=" + sn + " {" +
                 string.Join(" ", f.SelectMany(kv => kv.Value.Select(v => kv.Key + ":" + (v is byte[] b ? Text(b) : v)))) + "}");
             Member me = c.account;
-            var ok = new Pb().V(1, 0);
+            var ok = Msg(1, 0);
             switch (cmd)
             {
                 case Auth:
-                    long uid = long.Parse(Pb.Str(f, 1));
+                    long uid = long.Parse(Str(f, 1));
                     if (!accounts.TryGetValue(uid, out me))
                         accounts[uid] = me = new Member { uid = uid, playerId = uid.ToString(), name = "Player" + uid };
                     c.account = me;
-                    Reply(c, sn, cmd, new Pb().S(1, me.playerId));
+                    Reply(c, sn, cmd, Msg(1, me.playerId));
                     return;
                 case Heartbeat:
-                    if (AnswerHeartbeat) Reply(c, sn, cmd, new Pb());
+                    if (AnswerHeartbeat) Reply(c, sn, cmd, Msg());
                     return;
                 case Login:
                     if (me == null || LoginFailures > 0)
                     {
                         LoginFailures = Math.Max(0, LoginFailures - 1);
-                        Reply(c, sn, cmd, new Pb().V(1, 100100));
+                        Reply(c, sn, cmd, Msg(1, 100100));
                         return;
                     }
                     c.loggedIn = true;
                     Reply(c, sn, cmd, ok);
-                    Send(c, 0, 0, OnPlayerLogin, new Pb().M(1, AccountPb(me)).M(2, GamePb()).V(3, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()));
+                    Send(c, 0, 0, OnPlayerLogin, Msg(1, AccountPb(me), 2, GamePb(), 3, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()));
                     return;
                 case Enter:
                     Reply(c, sn, cmd, ok);
                     if (room.Contains(me)) return;
-                    me.seat = Seat((int)Pb.Int(f, 1, -1));
-                    me.team = (int)Pb.Int(f, 2, 1);
+                    me.seat = Seat((int)Int(f, 1, -1));
+                    me.team = (int)Int(f, 2, 1);
                     me.state = 0;
                     room.Add(me);
-                    Push(OnPlayerEnter, new Pb().M(1, PlayerPb(me)));
+                    Push(OnPlayerEnter, Msg(1, PlayerPb(me)));
                     if (captain == "") SetCaptain(me);
                     return;
                 case Leave:
@@ -148,28 +150,28 @@ namespace Servers
                     return;
                 case Ready:
                     Reply(c, sn, cmd, ok);
-                    me.state = (uint)Pb.Int(f, 1, 0) == 1 ? 1u : 0u;
-                    Push(OnPlayerReady, new Pb().S(1, me.playerId).V(2, me.state).S(3, ""));
+                    me.state = (uint)Int(f, 1, 0) == 1 ? 1u : 0u;
+                    Push(OnPlayerReady, Msg(1, me.playerId, 2, me.state, 3, ""));
                     return;
                 case Start:
                     Reply(c, sn, cmd, ok);
                     roundId = "round-" + ++rounds;
                     gameState = 2;
                     foreach (var m in room) m.state = 2;
-                    Push(OnGameStart, new Pb().M(1, GamePb()));
+                    Push(OnGameStart, Msg(1, GamePb()));
                     return;
                 case Kickout:
                     Reply(c, sn, cmd, ok);
-                    Remove(room.FirstOrDefault(m => m.seat == Pb.Int(f, 1, 0)), me.playerId);
+                    Remove(room.FirstOrDefault(m => m.seat == Int(f, 1, 0)), me.playerId);
                     return;
                 case ChangeCaptain:
                     Reply(c, sn, cmd, ok);
-                    SetCaptain(room.FirstOrDefault(m => m.seat == Pb.Int(f, 1, 0)));
+                    SetCaptain(room.FirstOrDefault(m => m.seat == Int(f, 1, 0)));
                     return;
                 case Escape:
                     Reply(c, sn, cmd, ok);
                     me.state = 3;
-                    Push(OnPlayerEscape, new Pb().S(1, me.playerId).S(2, ""));
+                    Push(OnPlayerEscape, Msg(1, me.playerId, 2, ""));
                     return;
                 case Disband:
                     Reply(c, sn, cmd, ok);
@@ -178,30 +180,28 @@ namespace Servers
                     return;
                 case ChangeSeat:
                     Reply(c, sn, cmd, ok);
-                    me.seat = (int)Pb.Int(f, 1, me.seat);
-                    Push(OnPlayerChangeSeat, new Pb().S(1, me.playerId).V(2, me.seat).S(3, ""));
+                    me.seat = (int)Int(f, 1, me.seat);
+                    Push(OnPlayerChangeSeat, Msg(1, me.playerId, 2, me.seat, 3, ""));
                     return;
                 case JoinBot:
                     var bots = new List<Member>();
-                    foreach (byte[] b in Pb.All(f, 1))
+                    foreach (byte[] b in All(f, 1))
                     {
-                        var bf = Pb.Read(b);
+                        var bf = Read(b);
                         long id;
                         bots.Add(new Member
                         {
-                            playerId = Pb.Str(bf, 1), uid = long.TryParse(Pb.Str(bf, 1), out id) ? id : 0, name = Pb.Str(bf, 2),
-                            avatar = Pb.Str(bf, 3), gender = Pb.Str(bf, 4), isAI = 1, state = Pb.Int(f, 2, 0) == 1 ? 1u : 0u,
+                            playerId = Str(bf, 1), uid = long.TryParse(Str(bf, 1), out id) ? id : 0, name = Str(bf, 2),
+                            avatar = Str(bf, 3), gender = Str(bf, 4), isAI = 1, state = Int(f, 2, 0) == 1 ? 1u : 0u,
                         });
                     }
-                    var reply = new Pb().V(1, 0);
-                    foreach (var b in bots) reply.S(2, b.playerId);
-                    Reply(c, sn, cmd, reply);
+                    Reply(c, sn, cmd, Msg(1, 0, 2, bots.Select(b => b.playerId)));
                     foreach (var b in bots)
                     {
                         b.seat = Seat(-1);
                         room.Add(b);
-                        Push(OnPlayerEnter, new Pb().M(1, PlayerPb(b)));
-                        if (b.state == 1) Push(OnPlayerReady, new Pb().S(1, b.playerId).V(2, 1).S(3, ""));
+                        Push(OnPlayerEnter, Msg(1, PlayerPb(b)));
+                        if (b.state == 1) Push(OnPlayerReady, Msg(1, b.playerId, 2, 1, 3, ""));
                     }
                     return;
                 default:
@@ -217,16 +217,16 @@ namespace Servers
             {
                 var players = room.OrderBy(m => m.seat).ToList();
                 var score = players.Select((m, i) => i < scores.Length ? scores[i] : 0).ToList();
-                var msg = new Pb();
+                var results = new List<byte[]>();
                 for (int i = 0; i < players.Count; i++)
                 {
                     Member m = players[i];
-                    msg.M(1, new Pb().V(1, m.uid).S(2, m.playerId).S(3, m.name).S(4, m.avatar).V(5, 0).V(6, score[i])
-                        .V(7, m.state == 3 ? 1 : 0).V(8, 1 + score.Count(s => s > score[i])).V(9, m.isAI).S(10, "").V(11, 0).S(12, ""));
+                    results.Add(Msg(1, m.uid, 2, m.playerId, 3, m.name, 4, m.avatar, 5, 0, 6, score[i],
+                        7, m.state == 3 ? 1 : 0, 8, 1 + score.Count(s => s > score[i]), 9, m.isAI, 10, "", 11, 0, 12, ""));
                     m.state = 0;
                 }
                 gameState = 0;
-                Push(OnGameFinish, msg.V(2, reason).S(3, roundId));
+                Push(OnGameFinish, Msg(1, results, 2, reason, 3, roundId));
             }
         }
 
@@ -239,40 +239,33 @@ namespace Servers
         void Remove(Member m, string kicker)
         {
             if (m == null || !room.Remove(m)) return;
-            Push(OnPlayerLeave, new Pb().S(1, m.playerId).S(2, kicker).S(3, "").S(4, ""));
+            Push(OnPlayerLeave, Msg(1, m.playerId, 2, kicker, 3, "", 4, ""));
         }
 
         void SetCaptain(Member m)
         {
             if (m == null) return;
             captain = m.playerId;
-            Push(OnChangeCaptain, new Pb().S(1, captain).S(2, ""));
+            Push(OnChangeCaptain, Msg(1, captain, 2, ""));
         }
 
-        static Pb AccountPb(Member m) =>
-            new Pb().V(1, m.uid).S(2, m.playerId).S(3, m.name).S(4, m.avatar).V(5, 0).S(6, m.gender).S(7, "").M(8, new Pb());
+        static byte[] AccountPb(Member m) =>
+            Msg(1, m.uid, 2, m.playerId, 3, m.name, 4, m.avatar, 5, 0, 6, m.gender, 7, "", 8, Msg());
 
-        static Pb PlayerPb(Member m) =>
-            new Pb().V(1, m.uid).S(2, m.playerId).S(3, m.name).S(4, m.avatar).V(5, m.seat).V(6, m.state).V(7, m.team)
-                .V(8, m.isAI).S(9, "").M(10, new Pb()).S(11, m.gender);
+        static byte[] PlayerPb(Member m) =>
+            Msg(1, m.uid, 2, m.playerId, 3, m.name, 4, m.avatar, 5, m.seat, 6, m.state, 7, m.team, 8, m.isAI, 9, "", 10, Msg(), 11, m.gender);
 
-        Pb GamePb()
-        {
-            var g = new Pb();
-            foreach (var m in room) g.M(1, PlayerPb(m));
-            return g.S(2, captain).V(3, gameState).S(4, roundId);
-        }
+        byte[] GamePb() => Msg(1, room.Select(PlayerPb), 2, captain, 3, gameState, 4, roundId);
 
-        void Reply(Conn c, int sn, int cmd, Pb data) { Send(c, 1, sn, cmd, data); }
+        void Reply(Conn c, int sn, int cmd, byte[] data) { Send(c, 1, sn, cmd, data); }
 
-        void Push(int cmd, Pb data)
+        void Push(int cmd, byte[] data)
         {
             foreach (var c in conns.Where(c => c.loggedIn).ToList()) Send(c, 0, 0, cmd, data);
         }
 
-        static void Send(Conn c, byte isReturn, int sn, int cmd, Pb data)
+        static void Send(Conn c, byte isReturn, int sn, int cmd, byte[] d)
         {
-            byte[] d = data.ToArray();
             int n = 11 + d.Length;
             var frame = new byte[] { (byte)(n >> 24), (byte)(n >> 16), (byte)(n >> 8), (byte)n, Stx >> 8, Stx & 0xFF, isReturn,
                 (byte)(sn >> 24), (byte)(sn >> 16), (byte)(sn >> 8), (byte)sn, (byte)(cmd >> 8), (byte)cmd, (byte)(d.Length >> 8), (byte)d.Length };
@@ -285,63 +278,57 @@ namespace Servers
             listener.Stop();
             lock (gate) foreach (var c in conns) c.client.Close();
         }
-    }
 
-    /// <summary>The protobuf wire format: varints (wire type 0) and length-delimited bytes (wire type 2).</summary>
-    public class Pb
-    {
-        readonly MemoryStream s = new MemoryStream();
-
-        public Pb V(int tag, long v) { Varint((ulong)(tag << 3)); Varint((ulong)v); return this; }
-        public Pb S(int tag, string v) { return B(tag, Encoding.UTF8.GetBytes(v ?? "")); }
-        public Pb M(int tag, Pb m) { return B(tag, m.ToArray()); }
-        public byte[] ToArray() { return s.ToArray(); }
-
-        Pb B(int tag, byte[] b)
+        /// <summary>A message of (tag, value) pairs, written by protobuf-net: a number as a varint, a string as
+        /// text, bytes (a nested message) as they are, and each item of a list under the same tag.</summary>
+        static byte[] Msg(params object[] fields)
         {
-            Varint((ulong)(tag << 3 | 2));
-            Varint((ulong)b.Length);
-            s.Write(b, 0, b.Length);
-            return this;
+            var stream = new MemoryStream();
+            var w = ProtoWriter.State.Create(stream, null);
+            try
+            {
+                for (int i = 0; i < fields.Length; i += 2) Field(ref w, (int)fields[i], fields[i + 1]);
+                w.Close();
+            }
+            finally { w.Dispose(); }
+            return stream.ToArray();
         }
 
-        void Varint(ulong v)
+        static void Field(ref ProtoWriter.State w, int tag, object v)
         {
-            for (; v >= 0x80; v >>= 7) s.WriteByte((byte)(v | 0x80));
-            s.WriteByte((byte)v);
+            switch (v)
+            {
+                case string s: w.WriteFieldHeader(tag, WireType.String); w.WriteString(s); break;
+                case byte[] b: w.WriteFieldHeader(tag, WireType.String); w.WriteBytes(b); break;
+                case IEnumerable list: foreach (object x in list) Field(ref w, tag, x); break;
+                default: w.WriteFieldHeader(tag, WireType.Varint); w.WriteInt64(Convert.ToInt64(v)); break;
+            }
         }
 
-        /// <summary>The fields by tag: a varint as long, a length-delimited field as its bytes.</summary>
-        public static Dictionary<int, List<object>> Read(byte[] data)
+        /// <summary>The fields by tag, read by protobuf-net: a varint as long, a length-delimited field as its bytes.</summary>
+        static Dictionary<int, List<object>> Read(byte[] data)
         {
             var f = new Dictionary<int, List<object>>();
-            int i = 0;
-            Func<ulong> varint = () =>
+            var r = ProtoReader.State.Create(new ReadOnlyMemory<byte>(data), null);
+            try
             {
-                ulong v = 0;
-                for (int shift = 0; ; shift += 7)
+                int tag;
+                while ((tag = r.ReadFieldHeader()) > 0)
                 {
-                    byte b = data[i++];
-                    v |= (ulong)(b & 0x7F) << shift;
-                    if (b < 0x80) return v;
+                    object v;
+                    if (r.WireType == WireType.Varint) v = r.ReadInt64();
+                    else if (r.WireType == WireType.String) v = r.AppendBytes(null);
+                    else throw new InvalidDataException("wire type " + r.WireType);
+                    if (!f.ContainsKey(tag)) f[tag] = new List<object>();
+                    f[tag].Add(v);
                 }
-            };
-            while (i < data.Length)
-            {
-                ulong key = varint();
-                object v;
-                if ((key & 7) == 0) v = (long)varint();
-                else if ((key & 7) == 2) { int n = (int)varint(); v = data.Skip(i).Take(n).ToArray(); i += n; }
-                else throw new InvalidDataException("wire type " + (key & 7));
-                int tag = (int)(key >> 3);
-                if (!f.ContainsKey(tag)) f[tag] = new List<object>();
-                f[tag].Add(v);
             }
+            finally { r.Dispose(); }
             return f;
         }
 
-        public static long Int(Dictionary<int, List<object>> f, int tag, long absent) => f.ContainsKey(tag) ? (long)f[tag].Last() : absent;
-        public static string Str(Dictionary<int, List<object>> f, int tag) => f.ContainsKey(tag) ? Encoding.UTF8.GetString((byte[])f[tag].Last()) : "";
-        public static IEnumerable<object> All(Dictionary<int, List<object>> f, int tag) => f.ContainsKey(tag) ? f[tag] : new List<object>();
+        static long Int(Dictionary<int, List<object>> f, int tag, long absent) => f.ContainsKey(tag) ? (long)f[tag].Last() : absent;
+        static string Str(Dictionary<int, List<object>> f, int tag) => f.ContainsKey(tag) ? Encoding.UTF8.GetString((byte[])f[tag].Last()) : "";
+        static IEnumerable<object> All(Dictionary<int, List<object>> f, int tag) => f.ContainsKey(tag) ? f[tag] : new List<object>();
     }
 }

@@ -22,7 +22,7 @@ namespace Servers
 
         /// <summary>Login codes the host platform no longer accepts.</summary>
         public readonly HashSet<string> ExpiredCodes = new HashSet<string>();
-        public int MaxPlayers = 9, MinPlayers = 2;
+        const int MaxPlayers = 9, MinPlayers = 2;
         /// <summary>Each request received, as "METHOD path body".</summary>
         public Action<string> Log;
 

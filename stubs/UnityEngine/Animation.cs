@@ -17,7 +17,6 @@ namespace UnityEngine
     {
         public string name { get; set; }
         public AnimatorControllerParameterType type { get; set; }
-        public int nameHash => Animator.StringToHash(name);
     }
 
     /// <summary>One state of a controller: its clip and, for a clip that ends, the state that follows

@@ -370,7 +370,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => name != null && SceneManager.loadedScenes.Contains(name);
         public bool IsValid() => name != null;
         public GameObject[] GetRootGameObjects() { string n = name; return SceneRoots.All.Where(g => g.sceneName == n && n != null).ToArray(); }
     }

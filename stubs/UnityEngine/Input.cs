@@ -7,7 +7,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
@@ -32,7 +31,6 @@ namespace UnityEngine
         public static int touchCount => current.Length;
         public static Touch[] touches => (Touch[])current.Clone();
         public static Touch GetTouch(int index) => current[index];
-        public static Vector3 mousePosition => current.Length > 0 ? (Vector3)current[0].position : Vector3.zero;
 
         /// <summary>Driver: the touches the game sees from now on (an empty array lifts every finger).</summary>
         public static void SetTouches(params Touch[] touches) { current = touches ?? new Touch[0]; }

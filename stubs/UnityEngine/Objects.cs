@@ -402,7 +402,6 @@ namespace UnityEngine
             bool now = gameObject.activeInHierarchy;
             if (was != now) gameObject.ActiveChanged(now);
         }
-        public void SetSiblingIndex(int i) { if (parentInternal != null) { parentInternal.children.Remove(this); parentInternal.children.Insert(Math.Min(i, parentInternal.children.Count), this); } }
 
         /// <summary>Child by name, or by path "a/b/c" below this transform; inactive children are found too.</summary>
         public Transform Find(string n)

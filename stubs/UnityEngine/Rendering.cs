@@ -30,7 +30,6 @@ namespace UnityEngine
         internal override Object CloneObject() => new Material(this);
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public bool HasProperty(string n) => props.ContainsKey(n);
         public void SetColor(string n, Color c) { props[n] = c; }
         public Color GetColor(string n) => props.TryGetValue(n, out var v) && v is Color c ? c : Color.clear;
@@ -52,13 +51,11 @@ namespace UnityEngine
 
     public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
     public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode;
     }
 
     /// <summary>A texture of a size and no pixels; EncodeToPNG gives a blank (transparent) image of that size.</summary>
@@ -171,7 +168,6 @@ namespace UnityEngine
         internal Dictionary<int, float> weights = new Dictionary<int, float>();
         public Transform[] bones = new Transform[0];
         public Transform rootBone;
-        public Bounds localBounds;
 
         public Mesh sharedMesh { get { return _mesh; } set { _mesh = value; weights.Clear(); } }
         public void SetBlendShapeWeight(int index, float value)
@@ -194,9 +190,7 @@ namespace UnityEngine
         public Color backgroundColor = Color.black;
         public int cullingMask = -1;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
         public bool orthographic;
         public float depth;
         public RenderTexture targetTexture;
@@ -245,7 +239,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
     }
 
     public class MeshCollider : Collider { }
@@ -303,7 +296,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool loop, mute;
+        public bool loop;
         public bool isPlaying { get; private set; }
         public float time;
         public void Play() { isPlaying = clip != null; time = 0; }
@@ -450,7 +443,6 @@ namespace Unity.Profiling
     public struct ProfilerRecorder : System.IDisposable
     {
         public long LastValue => 0;
-        public bool Valid => false;
         public void Start() { }
         public void Dispose() { }
         public static ProfilerRecorder StartNew(ProfilerCategory category, string statName, int capacity = 1, ProfilerRecorderOptions options = ProfilerRecorderOptions.None) => new ProfilerRecorder();

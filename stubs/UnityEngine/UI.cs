@@ -83,7 +83,6 @@ namespace UnityEngine.UI
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
         public Type type;
-        public float fillAmount = 1f;
         public bool preserveAspect;
         public void SetNativeSize()
         {
@@ -99,7 +98,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Button : Behaviour
@@ -124,7 +122,6 @@ namespace UnityEngine.UI
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
         public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(800, 600);
-        public float matchWidthOrHeight;
     }
 }
 
@@ -141,7 +138,6 @@ namespace UnityEngine.Video
         public Camera targetCamera;
         public VideoRenderMode renderMode;
         public bool isLooping = true;
-        public bool playOnAwake;
         public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
         public bool isPaused { get; private set; }

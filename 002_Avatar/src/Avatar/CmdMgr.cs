@@ -16,8 +16,7 @@ public class CmdMgr
     /// <param name="subCmd">命令号, 低16位</param>
     public static int getMergeCmd(int cmd, int subCmd)
     {
-        // Only the low 16 bits of subCmd are kept, so it can never spill into the module bits.
-        return (cmd << 16) | (subCmd & 0xFFFF);
+        return (cmd << 16) | subCmd;
     }
 }
 }
