@@ -42,13 +42,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ViewSizeAndBackgroundColourReachTheMainScene()
+        public void ViewSizeAndBackgroundColourReachTheMainSceneOnEveryStart()
         {
-            var run = HostRun.Start(Scene("3") +
+            string script = Scene("3") +
                 "native_view_size {\"width\":1080,\"height\":2160,\"profile_type\":\"1\"}\navatar_bg_color {\"bg_color\":\"3366CC\"}\nwait 1\n" +
-                "dump GameRoot/AvatarBg\ndump Main Camera\nquit\n");
-            Assert.Contains(run.Lines, l => l.StartsWith("+ AvatarBg renderer on color=RGBA(0.200, 0.400, 0.800, 1.000)"));
-            Assert.Contains(run.Lines, l => l.StartsWith("+ Main Camera") && l.Contains("aspect=0.500"));
+                "dump GameRoot/AvatarBg\ndump Main Camera\nquit\n";
+            var first = HostRun.Start(script);
+            foreach (var run in new[] { first, HostRun.Start(script, first.Persistent) })
+            {
+                Assert.Contains(run.Lines, l => l.StartsWith("+ AvatarBg renderer on color=RGBA(0.200, 0.400, 0.800, 1.000)"));
+                Assert.Contains(run.Lines, l => l.StartsWith("+ Main Camera") && l.Contains("aspect=0.500"));
+            }
         }
 
         [Fact]

@@ -374,7 +374,7 @@ namespace UnityEngine.SceneManagement
         public GameObject[] GetRootGameObjects() { string n = name; return SceneRoots.All.Where(g => g.sceneName == n && n != null).ToArray(); }
     }
 
-    /// <summary>A scene is found in a loaded bundle's "scenes"; loading builds its objects on the next frame.</summary>
+    /// <summary>A scene is found in a loaded bundle's "scenes"; loading builds its objects 0.1 s of engine time later (a few frames, as on a device).</summary>
     public static class SceneManager
     {
         internal static readonly List<string> loadedScenes = new List<string>();
@@ -408,7 +408,7 @@ namespace UnityEngine.SceneManagement
                 }
                 loadedScenes.Add(sceneName);
                 op.Complete();
-            });
+            }, 0.1);
             return op;
         }
 

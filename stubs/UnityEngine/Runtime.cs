@@ -38,15 +38,15 @@ namespace UnityEngine
         }
 
 
-        private static readonly List<Action> later = new List<Action>();
+        private static readonly List<KeyValuePair<double, Action>> later = new List<KeyValuePair<double, Action>>();
 
-        /// <summary>Runs an engine job at the start of the next frame (scene loads).</summary>
-        internal static void Later(Action job) { later.Add(job); }
+        /// <summary>Runs an engine job at the start of the next frame, or of the first frame at least the given engine time later (scene loads).</summary>
+        internal static void Later(Action job, double seconds = 0) { later.Add(new KeyValuePair<double, Action>(Time.timeAsDouble + seconds, job)); }
 
         private static void Frame()
         {
             Time.Advance(FrameTime);
-            foreach (var job in later.ToArray()) { later.Remove(job); job(); }
+            foreach (var job in later.Where(j => j.Key <= Time.timeAsDouble).ToList()) { later.Remove(job); job.Value(); }
             context.Run();
             var behaviours = new List<Behaviour>();
             foreach (var root in SceneRoots.All.ToArray()) Collect(root.transform, behaviours);
