@@ -94,7 +94,6 @@ namespace Game.Tests
                 Download(host, hotfix.DownloadSingleFile(new HotfixMgr.DLCInfo(baseUrl + "/parts/none", "", "", 0, "2")));
                 Assert.Equal("{\"type_code\":\"2\",\"resource_name\":\"n_top_3_00\",\"progress\":100}", host.Sent.Last(l => l.Contains("n_top_3_00")).Substring("dummy_download_progress ".Length));
                 Assert.Equal("dummy_download_progress {\"type_code\":\"2\",\"resource_name\":\"none\",\"progress\":-1}", host.Sent.Last());
-
             }
             finally
             {

@@ -49,7 +49,6 @@ namespace UnityEngine
         public float weight { get; internal set; }
     }
 
-
     public class Animator : Behaviour
     {
         private RuntimeAnimatorController controller;
@@ -108,7 +107,6 @@ namespace UnityEngine
             if (current?.clip == null) return new AnimatorClipInfo[0];
             return new[] { new AnimatorClipInfo { clip = current.clip, weight = 1 } };
         }
-
 
         private void Go(string param)
         {

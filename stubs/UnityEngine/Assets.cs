@@ -69,7 +69,6 @@ namespace UnityEngine
             destroyed = true;
         }
 
-
         private JsonElement Section(string n) => root.ValueKind == JsonValueKind.Object && root.TryGetProperty(n, out var s) ? s : default(JsonElement);
 
         public string[] GetAllAssetNames()

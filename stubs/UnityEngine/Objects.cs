@@ -108,7 +108,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
         {
             var list = new List<T>();

@@ -30,13 +30,11 @@ namespace UnityEngine
         /// <summary>Makes the calling thread the frame thread: await continuations come back here.</summary>
         public static void Install() { SynchronizationContext.SetSynchronizationContext(context); }
 
-
         public static void RunFrames(int count)
         {
             Install();
             for (int i = 0; i < count; i++) Frame();
         }
-
 
         private static readonly List<KeyValuePair<double, Action>> later = new List<KeyValuePair<double, Action>>();
 
