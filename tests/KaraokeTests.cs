@@ -17,8 +17,8 @@ namespace Game.Tests
         private const string User = """{"hairstyle":"m_hairstyle_1_00","suit":"n_suit_empty","top":"n_top_1_00","bottom":"n_bottom_1_00","shoe":"n_shoe_1_00","beard":"n_beard_1_00","body":"n_body_1","eye_type":"eye_1","mouth_type":"mouth_1","nose_type":"nose_1","face_type":"face_1","pose":"n_idle_1"}""";
 
         /// <summary>Starts scene 4, then runs the script.</summary>
-        private static HostRun Run(string script, string debug = "0", string persistent = null) =>
-            HostRun.Start("dummy_scene {\"is_net_debug\":\"" + debug + "\",\"version_x_code\":\"11100\",\"scene\":\"4\",\"user_id\":\"1001\"}\nwait 1\n" + script + "\nquit\n", persistent);
+        private static HostRun Run(string script, string debug = "0", string persistent = null, string sdkJson = null) =>
+            HostRun.Start("dummy_scene {\"is_net_debug\":\"" + debug + "\",\"version_x_code\":\"11100\",\"scene\":\"4\",\"user_id\":\"1001\"}\nwait 1\n" + script + "\nquit\n", persistent, sdkJson);
 
         private static string Switch(int state, int singing, bool fadeIn = true, string user = User) =>
             "dummy_switch_avatar {\"has_next\":true,\"fade_in\":" + (fadeIn ? "true" : "false") + ",\"user_state\":" + state + ",\"dummy_singing_state\":" + singing + ",\"user_dummy_info\":" + user + "}\n";
@@ -52,6 +52,12 @@ namespace Game.Tests
             Assert.Contains(r.Lines, l => l.Trim().StartsWith("- pkStart"));
             foreach (var fx in new[] { "EnterEffect", "Combo5", "Combo10", "Combo15", "Combo20", "FirstCool", "FirstBravo", "effe_ktv_gift_1", "effe_ktv_gift_4" })
                 Assert.Contains("    - " + fx + "(Clone)", r.Lines);
+            // A host that fails the view info request still gets asked for the room data.
+            string json = HostRun.Temp("sdk-answers-", ".json");
+            var answers = LitJson.JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "host_sdk.json")));
+            ((System.Collections.IDictionary)answers).Remove("game_view_info");
+            File.WriteAllText(json, answers.ToJson());
+            Assert.Contains("dummy_voice_room_basic_data \"\"", Run("wait 1", sdkJson: json).Sent);
         }
 
         [Fact]
@@ -96,14 +102,19 @@ namespace Game.Tests
         [Fact]
         public void RefreshChangesPartsAndColoursAndTheEndOfASongBringsTheHandMicrophoneBack()
         {
-            string user = User.Replace("n_top_1_00", "n_top_2_00").Replace("\"body\"", "\"skin_color_values\":[\"#AA8866\"],\"body\"");
-            var r = Run(Switch(2, 1, false) + "wait 1\ndump\n" + Mark + "refresh_avatar {\"user_state\":2,\"end_of_song\":1,\"user_dummy_info\":" + user + "}\nwait 1\ndump");
+            // The refreshed user has no suit; a second end of song in the same frame still leaves one microphone.
+            string user = User.Replace("n_top_1_00", "n_top_2_00").Replace("\"suit\":\"n_suit_empty\",", "").Replace("\"body\"", "\"skin_color_values\":[\"#AA8866\"],\"body\"");
+            string refresh = "refresh_avatar {\"user_state\":2,\"end_of_song\":1,\"user_dummy_info\":" + user + "}\n";
+            var r = Run(Switch(2, 1, false) + "wait 1\ndump\n" + Mark + refresh + "refresh_avatar {\"user_state\":2,\"end_of_song\":1}\nwait 1\ndump\n" + Mark +
+                "dummy_switch_avatar {\"has_next\":false,\"fade_in\":true}\nwait 2.2\n" + refresh + "wait 0.5");
             Assert.Contains(Part(r, 0), l => l.StartsWith("+ microphone_2(Clone)"));
             var after = Part(r, 1);
             Assert.DoesNotContain(after, l => l.Contains("microphone_2"));
-            Assert.Contains(after, l => l.StartsWith("  + microphone_1(Clone)"));
+            Assert.Single(after, l => l.StartsWith("  + microphone_1(Clone)"));
             Assert.Contains(after, l => l.StartsWith("  + n_top_2_00"));
             Assert.Contains(after, l => l.Contains("mat=n_body_1_skin") && l.Contains("_BaseColor=#AA8866"));
+            // A refresh on the empty stage changes nothing and fails nothing.
+            Assert.DoesNotContain(r.SentState("dummy_default_error"), m => m.Contains("Exception"));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 // The make-up view (scenes "1" and "3"): avatars built from parts, dressing, colours, face, poses, seats, actions, cameras; then the rules they rest on.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Avatar;
 using Cinemachine;
@@ -16,8 +17,8 @@ namespace Game.Tests
         private const string One = "user_dummy_info {\"user_dummy_info\":$U}\nwait 1\n";
 
         /// <summary>Starts the scene, then runs the script ($U = the user above).</summary>
-        private static HostRun Run(string script, string scene = "1", string version = "10700") =>
-            HostRun.Start("dummy_scene {\"is_net_debug\":\"0\",\"version_x_code\":\"" + version + "\",\"scene\":\"" + scene + "\",\"user_id\":\"1001\"}\nwait 1\n" + script.Replace("$U", User) + "\n");
+        private static HostRun Run(string script, string scene = "1", string version = "10700", string persistent = null) =>
+            HostRun.Start("dummy_scene {\"is_net_debug\":\"0\",\"version_x_code\":\"" + version + "\",\"scene\":\"" + scene + "\",\"user_id\":\"1001\"}\nwait 1\n" + script.Replace("$U", User) + "\n", persistent);
 
         private static string Item(string name, string type, string color = "", string configs = "[]", string repel = "[]") =>
             "selected_resource_items {\"resource_name\":\"" + name + "\",\"resource_type\":\"" + type + "\",\"resource_url\":\"\",\"resource_md5\":\"\",\"type_code\":\"" + type.ToUpper() + "\",\"color\":\"" + color + "\",\"dummy_shader_configs\":" + configs + ",\"repel_resource_defaults\":" + repel + "}\n";
@@ -57,7 +58,11 @@ namespace Game.Tests
             Assert.Equal(new[] { "+ avatar", "- avatar" }, r.Lines.Where(l => l.StartsWith("+ avatar") || l.StartsWith("- avatar")));
             Assert.Equal("CM_Preview", Live(r, 0));
             Assert.Equal("{\"step\":4,\"percent\":100,\"desc\":\" Completed\",\"code\":0}", r.SentState("mg_common_game_load_percent").Last());
-            Assert.Equal("CM_Profile", Live(Run(One + "dump GameRoot/VircualCamera\n", "3"), 0));
+            // Scene 3 builds no backup until a save, which a reset then brings back.
+            var profile = Run(One + "save_dummy {}\nwait 1\nreset_dummy {}\nwait 1\ndump\n", "3");
+            Assert.Equal("CM_Profile", Live(profile, 0));
+            Assert.Equal(new[] { "+ avatar", "- avatar" }, profile.Lines.Where(l => l.StartsWith("+ avatar") || l.StartsWith("- avatar")));
+            Assert.Empty(profile.SentState("dummy_default_error"));
         }
 
         [Fact]
@@ -78,6 +83,11 @@ namespace Game.Tests
             Assert.Contains("mesh=n_top_2_mesh mat=n_top_2_00 (Instance)(_Color=#FF0000)", Obj(r, "n_top_1")[1]);
             Assert.Contains("mesh=n_bottom_2_mesh mat=n_bottom_2_00 (Instance)(_Color=#0000FF)", Obj(r, "n_bottom_1")[1]);
             Assert.Contains("mesh=n_top_1_mesh mat=n_top_1_00()", Obj(r, "n_top_1")[2]);
+            // A part whose mesh is missing changes the slot to its default too.
+            File.WriteAllText(Path.Combine(r.Persistent, "update", "assetbundles", "parts", "n_top_3_00"), "{\"assets\":{\"n_top_3_00\":{\"type\":\"Material\"}}}");
+            var noMesh = Run(One + Item("n_top_2_00", "top") + "wait 0.5\n" + Item("n_top_3_00", "top") + "wait 0.5\ndump avatar\n", persistent: r.Persistent);
+            Assert.Equal(new[] { "+ n_top_1_00" }, Slot(noMesh, "n_top_"));
+            Assert.Contains("mesh=n_top_1_mesh mat=n_top_1_00()", Obj(noMesh, "n_top_1").Single());
         }
 
         [Fact]
@@ -201,9 +211,10 @@ namespace Game.Tests
         [Fact]
         public void AHigherPriorityInterruptsAndOthersWaitForIdle()
         {
+            // The refused dressing animation (priority 2) leaves the running priority, so the next action still waits.
             var r = Run(One + Item("n_top_2_00", "top") + "dummy_do_action {\"resource_name\":\"n_waving_gesture_enter\"}\ndummy_do_action {\"resource_name\":\"n_admire_draw_heart\"}\n"
-                + Item("n_bottom_2_00", "bottom") + "dump avatar/n_body_1\nwait 2\ndummy_do_action {\"resource_name\":\"n_admire_draw_heart\"}\ndump avatar/n_body_1\n");
-            Assert.Equal("{\"message\":\"Unavailable Status\",\"error_code\":400}", r.SentState("dummy_default_error").Single());
+                + Item("n_bottom_2_00", "bottom") + "dummy_do_action {\"resource_name\":\"n_admire_draw_heart\"}\ndump avatar/n_body_1\nwait 2\ndummy_do_action {\"resource_name\":\"n_admire_draw_heart\"}\ndump avatar/n_body_1\n");
+            Assert.Equal(Enumerable.Repeat("{\"message\":\"Unavailable Status\",\"error_code\":400}", 2), r.SentState("dummy_default_error"));
             Assert.Equal(new[] { "+ n_body_1 animator=n_waving_gesture_enter", "+ n_body_1 animator=n_admire_draw_heart" }, Obj(r, "n_body_1"));
         }
 

@@ -54,6 +54,11 @@ namespace Game.Tests
             Assert.Contains(run.Log, l => l.Contains("房间内热更新开始"));
             Assert.Equal("+ VideoPlayer video=" + png + " playing [RawImage]", run.Lines.First(l => l.Contains("VideoPlayer")));
             Assert.Contains("Background !Image sprite=64x32", Line(run, "Background "));
+            // A video that cannot be prepared leaves the player free for the next one.
+            string missing = new Uri(HostRun.Temp("room-video-", ".mp4")).AbsoluteUri;
+            var again = HostRun.Start(Seats() + "dummy_voice_room_basic_data {\"normal_bg\":\"" + png + "\",\"dynamic_bg\":\"" + missing + "\"}\nwait 1\n" +
+                "dummy_voice_room_basic_data {\"normal_bg\":\"" + png + "\",\"dynamic_bg\":\"" + png + "\"}\nwait 1\ndump GameRoot/Canvas/VideoPlayer\nquit\n");
+            Assert.Equal("+ VideoPlayer video=" + png + " playing [RawImage]", again.Lines.First(l => l.Contains("VideoPlayer")));
         }
 
         [Fact]
@@ -86,7 +91,12 @@ namespace Game.Tests
         public void OneSeatChangeUpdatesThatSeatAlone()
         {
             var run = HostRun.Start(Seats() + "dummy_change_seat {\"seat\":{\"index\":3,\"status\":1}}\n" +
-                "dummy_change_seat {\"seat\":" + Member(4, 1, "2004", "3", "Four") + "}\nwait 0.5\ndump GameRoot/GameRoomRoot\nquit\n");
+                "dummy_change_seat {\"seat\":" + Member(4, 1, "2004", "3", "Four") + "}\nwait 0.5\ndump GameRoot/GameRoomRoot\n" +
+                // seat 7 loads effect 7 while seat 8 takes the cached effect 6; seat 1 asks for effect 8 and empties at once; seat 3 gets a new user, then the old one talks
+                "dummy_change_seat {\"seat\":" + Member(7, 1, "2007", "7", "Seven") + "}\ndummy_change_seat {\"seat\":" + Member(8, 1, "2008", "6", "Eight") + "}\n" +
+                "dummy_change_seat {\"seat\":" + Member(1, 1, "2001", "8", "One") + "}\ndummy_change_seat {\"seat\":{\"index\":1,\"status\":1}}\n" +
+                "dummy_change_seat {\"seat\":" + Member(3, 1, "2009", "0", "Nine") + "}\nwait 1\n" +
+                "dummy_change_seat {\"seat\":" + Member(0, 1, "2010", "6", "Ten") + "}\ndummy_talk {\"user_id\":\"2003\",\"volume\":\"70\"}\nwait 1\ndump GameRoot/GameRoomRoot\nquit\n");
             Assert.StartsWith("+ addNode", Line(run, "addNode", 3).Trim());
             Assert.StartsWith("- nickName text=\"\"", Line(run, "nickName", 3).Trim());
             Assert.StartsWith("- CPSpine", Line(run, "CPSpine", 3).Trim());
@@ -94,6 +104,9 @@ namespace Game.Tests
             Assert.Contains("nickName text=\"Four\"", Line(run, "nickName", 4));
             Assert.StartsWith("+ spine_3", Line(run, "spine_3", 4).Trim());
             Assert.Contains("nickName text=\"...اب ابحرم\"", Line(run, "nickName", 5));
+            Assert.Equal("+ SeatSpineRoot [SkeletonGraphic animation skin=- mat=qian_Material]", Line(run, "SeatSpineRoot", 9).Trim());
+            Assert.Equal("+ SeatSpineRoot [SkeletonGraphic]", Line(run, "SeatSpineRoot", 9 + 1).Trim());
+            Assert.Equal("- spine [SkeletonGraphic]", Line(run, "spine ", 9 + 3).Trim());
         }
 
         [Fact]
@@ -124,6 +137,11 @@ namespace Game.Tests
             Assert.Contains("heartTxt [TextMeshProUGUI \"\"]", Line(run, "heartTxt", 9 + 3));
             Assert.Contains("icon sprite=white", Line(run, "icon ", 9 + 5));
             Assert.StartsWith("- heartParentNode", Line(run, "heartParentNode", 9 + 3).Trim());
+            // A first blue team (its sprite not loaded yet) ends in the frame it starts; then a seat of the red team talks.
+            var again = HostRun.Start(Seats() + "dummy_start_pk {\"red_team\":[3],\"blue_team\":[]}\nwait 0.3\ndummy_end_pk {}\nwait 0.3\n" +
+                "dummy_start_pk {\"red_team\":[3],\"blue_team\":[5]}\ndummy_end_pk {}\nwait 0.5\ndummy_talk {\"user_id\":\"2003\",\"volume\":\"70\"}\nwait 0.1\ndump GameRoot/GameRoomRoot\nquit\n");
+            Assert.Contains("icon sprite=white", Line(again, "icon ", 5));
+            Assert.Equal("+ spine [SkeletonGraphic - skin=B]", Line(again, "spine ", 3).Trim());
         }
 
         [Fact]
@@ -186,8 +204,9 @@ namespace Game.Tests
         [Fact]
         public void AvatarsOnSeatsTalkActAndTakeInteractions()
         {
-            string talk = "dummy_talk {\"user_id\":\"2003\",\"volume\":\"55\"}\nwait 1\n";
-            var run = HostRun.Start(Seats() + "dummy_talk {\"user_id\":\"2003\",\"volume\":\"20\"}\n" + talk + talk +
+            // Reports under a second apart, so no second of the window is silent.
+            string talk = "dummy_talk {\"user_id\":\"2003\",\"volume\":\"55\"}\nwait 0.8\n";
+            var run = HostRun.Start(Seats() + "dummy_talk {\"user_id\":\"2003\",\"volume\":\"20\"}\n" + talk + talk + talk +
                 "dummy_talk {\"user_id\":\"2003\",\"volume\":\"70\"}\nwait 0.1\ndump " + Root + "Seat_3\n" +
                 "dummy_do_action {\"resource_name\":\"nope\",\"user_id\":\"2005\",\"feedback\":1}\n" +
                 "dummy_seat_interaction {\"interaction_id\":\"specialint6\",\"send_id\":\"2003\",\"target_id\":\"2005\"}\nwait 1\ndump " + Root + "Seat_5\nquit\n");
@@ -240,6 +259,14 @@ namespace Game.Tests
             var windows = (List<List<float>>)typeof(RoomTalkMgr).GetField("_seatDecibelLst", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(talk);
             Assert.Equal(new List<float> { 0, 35, 20 }, windows[2]);
             Assert.Equal(new List<float> { 0, 0, 0 }, windows[1]);
+            // A seat silent for one second: the window shifts left and the newest slot is 0.
+            EngineLoop.RunFrames(60);
+            var last = (List<float>)typeof(RoomTalkMgr).GetField("_lastExecutionTime", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(talk);
+            last[2] = Time.realtimeSinceStartup - 1.5f;
+            var tick = (System.Collections.IEnumerator)Call(talk, "IECheckReceiveMSG");
+            tick.MoveNext();
+            tick.MoveNext();
+            Assert.Equal(new List<float> { 35, 20, 0 }, windows[2]);
             bool Rule(string name, float a, float b, float c) => (bool)Call(talk, name, a, b, c);
             Assert.True(Rule("PlayStandChatSpine", 5, 0, 40));
             Assert.True(Rule("PlayStandChatSpine", 0, 40, 5));

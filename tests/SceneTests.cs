@@ -59,11 +59,14 @@ namespace Game.Tests
         public void TheHostLoadsASceneFromTheBundleItNames()
         {
             var first = HostRun.Start(Scene("3") + "wait 1\nquit\n");
-            File.WriteAllText(Path.Combine(first.Persistent, "update", "assetbundles", "scene", "stage"), "{\"scenes\":{\"Stage\":[{\"name\":\"Stage Camera\"}]}}");
-            var run = HostRun.Start(Scene("3") + "wait 1\nloadsceneasyn {\"sceneName\":\"Stage\",\"sceneAssetBundleName\":\"scene/stage\"}\nwait 1\ndump\n" +
-                "loadsceneasyn {\"sceneName\":\"Hall\",\"sceneAssetBundleName\":\"scene/hall\"}\nwait 1\nquit\n", first.Persistent);
+            foreach (string name in new[] { "Stage", "Hall" })
+                File.WriteAllText(Path.Combine(first.Persistent, "update", "assetbundles", "scene", name.ToLower()), "{\"scenes\":{\"" + name + "\":[{\"name\":\"" + name + " Camera\"}]}}");
+            string Load(string name) => "loadsceneasyn {\"sceneName\":\"" + name + "\",\"sceneAssetBundleName\":\"scene/" + name.ToLower() + "\"}\nwait 1\n";
+            // Main again (its bundle was unloaded once loaded), then Stage after Hall: each reloads its bundle.
+            var run = HostRun.Start(Scene("3") + "wait 1\n" + Load("Main") + Load("Stage") + Load("Hall") + Load("Stage") + "dump\n" + Load("Missing") + "quit\n", first.Persistent);
+            Assert.Equal(2, run.SentState("dummy_get_preload_info").Count);
             Assert.Equal(new[] { "+ CoroutineHelper [CoroutineRunner]", "+ Stage Camera" }, run.Lines.Where(l => l.StartsWith("+ ") || l.StartsWith("- ")));
-            Assert.Contains(run.SentState("dummy_default_error"), m => m.Contains("scene/hall") && m.EndsWith("\"error_code\":500}"));
+            Assert.Contains("scene/missing", run.SentState("dummy_default_error").First());
         }
 
         [Fact]

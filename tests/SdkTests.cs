@@ -287,6 +287,7 @@ namespace Game.Tests
                     CPP.Request(6408, new ReadyAPI { isReady = 1 }, r => replies.Add("Ready " + ((ReadyReply)r).resultCode));
                     Assert.Equal(new byte[] { 0x72, 0x72, 1, 0, 0, 0, 2, 0x19, 0x17, 0, 0 }, ReadFrame(stream));
                     Assert.Equal(new byte[] { 0x72, 0x72, 1, 0, 0, 0, 3, 0x19, 0x08, 0, 2, 0x08, 1 }, ReadFrame(stream));
+                    Assert.Equal(new byte[] { 0x08, 1 }, MELDERIX.Util.ProtoTool.GetEnCodeMsgBuf(new SetManagedAPI { isManaged = 1 }));
                     // A notice carrying a waiting sn is still a notice; replies come back in any order.
                     WriteFrame(stream, 0, 2, 6409, 0x0A, 1, (byte)'p', 0x10, 1);
                     WriteFrame(stream, 1, 3, 6408, 0x08, 7);
@@ -328,11 +329,17 @@ namespace Game.Tests
             using (var s = new Session())
             {
                 s.Game.LoginFailures = 3;
-                CPP.LoginGame(r => s.Results.Add(r));
-                Session.Until(() => s.Requests.Count(r => r.StartsWith("Login")) == 3);
-                s.Settle();
+                s.LoginGame();
                 Assert.Equal(3, s.Requests.Count(r => r.StartsWith("Login")));
-                Assert.Empty(s.Results);
+                Assert.Equal("{\"resultCode\":100100}", s.Results.Single().Error);
+            }
+            using (var s = new Session())
+            {
+                s.Game.LoginFailures = 1;
+                s.Game.LoginError = 7;
+                s.LoginGame();
+                Assert.Single(s.Requests, r => r.StartsWith("Login"));
+                Assert.Equal("{\"resultCode\":7}", s.Results.Single().Error);
             }
         }
 
@@ -343,6 +350,10 @@ namespace Game.Tests
             {
                 s.LoginGame();
                 string me = CPP.MyAccount.playerId;
+                // A game's own ui config fills only the keys the host's lacks.
+                CPP.Instance.SetMelderixUIConfig(JsonMapper.ToObject("{\"lobby_players\":{\"custom\":true},\"own_btn\":{\"custom\":true}}"));
+                Assert.Equal("{\"custom\":false}", CPP.GetViewConfig()["lobby_players"].ToJson());
+                Assert.Equal("{\"custom\":true}", CPP.GetViewConfig()["own_btn"].ToJson());
                 var codes = new List<uint>();
                 CallResultDelegate<BaseCallResult> cb = r => codes.Add(r.resultCode);
                 Assert.Empty(s.Do(() => CPP.UI.OnJoinSeat(-1, cb)));

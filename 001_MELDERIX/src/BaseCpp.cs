@@ -81,11 +81,11 @@ namespace MELDERIX
 
         public void SetMelderixUIConfig(JsonData uiConfig)
         {
-            // Only keys the ui config does not already have are filled in; values already there
-            // win. gameConfig must already have a "ui" node.
+            // Only keys the ui config does not already have, or has as null, are filled in; values
+            // already there win. gameConfig must already have a "ui" node.
             foreach(string keyName in uiConfig.Keys)
             {
-                if(this.melderixMGSDK.gameConfig["ui"][keyName] == null)
+                if(!this.melderixMGSDK.gameConfig["ui"].Keys.Contains(keyName) || this.melderixMGSDK.gameConfig["ui"][keyName] == null)
                 {
                     this.melderixMGSDK.gameConfig["ui"][keyName]= uiConfig[keyName];
                 }

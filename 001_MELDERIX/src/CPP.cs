@@ -132,7 +132,7 @@ namespace MELDERIX
             if (sdkInfo == null)
             {
                 DebugTool.LogError("MELDERIX.CPP.InitEx get sdkinfo is null!");
-                initCallBack(false);
+                initCallBack?.Invoke(false);
                 return;
             }
 
@@ -143,7 +143,7 @@ namespace MELDERIX
             if (_gameCfg == null)
             {
                 DebugTool.LogError("MELDERIX.CPP.InitEx get gameCfg is null!");
-                initCallBack(false);
+                initCallBack?.Invoke(false);
                 return;
             }
 
@@ -185,21 +185,21 @@ namespace MELDERIX
             if (!_params.Keys.Contains("game_path"))
             {
                 DebugTool.LogError(string.Format("MELDERIX.CPP.InitEx key is 【{0}】 not found!", "game_path"));
-                initCallBack(false);
+                initCallBack?.Invoke(false);
                 return;
             }
 
             if (!_params.Keys.Contains("game_notify_url"))
             {
                 DebugTool.LogError(string.Format("MELDERIX.CPP.InitEx key is 【{0}】 not found!", "game_notify_url"));
-                initCallBack(false);
+                initCallBack?.Invoke(false);
                 return;
             }
 
             if (!_params.Keys.Contains("game_gateway_url"))
             {
                 DebugTool.LogError(string.Format("MELDERIX.CPP.InitEx key is 【{0}】 not found!", "game_gateway_url"));
-                initCallBack(false);
+                initCallBack?.Invoke(false);
                 return;
             }
 

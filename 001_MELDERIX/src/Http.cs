@@ -27,12 +27,18 @@ namespace MELDERIX
             {
                 await Task.Delay(100);
             }
-            if (callBack != null)
+            try
             {
-                // The callback runs for failed requests too. It must inspect the result itself.
-                callBack(www);
+                if (callBack != null)
+                {
+                    // The callback runs for failed requests too. It must inspect the result itself.
+                    callBack(www);
+                }
             }
-            www.Dispose();
+            finally
+            {
+                www.Dispose();
+            }
         }
 
         public static async void Get(string url, DownloadHandler downloadHandler, Action<UnityWebRequest> callBack, int timeOut = DEFAUL_TIMEOUT)
@@ -49,11 +55,17 @@ namespace MELDERIX
             {
                 await Task.Delay(100);
             }
-            if (callBack != null)
+            try
             {
-                callBack(www);
+                if (callBack != null)
+                {
+                    callBack(www);
+                }
             }
-            www.Dispose();
+            finally
+            {
+                www.Dispose();
+            }
         }
     }
 }

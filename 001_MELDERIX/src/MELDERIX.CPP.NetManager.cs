@@ -186,8 +186,8 @@ namespace MELDERIX
             // Every outgoing frame carries flag 1, the same value incoming frames use to mark a
             // reply.
             byte isReturn = 1;
-            req++;
-            int sn = req;
+            // Interlocked, since the heartbeat timer sends from a pool thread.
+            int sn = System.Threading.Interlocked.Increment(ref req);
             int pkLen = data.Length;
             ByteBuffer buffer = new ByteBuffer();
             buffer.WriteShort(stx);
@@ -200,7 +200,7 @@ namespace MELDERIX
             if (callBack != null)
             {
                 // Registered after sending, under the sn this frame carries, before req can wrap.
-                callBackMap[req] = new callObject(callBack, isMask);
+                callBackMap[sn] = new callObject(callBack, isMask);
             }
             if (req > 1000)
             {
@@ -242,10 +242,13 @@ namespace MELDERIX
         /// </summary>
         void heartBeatFun(System.Object sender, ElapsedEventArgs e)
         {
+            // Read once: Dispose may drop the timer while this runs.
+            Timer timeoutTimer = heartBeatTimeoutId;
+            if (timeoutTimer == null) return;
             HeartbeatAPI sdkData = new HeartbeatAPI();
             Request(_baseCmd.GetCmdId("MELDERIX.Heartbeat"), sdkData);
-            heartBeatTimeoutId.Interval = heartBeatTimeout;
-            heartBeatTimeoutId.Start();
+            timeoutTimer.Interval = heartBeatTimeout;
+            timeoutTimer.Start();
         }
 
         /// <summary>

@@ -238,7 +238,7 @@ namespace MELDERIX
             NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Login"), loginAPI, (object _object) =>
             {
                 // Result 100100 triggers a resend, up to three failures in all; after the third,
-                // no callback is called.
+                // and on any other failure, the callback gets the result code as its error.
                 if (((LoginReply)_object).resultCode == 100100)
                 {
                     loginFailNum++;
@@ -249,17 +249,19 @@ namespace MELDERIX
                         return;
                     }
                 }
-                else
+                DebugTool.Log("MELDERIX.PlayerManager.SendLogin resultCode:" + ((LoginReply)_object).resultCode);
+                if (loginCallback != null)
                 {
-                    DebugTool.Log("MELDERIX.PlayerManager.SendLogin success !");
-                    if (loginCallback != null)
+                    LoginResult callResult = new LoginResult();
+                    if (((LoginReply)_object).resultCode != 0)
                     {
-                        LoginResult callResult = new LoginResult();
-                        loginCallback(callResult);
-                        // Cleared so a later login reply cannot report success to the same caller
-                        // again.
-                        loginCallback = null;
+                        JsonData resultData = new JsonData();
+                        resultData["resultCode"] = (long)((LoginReply)_object).resultCode;
+                        callResult.Error = resultData.ToJson();
                     }
+                    loginCallback(callResult);
+                    // Cleared so a later login reply cannot report to the same caller again.
+                    loginCallback = null;
                 }
             });
         }

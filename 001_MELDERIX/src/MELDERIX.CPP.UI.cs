@@ -96,7 +96,12 @@ namespace MELDERIX
         {
             //是否摁过准备
             Player mySelfData = ((CPP)baseCpp).PlayerManager.GetSelfPlayerData();
-            if (mySelfData == null) return;
+            if (mySelfData == null)
+            {
+                // No own data means no ready to cancel, so the room is left directly.
+                RoomManger.Exit(callback);
+                return;
+            }
 
             // State 0 means the player has not readied, so the room can be left directly;
             // otherwise ready must be cancelled first.

@@ -1582,7 +1582,11 @@ namespace MELDERIX
         /// 是否托管
         /// </summary>
         [ProtoMember(1, IsRequired = false, Name="isManaged", DataFormat = DataFormat.TwosComplement)]
-        public uint isManaged { get;set; }
+        public uint isManaged
+        {
+            get { return __pbn__isManaged ?? default(uint); }
+            set { __pbn__isManaged = value; }
+        }
         public bool ShouldSerializeisManaged() => __pbn__isManaged != null;
         public void ResetisManaged() => __pbn__isManaged = null;
 

@@ -234,12 +234,13 @@ namespace MELDERIX
             return JsonMapper.ToObject(_response);
         }
         /// <summary>
-        /// Only success ends the wait. A failing SDK call logs an error and leaves this task
-        /// pending forever.
+        /// Polls until the SDK callback fires, as GetSDKInfo does. A failing SDK call logs an error
+        /// and returns null.
         /// </summary>
         public async Task<JsonData> GetGameViewInfo()
         {
             string _response = null;
+            bool isGetSuccess = false;
 
             MelderixMGSDK.getGameViewInfo((isSuccess, dataJson) => {
                 if (isSuccess)
@@ -250,12 +251,16 @@ namespace MELDERIX
                 {
                     DebugTool.LogError("MELDERIX.MelderixMGSDKBridge.GetGameViewInfo fail!");
                 }
-
+                isGetSuccess = true;
 
             });
-            while (_response == null)
+            while (!isGetSuccess)
             {
                 await Task.Delay(100);
+            }
+            if (_response == null)
+            {
+                return null;
             }
 
             return JsonMapper.ToObject(_response);

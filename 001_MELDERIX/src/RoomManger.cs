@@ -243,10 +243,9 @@ namespace MELDERIX
                     robotData.avatar = robotItem["avatar"].ToString();
                     robotData.gender = robotItem["gender"].ToString();
                     int lever = 1;
-                    // A missing or unparsable level ends with lever 0: TryParse writes 0 on
-                    // failure, and the catch only guards the lookup.
+                    // A missing or unparsable level keeps lever 1; the catch guards the lookup.
                     try{
-                        int.TryParse(robotItem["level"].ToString(), out lever);
+                        if (!int.TryParse(robotItem["level"].ToString(), out lever)) lever = 1;
                     }catch(Exception){
 
                     }

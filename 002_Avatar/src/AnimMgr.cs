@@ -120,10 +120,6 @@ public class AnimMgr : Singleton<AnimMgr>
             interrupt = true;
         }
 
-        // Set before the idle check, so the avatar keeps the requested priority even when the
-        // request is then rejected with 400.
-        avatar.CurPlayAnimPriority = priority;
-
         //Check animation is playing or not. Will feedback when not existed
         string curAnimName = GetCurrentAnimationName(avatar);
         // Example: avatar at ANIM_TALK (1) in a non-idle clip. A request at 3 was forced to
@@ -136,6 +132,9 @@ public class AnimMgr : Singleton<AnimMgr>
             }
             return false;
         }
+
+        // Set after the idle check, so a request rejected with 400 leaves the running priority.
+        avatar.CurPlayAnimPriority = priority;
 
         // Cancels a pending delayed trigger so it cannot fire over this animation.
         StopAnimDelayCoroutine(avatar);

@@ -100,10 +100,10 @@ using Avatar;
 
             {
 
-                string[] kv = item.Split(':');
+                string[] kv = item.Split(new char[] { ':' }, 2);
 
-                // A line whose key or value contains another colon splits into more than two parts
-                // and is dropped; Add throws if the file repeats a key.
+                // The key ends at the first colon, so a value may hold colons; a line without a
+                // colon is dropped, and Add throws if the file repeats a key.
                 if (kv.Length == 2)
 
                 {
@@ -177,7 +177,8 @@ using Avatar;
 
                 }
 
-                byte[] array = Encoding.Default.GetBytes(sb.ToString());
+                // UTF-8, as the file is read back.
+                byte[] array = Encoding.UTF8.GetBytes(sb.ToString());
 
                 File.WriteAllBytes(ConfigPath, array);
 

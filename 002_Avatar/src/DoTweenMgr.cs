@@ -44,7 +44,7 @@ public class DoTweenMgr : Singleton<DoTweenMgr>
 
     public void DoMove(Transform trs, Vector3 pos, float duration, System.Action func = null, Ease ease = Ease.Linear)
     {
-        trs.DOMove(pos, duration).OnComplete(() =>
+        trs.DOMove(pos, duration).SetEase(ease).OnComplete(() =>
         {
             func?.Invoke();
         });

@@ -193,6 +193,8 @@ public class LogViewMgr : Singleton<LogViewMgr>
         // Preloads the list under Canvas and hides it, so the first tap can simply show it.
         Singleton<AssetBundleMgr>.Instance.LoadResAsync<GameObject>("ui/looplist", "LoopList", (GameObject _obj) =>
         {
+            // A tap before this finished has already built the list.
+            if (_loopList != null) return;
             var root = Singleton<UIMgr>.Instance.UIRoot.transform.Find("Canvas");
             _loopList = GameObject.Instantiate(_obj, root);
             Singleton<LogLoopList>.Instance.Init(_loopList);
@@ -204,13 +206,13 @@ public class LogViewMgr : Singleton<LogViewMgr>
         btn.onClick.AddListener(() =>
         {
             SetLogView();
-            // If the preload has not finished, a second load starts; that copy is created without
-            // a parent and shown.
+            // If the preload has not finished, a second load starts; that copy is created under
+            // Canvas and shown, and the preload keeps it.
             if (_loopList == null)
             {
                 Singleton<AssetBundleMgr>.Instance.LoadResAsync<GameObject>("ui/looplist", "LoopList", (GameObject _obj) =>
                 {
-                    _loopList = GameObject.Instantiate(_obj);
+                    _loopList = GameObject.Instantiate(_obj, Singleton<UIMgr>.Instance.UIRoot.transform.Find("Canvas"));
                     Singleton<LogLoopList>.Instance.Init(_loopList);
                     _loopList.SetActive(!_loopList.activeSelf);
                     _loopList.SetActive(true);
@@ -244,7 +246,10 @@ public class LogViewMgr : Singleton<LogViewMgr>
 
     public void ClearLogs()
     {
-        _threadedLogs.Clear();
+        lock (_threadedLogs)
+        {
+            _threadedLogs.Clear();
+        }
     }
 
     bool IsCancelReport(string str)
@@ -315,7 +320,11 @@ public class LogViewMgr : Singleton<LogViewMgr>
         log.logType = type;
         log.condition = str1;
         log.stacktrace = str2;
-        _threadedLogs.Add(log);
+        // Worker threads log too, so adding and clearing take the list's lock.
+        lock (_threadedLogs)
+        {
+            _threadedLogs.Add(log);
+        }
     }
 
     /// <summary>

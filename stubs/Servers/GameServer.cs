@@ -47,8 +47,9 @@ namespace Servers
         const int Seats = 9;
         /// <summary>False: heartbeats go unanswered, as from a server that has gone quiet.</summary>
         public bool AnswerHeartbeat = true;
-        /// <summary>How many more Login requests are answered 100100 (login error).</summary>
+        /// <summary>How many more Login requests are answered LoginError (100100, the login error, unless set).</summary>
         public int LoginFailures;
+        public uint LoginError = 100100;
         /// <summary>Each request received, as "Name sn=N {tag:value ...}".</summary>
         public Action<string> Log;
 
@@ -127,7 +128,7 @@ namespace Servers
                     if (me == null || LoginFailures > 0)
                     {
                         LoginFailures = Math.Max(0, LoginFailures - 1);
-                        Reply(c, sn, cmd, Msg(1, 100100));
+                        Reply(c, sn, cmd, Msg(1, LoginError));
                         return;
                     }
                     c.loggedIn = true;

@@ -133,7 +133,10 @@ namespace UnityEngine.Video
     public class VideoPlayer : Behaviour
     {
         public delegate void EventHandler(VideoPlayer source);
+        public delegate void ErrorEventHandler(VideoPlayer source, string message);
         public event EventHandler prepareCompleted;
+        /// <summary>Raised instead of prepareCompleted when the source cannot be read (a local path or file:// that is missing).</summary>
+        public event ErrorEventHandler errorReceived;
         public string url;
         public Camera targetCamera;
         public VideoRenderMode renderMode;
@@ -150,6 +153,12 @@ namespace UnityEngine.Video
             EngineLoop.Later(() =>
             {
                 if (url != u || string.IsNullOrEmpty(u)) return;
+                string path = u.StartsWith("file://") ? new Uri(u).LocalPath : u.Contains("://") ? null : u;
+                if (path != null && !System.IO.File.Exists(path))
+                {
+                    errorReceived?.Invoke(this, "Cannot read file " + u);
+                    return;
+                }
                 isPrepared = true;
                 prepareCompleted?.Invoke(this);
             });
@@ -162,6 +171,7 @@ namespace UnityEngine.Video
         {
             var v = (VideoPlayer)base.CloneComponent();
             v.prepareCompleted = null;
+            v.errorReceived = null;
             return v;
         }
     }

@@ -310,12 +310,15 @@ namespace Avatar {
                     ChangePartStraight(part, partName, colorMap);
 
                     // Before version 10805 the hairstyle held by the repel data is reapplied after
-                    // every non-repel change. This assumes a colour entry exists for that
-                    // hairstyle name.
+                    // every non-repel change; its colour is optional, as for the other repel parts.
                     if (!Singleton<ChannelMgr>.Instance.IsHigherTargetVersion("10805") &&
                         _repelResourceData.ContainsKey(UserData.Part.Hairstyle)) {
                         string hairstyle = _repelResourceData[UserData.Part.Hairstyle];
-                        ChangePartStraight(UserData.Part.Hairstyle, hairstyle, ParseComposedColor(_repelResourceColorData[hairstyle]));
+                        Dictionary<UserData.ColorKeyEnum, string> hairColorMap = new Dictionary<UserData.ColorKeyEnum, string>();
+                        if (_repelResourceColorData.TryGetValue(hairstyle, out string hairColor)) {
+                            hairColorMap = ParseComposedColor(hairColor);
+                        }
+                        ChangePartStraight(UserData.Part.Hairstyle, hairstyle, hairColorMap);
                     }
                 }
                 else {
@@ -472,7 +475,7 @@ namespace Avatar {
         private void RefreshPart(Dictionary<UserData.Part, GameObject> avatarPartsDic, string partName,
             UserData.Part part, Dictionary<UserData.ColorKeyEnum, string> colorMap = null) {
             //Default cannot be changed back
-            if (partName.Contains("empty") && !avatarPartsDic[part].activeSelf) return;
+            if ((string.IsNullOrEmpty(partName) || partName.Contains("empty")) && !avatarPartsDic[part].activeSelf) return;
 
             if (!string.Equals(partName, avatarPartsDic[part].name)) {
                 if (string.IsNullOrEmpty(partName)) {
@@ -793,9 +796,15 @@ namespace Avatar {
                 return;
             }
 
+            // A missing material falls back to the part's default once; when that is missing too, the
+            // change only ends.
             Singleton<AssetBundleMgr>.Instance.LoadPartsAsync(partName, partName, mat => {
                 if (mat == null) {
-                    ChangePartStraight(part, GetDefualtData(part), colorMap);
+                    if (!partName.Equals(GetDefualtData(part))) {
+                        ChangePartStraight(part, GetDefualtData(part), colorMap);
+                    } else {
+                        ApplyHideSet();
+                    }
                 } else {
                     CacheClothesMat(mat);
                     ApplyChange2Avatar(part, partName, partObject, mat, colorMap);
@@ -822,13 +831,18 @@ namespace Avatar {
             meshName = ChangeSpecificWingMesh(meshName);
 
             string meshAssetBundleName = nameArr[0];
-            // A missing mesh falls back to loading the part's default through LoadAvatarCloths.
+            // A missing mesh falls back to changing the slot to the part's default once, as a missing
+            // material does.
             Singleton<AssetBundleMgr>.Instance.LoadMeshAsync(meshAssetBundleName, meshName, obj => {
                 if (obj != null) {
                     ChangePartStraightSync(obj, partObject, part, partName, cacheMatObj, true, colorMap);
                 } else {
                     Singleton<DebugMgr>.Instance.Log(string.Format("LoadMeshAsync 2: part {0} {1} {2} mat is null", part, partName, partName), "AVATAR");
-                    LoadAvatarCloths(part, GetDefualtData(part));
+                    if (!partName.Equals(GetDefualtData(part))) {
+                        ChangePartStraight(part, GetDefualtData(part), colorMap);
+                    } else {
+                        ApplyHideSet();
+                    }
                 }
             });
         }

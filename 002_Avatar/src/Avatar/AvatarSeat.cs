@@ -122,6 +122,8 @@ namespace Avatar
                     // The indexer throws KeyNotFoundException when the seated pose has no entry in
                     // PropSeat2PoseDic.
                     var seat = ConfigMgr.PropSeat2PoseDic[pose];
+                    // A removal still pending would destroy the seat loaded here.
+                    Framework.CoroutineHelper.instance.StopAllCouroutine("DelayRemoveSeat");
                     Load(avatar, seat);
 
                     // The host app is told which seat was chosen, so its selection matches the

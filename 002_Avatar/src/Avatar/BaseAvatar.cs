@@ -525,7 +525,8 @@ namespace Avatar
             {
                 Singleton<AssetBundleMgr>.Instance.LoadResAsync<Material>("avatar/" + QUANORIX_GameDefine.AvatarBodyName.n_body_1.ToString(), meaterial, (Material _mat) =>
                   {
-                      _seatInterfaceEffDic.Add(meaterial, _mat);
+                      // The same effect may be asked for again before its first load ends.
+                      _seatInterfaceEffDic[meaterial] = _mat;
                       SetBodySmrMaterial(_mat, mate);
                   });
             }
@@ -541,8 +542,12 @@ namespace Avatar
             // and the other restores the original materials after 2 seconds.
             CoroutineHelper.instance.DoFunc("SetmatLifecycle", SetmatLifecycle(_mat));
 
-            CoroutineHelper.instance.DoFunc("RestoreHeadMaterial", RestoreHeadMaterial());
+            // An earlier effect's restore is dropped, so it cannot cut this one short.
+            CoroutineHelper.instance.StopCoroutine("RestoreHeadMaterial", _restoreHeadCoroutine);
+            _restoreHeadCoroutine = CoroutineHelper.instance.DoFunc("RestoreHeadMaterial", RestoreHeadMaterial());
         }
+
+        private UnityEngine.Coroutine _restoreHeadCoroutine;
 
 
         public float duration = 0.3f; // 持续时间，单位：秒
@@ -555,9 +560,8 @@ namespace Avatar
         /// <returns></returns>
         System.Collections.IEnumerator SetmatLifecycle(Material mater)
         {
-            // The timer is a single shared field, so a new effect restarts the fade for any effect
-            // already running.
-            timer = 0f;
+            // Each fade keeps its own timer, so overlapping effects each fade over the full duration.
+            float timer = 0f;
 
             while (timer < duration)
             {

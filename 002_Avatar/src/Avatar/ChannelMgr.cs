@@ -258,6 +258,8 @@ namespace Avatar
         {
             Singleton<DebugMgr>.Instance.Log("SetSafeAreaConfig =>1", "AVATAR");
             safeAreaConfig = Singleton<MelderixMgr>.Instance.GetSafeAreaConfig();
+            // A failed view info request gives null; the sizes keep their earlier values.
+            if (safeAreaConfig == null) return;
             
             Singleton<DebugMgr>.Instance.Log("SetSafeAreaConfig =>2", "AVATAR");
             Singleton<DebugMgr>.Instance.Log("SetSafeAreaConfig:" + safeAreaConfig.ToJson(), "AVATAR");

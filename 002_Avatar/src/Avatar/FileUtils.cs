@@ -90,10 +90,12 @@ namespace Avatar
 		{
 			try
 			{
-				MD5 md5 = new MD5CryptoServiceProvider();
-				byte[] RetVal = md5.ComputeHash(fileData);
-				// The 16-byte MD5 digest becomes a 24-character Base64 string, not hex.
-				return Convert.ToBase64String(RetVal);
+				using (MD5 md5 = new MD5CryptoServiceProvider())
+				{
+					byte[] RetVal = md5.ComputeHash(fileData);
+					// The 16-byte MD5 digest becomes a 24-character Base64 string, not hex.
+					return Convert.ToBase64String(RetVal);
+				}
 			}
 			catch (Exception ex)
 			{

@@ -141,6 +141,11 @@ namespace Avatar
 
         private Dictionary<string, Sprite> _spriteDic = new Dictionary<string, Sprite>();
         private Queue<SpriteInfo> _spriteQueue = new Queue<SpriteInfo>();
+        /// <summary>
+        /// True while a sprite load is out; the queue then waits for its callback, so sprites
+        /// reach each image in the order they were asked for.
+        /// </summary>
+        private bool _isLoadingSprite = false;
 
         public bool GetIsInitRefreshPanel()
         {
@@ -149,11 +154,11 @@ namespace Avatar
 
         public void InitCamera()
         {
-            // m_DefaultBlend is a struct, so these edits change only the local copy and not the
-            // brain's blend.
+            // m_DefaultBlend is a struct, so the edited copy is written back to the brain.
             CinemachineBlendDefinition definition = UIMgr.Instance.MainCamera.GetComponent<CinemachineBrain>().m_DefaultBlend;
             definition.m_Style = CinemachineBlendDefinition.Style.Cut;
             definition.m_Time = 0.0f;
+            UIMgr.Instance.MainCamera.GetComponent<CinemachineBrain>().m_DefaultBlend = definition;
             CameraMgr.Instance.Init();
 
             _cmGameRoom = UIMgr.Instance.UIRoot.transform.Find("VircualCamera/CM_GameRoom").GetComponent<CinemachineVirtualCamera>();
@@ -189,7 +194,10 @@ namespace Avatar
         {
             var spriteInfo = new SpriteInfo(img, key);
             _spriteQueue.Enqueue(spriteInfo);
-            ProcessNextSpriteInQueue();
+            if (!_isLoadingSprite)
+            {
+                ProcessNextSpriteInQueue();
+            }
         }
 
         private void ProcessNextSpriteInQueue()
@@ -210,11 +218,11 @@ namespace Avatar
             }
             else
             {
-                // The load is asynchronous, so the queue resumes from its callback. Requests for
-                // the same key queued before the sprite is cached each start their own load and
-                // then overwrite the cache with the same key.
+                // The load is asynchronous, so the queue waits and resumes from its callback.
+                _isLoadingSprite = true;
                 AssetBundleMgr.Instance.LoadAllResAsync<Sprite>(ROOMATLAS_PATH, spriteInfo.Key, (Sprite _obj) =>
                 {
+                    _isLoadingSprite = false;
                     // The key is read again from spriteInfo because the callback runs later. The
                     // captured entry keeps the image and key paired.
                     string key = spriteInfo.Key; 
@@ -897,6 +905,11 @@ namespace Avatar
                 if (string.Compare(_gameRoleModeList[index].id , data.id) != 0)
                 {
                     RoomSeatinteraction.Instance.HideCurIndexEff(index);
+                    // The old occupant no longer sits here, unless the mapping already moved on.
+                    if (!string.IsNullOrEmpty(oldUseModeData.id) && _userIndexDic.TryGetValue(oldUseModeData.id, out int oldIndex) && oldIndex == index)
+                    {
+                        _userIndexDic.Remove(oldUseModeData.id);
+                    }
                 }
 
                 _gameRoleModeList[index] = data;
@@ -913,8 +926,7 @@ namespace Avatar
 
             if (!string.IsNullOrEmpty(data.id))
             {
-                // Entries are never removed. A user who leaves keeps their old index here, so
-                // GetUserIndex can still return a seat that is now empty.
+                // A user's entry goes when another occupant, or nobody, takes the seat (above).
                 _userIndexDic[data.id] = index;
             }
 
@@ -1178,6 +1190,9 @@ namespace Avatar
         public void DummyEndPk()
         {
             _psStartBg.SetActive(false);
+            // The teams end with the PK, so talk spines go back to skin "B".
+            _red_team = null;
+            _blud_team = null;
             foreach (var _pair in _roleNodeObjDic)
             {
                 var roleNodeObj = _pair.Value;
@@ -1875,12 +1890,12 @@ namespace Avatar
 
                 bool isContient = false;
 
-                // 判断特定字符串是否是JSON数组字符串的子字符串
+                // 判断座位号是否在红队的JSON数组里
                 if (_red_team != null)
                 {
-                    isContient = _redTeamJson.Contains(userTempIndexStr);
+                    for (int i = 0; i < _red_team.Count && !isContient; i++) isContient = _red_team[i].ToString() == userTempIndexStr;
                 }
-                // Red membership is checked first, so a seat matched by both teams' strings gets
+                // Red membership is checked first, so a seat listed in both teams gets
                 // skin "S".
                 if (isContient)
                 {
@@ -1892,7 +1907,7 @@ namespace Avatar
                 {
                     if (_blud_team != null)
                     {
-                        isContient = _bludTeamJson.Contains(userTempIndexStr);
+                        for (int i = 0; i < _blud_team.Count && !isContient; i++) isContient = _blud_team[i].ToString() == userTempIndexStr;
                     }
                     if (isContient)
                     {

@@ -35,7 +35,7 @@ public class HttpMgr : Singleton<HttpMgr>
                 // the second is the body text.
                 OnCompleted?.Invoke(responseCode.ToString(), request.downloadHandler.text);
             }
-            else if (request.result == UnityWebRequest.Result.ProtocolError || request.result == UnityWebRequest.Result.ConnectionError)
+            else if (request.result == UnityWebRequest.Result.ProtocolError || request.result == UnityWebRequest.Result.ConnectionError || request.result == UnityWebRequest.Result.DataProcessingError)
             {
                 // On failure the first argument is the error text and the body is null.
                 OnCompleted?.Invoke(request.error, null);
@@ -58,7 +58,7 @@ public class HttpMgr : Singleton<HttpMgr>
             {
                 OnCompleted?.Invoke(responseCode.ToString(), request.downloadHandler.text);
             }
-            else if (request.result == UnityWebRequest.Result.ProtocolError || request.result == UnityWebRequest.Result.ConnectionError)
+            else if (request.result == UnityWebRequest.Result.ProtocolError || request.result == UnityWebRequest.Result.ConnectionError || request.result == UnityWebRequest.Result.DataProcessingError)
             {
                 OnCompleted?.Invoke(request.error, null);
             }

@@ -58,6 +58,9 @@ namespace Avatar
                 case TouchPhase.Ended:
                     HandleTouchEnded();
                     break;
+                case TouchPhase.Canceled:
+                    ResetTouchState();
+                    break;
             }
         }
 
@@ -157,7 +160,7 @@ namespace Avatar
                 }
             }
             // The state is reset on every Ended phase, including throttled or ignored taps, so the
-            // next touch starts clean. A touch that ends as Canceled skips this reset.
+            // next touch starts clean. A touch that ends as Canceled is reset without a click.
             ResetTouchState();
         }
 

@@ -103,9 +103,9 @@ namespace Avatar
         {
             Singleton<AssetBundleMgr>.Instance.LoadMeshAsync("microphone", microPhoneName, delegate (GameObject meshObj)
             {
-                // Only a prop of the other type is destroyed here; Destroy is deferred to the end
-                // of the frame, so it coexists briefly with the new one.
-                if (PropGameObject != null && CurrentMicrophoneType != MicroPhoneType.Handled)
+                // Any earlier prop is destroyed here; Destroy is deferred to the end of the frame,
+                // so it coexists briefly with the new one.
+                if (PropGameObject != null)
                 {
                     GameObject.Destroy(PropGameObject);
                 }

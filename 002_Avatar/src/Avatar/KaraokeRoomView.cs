@@ -153,9 +153,8 @@ namespace Avatar
         /// </summary>
         public override void Awake()
         {
-            // Millisecond is only the 0 to 999 part of the current second, so the cost logged
-            // below turns negative whenever the work crosses a second boundary.
-            long curMills = DateTimeOffset.UtcNow.Millisecond;
+            // Whole Unix milliseconds, so the cost logged below stays right across a second boundary.
+            long curMills = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
             Singleton<DebugMgr>.Instance.Log($"start KTV init start {DateTimeOffset.UtcNow.Millisecond}","AVATAR");
             
             if (Application.platform == RuntimePlatform.IPhonePlayer)
@@ -191,7 +190,7 @@ namespace Avatar
 
             Singleton<MelderixMgr>.Instance.CloseLoading();
             InitEffect();
-            long endMills = DateTimeOffset.UtcNow.Millisecond;
+            long endMills = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
             Singleton<DebugMgr>.Instance.Log($"start KTV init end {endMills} cost {endMills - curMills} mills","AVATAR");
         }
 
@@ -384,7 +383,8 @@ namespace Avatar
                     int end_of_song = int.Parse(refreshData["end_of_song"].ToString());
                     if (end_of_song == 1)//一曲结束
                     {
-                        if (userState != USER_STATE.STATE_NOMO)
+                        // An empty stage has no avatar to give the hand microphone to.
+                        if (userState != USER_STATE.STATE_NOMO && _currentAvatar != null)
                         {
                             _karaokeMicrophone.CancelMicrophone();
                             Singleton<DebugMgr>.Instance.Log($"_karaokeMicrophone.CLoad 2  microphone_1", "AVATAR");
@@ -408,13 +408,12 @@ namespace Avatar
                 }
             }
 
-            if (refreshData.Keys.Contains("user_dummy_info"))
+            // An empty stage has no avatar to refresh.
+            if (refreshData.Keys.Contains("user_dummy_info") && _currentAvatar != null)
             {
                 var userData = new UserData.UserModeData();
                 userData = Singleton<UserMgr>.Instance.AnalysisUserData(refreshData["user_dummy_info"], userData);
                 userData.Seat = null;
-                // Assumes _currentAvatar exists. A refresh carrying user_dummy_info while the
-                // stage is empty throws a NullReferenceException.
                 _currentAvatar.avatarParts.RefreshAvatar(userData);
             }
         }
@@ -1081,10 +1080,10 @@ namespace Avatar
             JsonData pcmData = (JsonData) udata;
             string data = pcmData["data"].ToString();
             byte[] wavBytes = Convert.FromBase64String(data);
-            // Decoded chunks pile up in this queue. Nothing shown dequeues them, so the queue
-            // grows with every ktv_pcm_data event. Invalid base64 makes Convert throw a
-            // FormatException.
+            // Each decoded chunk passes through the queue to ConvertPCMData, so the queue does not
+            // grow. Invalid base64 makes Convert throw a FormatException.
             pcmDataQueue.Enqueue(wavBytes);
+            ConvertPCMData(pcmDataQueue.Dequeue());
         }
         public void ConvertPCMData(byte[] pcmData)
         {

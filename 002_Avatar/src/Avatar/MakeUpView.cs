@@ -225,7 +225,9 @@ namespace Avatar
         {
             var jsonData = (JsonData)udata;
             Singleton<DebugMgr>.Instance.Log($"SaveDummy {jsonData.ToJson()}", "AVATAR");
-            GameObject.Destroy(_backupAvatar.GetGameObject());
+            // With several avatars, or in scene 3, no backup was built yet.
+            if (_backupAvatar != null)
+                GameObject.Destroy(_backupAvatar.GetGameObject());
             _backupAvatar = CreateBackupAvatar();
         }
 
@@ -250,6 +252,9 @@ namespace Avatar
                     GameObject.Destroy(a.GetGameObject());
             });
             _avatarList.Clear();
+            // The backup is not in _avatarList, so an earlier one is removed here.
+            if (_backupAvatar != null)
+                GameObject.Destroy(_backupAvatar.GetGameObject());
             _backupAvatar = CreateBackupAvatar();
             CameraShot.Shot();
         }

@@ -626,7 +626,8 @@ namespace Avatar
         /// </summary>
         public void GetSeatBodyNodes(int setaIndex, BaseAvatar avatar)
         {
-
+            // The seat's buckets are scanned anew, so a previous avatar's bones are dropped.
+            _childNodesDic.Remove(setaIndex);
             var avatarGobj = avatar.GetGameObject();
             Transform hips = avatarGobj.transform.Find("n_body_1/Hips").transform;
             FindChildNodes(setaIndex, hips, 0);
@@ -973,6 +974,8 @@ namespace Avatar
                         if (_obj == null)
                         {
                             DebugMgr.Instance.LogError("Tomatoes is Null", "SCRIPT ERROR");
+                            // Nothing flies, so the seat takes the next tomato.
+                            playTomatoState[seatIndex] = false;
                             return;
                         }
                         GameObject newTomatoes = UnityEngine.Object.Instantiate(_tommatoes, _canVas);
@@ -1023,6 +1026,8 @@ namespace Avatar
             }
             if (target == null)
             {
+                // The tomato goes back to the pool unthrown.
+                tomatoes.SetActive(false);
                 playTomatoState[seatIndex] = false;
                 DebugMgr.Instance.Log("Tomato Target Pos Is Null", "AVATAR");
                 return;

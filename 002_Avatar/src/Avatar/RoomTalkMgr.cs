@@ -253,11 +253,11 @@ namespace Avatar
                             }
                             else if (timer >= 1)
                             {
-                                // After one second the window is meant to shift left by one, but
-                                // slot 2 is read from the already overwritten slot 0.
+                                // After one second the window shifts left by one and the newest
+                                // slot, like the silent second, is 0.
                                 tempvalue[0] = tempvalue[1];
                                 tempvalue[1] = tempvalue[2];
-                                tempvalue[2] = tempvalue[0];
+                                tempvalue[2] = 0;
                             }
                         }
                     }

@@ -109,10 +109,15 @@ public class SceneMgr : Singleton<SceneMgr>
     {
 
         Scene targetScene = SceneManager.GetSceneByName(sceneName);
-        // Loads the bundle only when no scene with this name is found. Otherwise the scene load
-        // starts with the bundle already in memory.
-        if (!targetScene.IsValid())
+        // Loads the bundle when no scene with this name is found, or when no bundle is held (Main's
+        // is unloaded once loaded). Otherwise the scene load starts with the bundle already in
+        // memory. An earlier scene's bundle is unloaded first, so it does not stay in memory.
+        if (!targetScene.IsValid() || _scene == null)
         {
+            if (_scene != null)
+            {
+                _scene.Unload(false);
+            }
             _scene = AssetBundle.LoadFromFile(FileUtils.GetInstance().GetUpdatePath() + "/assetbundles/" + sceneAssetBundleName);
 
         }
@@ -130,6 +135,7 @@ public class SceneMgr : Singleton<SceneMgr>
                 // Unload(false) frees the bundle but keeps objects already built from it, so the
                 // new Main scene stays intact.
                 _scene.Unload(false);
+                _scene = null;
                 EventMgr.GetInstance().Emit(EventConst.mainSceneLoadCompleted,null);
                 break;
             default:

@@ -280,7 +280,8 @@ namespace Avatar
             SkeletonGraphic seatSpineRoot = roleNodeObj._seatSpineRoot;
             string meterialName = resName + "_Material";
             // Names waiting to load go into a FIFO queue, and each callback takes the head; this
-            // assumes loads finish in the order they were asked for.
+            // assumes loads finish in the order they were asked for. A cached name leaves the
+            // queue at once from its tail, where it was just added.
             _materialNameLst.Add(meterialName);
             // Cleared first so a half-swapped graphic is never drawn with one old and one new
             // asset; IEPlayCPEff waits until both are set.
@@ -290,7 +291,7 @@ namespace Avatar
             {
                 seatSpineRoot.material = material;
                 _recordsSeatEffDataDic[index]++;
-                _materialNameLst.RemoveAt(0);
+                _materialNameLst.RemoveAt(_materialNameLst.Count - 1);
             }
             else
             {
@@ -309,13 +310,18 @@ namespace Avatar
                         }
 
                         _materialNameLst.RemoveAt(0);
+                        // A seat whose effect changed or stopped since this request keeps only the
+                        // cache entry.
+                        if (_curIndexCPEff[index] != useid) return;
                         seatSpineRoot.material = _obj;
                         _recordsSeatEffDataDic[index]++;
                         CheckPlaySeatSpineEff(index, roleNodeObj);
                     }
                     else
                     {
-                        // A failed load resets the seat's count, so this request never plays.
+                        // A failed load leaves the queue too and resets the seat's count, so this
+                        // request never plays.
+                        _materialNameLst.RemoveAt(0);
                         _recordsSeatEffDataDic[index] = 0;
                         Singleton<DebugMgr>.Instance.Log("meterialName is Null " + meterialName, "AVATAR");
                     }
@@ -328,7 +334,7 @@ namespace Avatar
             {
                 seatSpineRoot.skeletonDataAsset = skeletonDataAsset;
                 _recordsSeatEffDataDic[index]++;
-                _dataAssetNameLst.RemoveAt(0);
+                _dataAssetNameLst.RemoveAt(_dataAssetNameLst.Count - 1);
             }
             else
             {
@@ -348,12 +354,14 @@ namespace Avatar
                             }
 
                             _dataAssetNameLst.RemoveAt(0);
+                            if (_curIndexCPEff[index] != useid) return;
                             seatSpineRoot.skeletonDataAsset = _obj;
                             _recordsSeatEffDataDic[index]++;
                             CheckPlaySeatSpineEff(index, roleNodeObj);
                         }
                         else
                         {
+                            _dataAssetNameLst.RemoveAt(0);
                             _recordsSeatEffDataDic[index] = 0;
                             Singleton<DebugMgr>.Instance.Log("dataAssetName is Null " + dataAssetName, "AVATAR");
                         }

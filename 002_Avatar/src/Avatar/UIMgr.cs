@@ -67,8 +67,9 @@ namespace Avatar
             RemoveEventListener();
             AddEventListener();
 
-            // Registered on every camera render. Dispose unregisters it, and without that the pass
-            // would keep being queued after teardown.
+            // Registered on every camera render, once however often Init runs. Dispose unregisters
+            // it, and without that the pass would keep being queued after teardown.
+            RenderPipelineManager.beginCameraRendering -= RenderTransparentObj;
             RenderPipelineManager.beginCameraRendering += RenderTransparentObj;
         }
 
@@ -336,6 +337,8 @@ namespace Avatar
                 {
                     Singleton<AssetBundleMgr>.Instance.LoadResAsync<Sprite>("texture/background2", "background2", (Sprite _obj) =>
                     {
+                        // As on success, nothing is set or called without an image.
+                        if (Image == null) return;
                         Image.sprite = _obj;
                         if (setSize)
                         {
@@ -350,6 +353,7 @@ namespace Avatar
                 Singleton<MelderixMgr>.Instance.SendNativeMessage("dummy_default_error", jsdata);
                 Singleton<DebugMgr>.Instance.Log("SetImageByUser Load error= " + uwr.error + " load path = " + url,DebugMgr.DebugType.AVATAR);
             }
+            uwr.Dispose();
         }
         #endregion
 

@@ -31,6 +31,7 @@ namespace Avatar
             if (_videoPlayer != null)
             {
                 _videoPlayer.prepareCompleted += OnVideoPrepared;
+                _videoPlayer.errorReceived += OnVideoError;
                 _videoPlayer.targetCamera = Camera.main;
             }
         }
@@ -93,6 +94,13 @@ namespace Avatar
             CoroutineHelper.instance.DoFunc("DelayCloseBackgroundImage", DelayCloseBackgroundImage(), false);
         }
 
+        private void OnVideoError(VideoPlayer source, string message)
+        {
+            DebugMgr.Instance.Log("OnVideoError " + message, "AVATAR");
+            // A failed prepare ends the pending one too, so the next PlayVideo is accepted.
+            _videoReady = true;
+        }
+
         private IEnumerator DelayCloseBackgroundImage()
         {
             yield return new WaitForSeconds(0.5f);
@@ -105,6 +113,7 @@ namespace Avatar
             {
                 // Unsubscribe so a disposed manager no longer receives prepare events.
                 _videoPlayer.prepareCompleted -= OnVideoPrepared;
+                _videoPlayer.errorReceived -= OnVideoError;
             }
         }
     }
