@@ -237,9 +237,10 @@ namespace MELDERIX
             LoginAPI loginAPI = new LoginAPI();
             NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Login"), loginAPI, (object _object) =>
             {
+                uint resultCode = ((LoginReply)_object).resultCode;
                 // Result 100100 triggers a resend, up to three failures in all; after the third,
                 // and on any other failure, the callback gets the result code as its error.
-                if (((LoginReply)_object).resultCode == 100100)
+                if (resultCode == 100100)
                 {
                     loginFailNum++;
                     //发生3次 UID不存在，放弃
@@ -249,14 +250,14 @@ namespace MELDERIX
                         return;
                     }
                 }
-                DebugTool.Log("MELDERIX.PlayerManager.SendLogin resultCode:" + ((LoginReply)_object).resultCode);
+                DebugTool.Log("MELDERIX.PlayerManager.SendLogin resultCode:" + resultCode);
                 if (loginCallback != null)
                 {
                     LoginResult callResult = new LoginResult();
-                    if (((LoginReply)_object).resultCode != 0)
+                    if (resultCode != 0)
                     {
                         JsonData resultData = new JsonData();
-                        resultData["resultCode"] = (long)((LoginReply)_object).resultCode;
+                        resultData["resultCode"] = (long)resultCode;
                         callResult.Error = resultData.ToJson();
                     }
                     loginCallback(callResult);

@@ -796,20 +796,26 @@ namespace Avatar {
                 return;
             }
 
-            // A missing material falls back to the part's default once; when that is missing too, the
-            // change only ends.
             Singleton<AssetBundleMgr>.Instance.LoadPartsAsync(partName, partName, mat => {
                 if (mat == null) {
-                    if (!partName.Equals(GetDefualtData(part))) {
-                        ChangePartStraight(part, GetDefualtData(part), colorMap);
-                    } else {
-                        ApplyHideSet();
-                    }
+                    ChangePartToDefault(part, partName, colorMap);
                 } else {
                     CacheClothesMat(mat);
                     ApplyChange2Avatar(part, partName, partObject, mat, colorMap);
                 }
             });
+        }
+
+        /// <summary>
+        /// A missing material or mesh falls back to the part's default once; when that is missing
+        /// too, the change only ends.
+        /// </summary>
+        private void ChangePartToDefault(UserData.Part part, string partName, Dictionary<UserData.ColorKeyEnum, string> colorMap) {
+            if (!partName.Equals(GetDefualtData(part))) {
+                ChangePartStraight(part, GetDefualtData(part), colorMap);
+            } else {
+                ApplyHideSet();
+            }
         }
 
         private void ApplyChange2Avatar(UserData.Part part, string partName, GameObject partObject, Material cacheMatObj,
@@ -831,18 +837,13 @@ namespace Avatar {
             meshName = ChangeSpecificWingMesh(meshName);
 
             string meshAssetBundleName = nameArr[0];
-            // A missing mesh falls back to changing the slot to the part's default once, as a missing
-            // material does.
+            // A missing mesh changes the slot to the part's default, as a missing material does.
             Singleton<AssetBundleMgr>.Instance.LoadMeshAsync(meshAssetBundleName, meshName, obj => {
                 if (obj != null) {
                     ChangePartStraightSync(obj, partObject, part, partName, cacheMatObj, true, colorMap);
                 } else {
                     Singleton<DebugMgr>.Instance.Log(string.Format("LoadMeshAsync 2: part {0} {1} {2} mat is null", part, partName, partName), "AVATAR");
-                    if (!partName.Equals(GetDefualtData(part))) {
-                        ChangePartStraight(part, GetDefualtData(part), colorMap);
-                    } else {
-                        ApplyHideSet();
-                    }
+                    ChangePartToDefault(part, partName, colorMap);
                 }
             });
         }

@@ -101,8 +101,6 @@ namespace Avatar
 
         private JsonData _red_team;
         private JsonData _blud_team;
-        private string _redTeamJson;
-        private string _bludTeamJson;
 
         private float _avatarNum = 0;
 
@@ -1047,9 +1045,7 @@ namespace Avatar
         {
             _psStartBg.SetActive(true);
             _red_team = jsondata["red_team"];
-            _redTeamJson = _red_team.ToJson();
             _blud_team = jsondata["blue_team"];
-            _bludTeamJson = _blud_team.ToJson();
 
 
 
