@@ -8,6 +8,8 @@ namespace Game.Tests
 {
     public class SceneTests : TempFiles
     {
+        private const string User = "{\"hairstyle\":\"m_hairstyle_1_00\",\"suit\":\"n_suit_empty\",\"top\":\"n_top_1_00\",\"bottom\":\"n_bottom_1_00\",\"shoe\":\"n_shoe_1_00\",\"beard\":\"n_beard_1_00\",\"body\":\"n_body_1\",\"skin_color_values\":[\"#F8CFC7\"],\"eye_type\":\"eye_1\",\"mouth_type\":\"mouth_1\",\"nose_type\":\"nose_1\",\"face_type\":\"face_1\",\"pose\":\"n_idle_1\"}";
+
         private static string Scene(string scene, string debug = "0") =>
             "dummy_scene {\"is_net_debug\":\"" + debug + "\",\"version_x_code\":\"10700\",\"scene\":\"" + scene + "\",\"user_id\":\"1001\"}\n";
 
@@ -62,11 +64,20 @@ namespace Game.Tests
             foreach (string name in new[] { "Stage", "Hall" })
                 File.WriteAllText(Path.Combine(first.Persistent, "update", "assetbundles", "scene", name.ToLower()), "{\"scenes\":{\"" + name + "\":[{\"name\":\"" + name + " Camera\"}]}}");
             string Load(string name) => "loadsceneasyn {\"sceneName\":\"" + name + "\",\"sceneAssetBundleName\":\"scene/" + name.ToLower() + "\"}\nwait 1\n";
-            // Main again (its bundle was unloaded once loaded), then Stage after Hall: each reloads its bundle.
-            var run = HostRun.Start(Scene("3") + "wait 1\n" + Load("Main") + Load("Stage") + Load("Hall") + Load("Stage") + "dump\n" + Load("Missing") + "quit\n", first.Persistent);
-            Assert.Equal(2, run.SentState("dummy_get_preload_info").Count);
-            Assert.Equal(new[] { "+ CoroutineHelper [CoroutineRunner]", "+ Stage Camera" }, run.Lines.Where(l => l.StartsWith("+ ") || l.StartsWith("- ")));
-            Assert.Contains("scene/missing", run.SentState("dummy_default_error").First());
+            // The loaded Main again is refused (its bundle was released once it was up), so one view builds one avatar and its
+            // hidden backup; then Stage after Hall reloads its bundle, and Stage again after a missing bundle.
+            string user = "user_dummy_info {\"user_dummy_info\":" + User + "}\nwait 1.5\ndump\n";
+            var run = HostRun.Start(Scene("1") + "wait 1.5\n" + Load("Main") + user + Load("Stage") + Load("Hall") + Load("Stage") + Load("Missing") + Load("Stage") + "dump\nquit\n", first.Persistent);
+            Assert.Single(run.SentState("dummy_get_preload_info"));
+            Assert.Single(run.SentState("notifyGameLoadCompleted"));
+            var roots = run.Lines.Where(l => l.StartsWith("+ ") || l.StartsWith("- ")).ToList();
+            int second = roots.LastIndexOf("+ CoroutineHelper [CoroutineRunner]");
+            Assert.Equal(new[] { "+ avatar", "- avatar" }, roots.Take(second).Where(l => l.EndsWith(" avatar")));
+            Assert.Equal(new[] { "+ CoroutineHelper [CoroutineRunner]", "+ Stage Camera" }, roots.Skip(second).Where(l => !l.EndsWith(" avatar")));
+            var errors = run.SentState("dummy_default_error");
+            Assert.Contains("Scene 'Main' couldn't be loaded", errors.First());
+            Assert.Single(errors, e => e.Contains("scene/missing"));
+            Assert.DoesNotContain(errors, e => e.Contains("Scene 'Stage'"));
         }
 
         [Fact]
@@ -118,8 +129,7 @@ namespace Game.Tests
         [Fact]
         public void ScreenshotWritesABlankPictureOfTheViewSize()
         {
-            const string user = "{\"hairstyle\":\"m_hairstyle_1_00\",\"suit\":\"n_suit_empty\",\"top\":\"n_top_1_00\",\"bottom\":\"n_bottom_1_00\",\"shoe\":\"n_shoe_1_00\",\"body\":\"n_body_1\",\"skin_color_values\":[\"#F8CFC7\"],\"eye_type\":\"eye_1\",\"mouth_type\":\"mouth_1\",\"nose_type\":\"nose_1\",\"face_type\":\"face_1\",\"pose\":\"n_idle_1\"}";
-            var run = HostRun.Start(Scene("1") + "wait 1\nuser_dummy_info {\"user_dummy_info\":" + user + "}\nwait 1\nscreen_shot_file_path {}\nwait 1\nquit\n");
+            var run = HostRun.Start(Scene("1") + "wait 1\nuser_dummy_info {\"user_dummy_info\":" + User + "}\nwait 1\nscreen_shot_file_path {}\nwait 1\nquit\n");
             string path = Path.Combine(run.Persistent, "screenshot.png");
             Assert.Contains("{\"file_path\":\"" + path + "\"}", run.SentState("screen_shot_file_path"));
             byte[] png = File.ReadAllBytes(path);

@@ -109,10 +109,13 @@ public class SceneMgr : Singleton<SceneMgr>
     {
 
         Scene targetScene = SceneManager.GetSceneByName(sceneName);
-        // Loads the bundle when no scene with this name is found, or when no bundle is held (Main's
-        // is unloaded once loaded). Otherwise the scene load starts with the bundle already in
-        // memory. An earlier scene's bundle is unloaded first, so it does not stay in memory.
-        if (!targetScene.IsValid() || _scene == null)
+        // Loads the bundle when no scene with this name is found, or when the loaded scene is asked
+        // for again and its bundle is no longer held (a failed load releases the one before it).
+        // Otherwise the scene load starts with the bundle already in memory. Main is not reloaded:
+        // its bundle is released once it is up and its completion starts the views, so a load of
+        // the loaded Main is refused (reported as error 500). An earlier scene's bundle is unloaded
+        // first, so it does not stay in memory.
+        if (!targetScene.IsValid() || (_scene == null && sceneName != _mainSceneName))
         {
             if (_scene != null)
             {
