@@ -265,7 +265,7 @@ namespace MELDERIX
                     {
                         containsSelf = true;
                     }
-                    RestSdkStatus(curPlayer.playerId, curPlayer.teamId);
+                    ResetSdkStatus(curPlayer.playerId, curPlayer.teamId);
                 }
             }
             // After the clear, the dictionary holds exactly the server's players. Any locally kept
@@ -294,7 +294,7 @@ namespace MELDERIX
             // not-playing, not-ready, not-in status for self.
             if (!containsSelf)
             {
-                RestSdkStatus(selfData.playerId);
+                ResetSdkStatus(selfData.playerId);
             }
 
             // 发消息通知游戏 设置房主
@@ -312,9 +312,9 @@ namespace MELDERIX
         /// 将玩家状态重置
         /// </summary>
         /// <param name="playerId"></param>
-        public void RestSdkStatus(string playerId, int teamId = 1)
+        public void ResetSdkStatus(string playerId, int teamId = 1)
         {
-            DebugTool.Log("MELDERIX.BasePlayerManager.RestSdkStatus ...1");
+            DebugTool.Log("MELDERIX.BasePlayerManager.ResetSdkStatus ...1");
 
             var data = new JsonData();
             data["isPlaying"] = false;

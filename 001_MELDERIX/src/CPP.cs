@@ -59,7 +59,7 @@ namespace MELDERIX
             get { return sdkInfo; }
         }
 
-        private string GmePath
+        private string GamePath
         {
             get { return gamePath; }
         }
@@ -159,7 +159,7 @@ namespace MELDERIX
             // later init overwrites the entries instead of failing on duplicates.
             Const.Init();
             DebugTool.Log("MELDERIX.CPP.InitEx begin...1111");
-            ILRuntime_common.Initlize();
+            ILRuntime_common.Initialize();
             DebugTool.Log("MELDERIX.CPP.InitEx pb init finish！");
             // Managers are created only when absent, so a second init keeps the existing player,
             // audio and UI objects.

@@ -34,13 +34,13 @@ namespace MELDERIX
             }
         }
 
-        public static void Brocast(string _event, params object[] _params)
+        public static void Broadcast(string _event, params object[] _params)
         {
             // Broadcasting an event nobody has registered is logged as an error, not ignored
             // silently.
             if (!eventListeners.Keys.Contains(_event))
             {
-                DebugTool.LogError("MELDERIX.EventDispatcher.Brocast not found event:" + _event);
+                DebugTool.LogError("MELDERIX.EventDispatcher.Broadcast not found event:" + _event);
                 return;
             }
             // Count is read on each pass, so handlers added during a broadcast also run; removing
@@ -54,7 +54,7 @@ namespace MELDERIX
         public static void Dispose()
         {
             EventDispatcher.eventListeners.Clear();
-            // After Dispose, AddListener builds a new table, but RemoveListener and Brocast throw
+            // After Dispose, AddListener builds a new table, but RemoveListener and Broadcast throw
             // until AddListener has been called.
             EventDispatcher.eventListeners = null;
         }

@@ -14,12 +14,12 @@ namespace MELDERIX
         /// <summary>
         /// Timeout in seconds, passed through to the request builder.
         /// </summary>
-        const int DEFAUL_TIMEOUT = 5;
+        const int DEFAULT_TIMEOUT = 5;
         /// <summary>
         /// async void: exceptions are not observable by the caller, and completion is signalled
         /// only through the callback.
         /// </summary>
-        public static async void Post(string url, string body, Action<UnityWebRequest> callBack, int timeOut = DEFAUL_TIMEOUT)
+        public static async void Post(string url, string body, Action<UnityWebRequest> callBack, int timeOut = DEFAULT_TIMEOUT)
         {
             var www = MelderixSocket.HttpPost(url, body, timeOut);
             www.SendWebRequest();
@@ -41,7 +41,7 @@ namespace MELDERIX
             }
         }
 
-        public static async void Get(string url, DownloadHandler downloadHandler, Action<UnityWebRequest> callBack, int timeOut = DEFAUL_TIMEOUT)
+        public static async void Get(string url, DownloadHandler downloadHandler, Action<UnityWebRequest> callBack, int timeOut = DEFAULT_TIMEOUT)
         {
             var www = MelderixSocket.HttpGet(url, timeOut);
             // A custom handler replaces the default one, for example for texture or file

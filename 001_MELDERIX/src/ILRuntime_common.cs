@@ -2,7 +2,7 @@
  * Registers every MELDERIX message and data type with ProtoBuf.PType under its namespace-qualified
  * name, logs before and after, and returns early if a previous call already did the registration.
  * DebugTool filters Unity console output by one static level that every caller shares; that level
- * is 0, and so silent, until SetLogLevel is called. HotFixBindingVar has one static method, hhhhh,
+ * is 0, and so silent, until SetLogLevel is called. HotFixBindingVar has one static method, KeepBindings,
  * that calls many Unity, DOTween, TextMesh Pro, profiling and collection APIs with concrete
  * argument types. Its instance fields create Mirror SyncVar and generic collections over a fixed
  * set of eleven element types. ChatMsg is a plain record that serves as the element type of one of
@@ -11,7 +11,7 @@
 using System;
 
 /// <summary>
-/// Holds public fields only, with no behaviour; hhhhh uses it as the element type of a Stack.
+/// Holds public fields only, with no behaviour; KeepBindings uses it as the element type of a Stack.
 /// </summary>
 public class ChatMsg{
 	public string msg;
@@ -24,8 +24,8 @@ public class ILRuntime_common{
 	/// Safe to call more than once: the second and later calls return as soon as the first
 	/// registered type is found.
 	/// </summary>
-	public static void Initlize(){
-		MELDERIX.DebugTool.Log ("MELDERIX.CPP.InitEx begin...Initlize");
+	public static void Initialize(){
+		MELDERIX.DebugTool.Log ("MELDERIX.CPP.InitEx begin...Initialize");
 		// MELDERIX.AuthAPI is registered first below, so finding it means an earlier call already
 		// ran. If FindType throws, the empty catch swallows the exception and registration goes
 		// ahead as if nothing were registered.
@@ -106,7 +106,7 @@ ProtoBuf.PType.RegisterType("MELDERIX.NftData",typeof(MELDERIX.NftData));
 ProtoBuf.PType.RegisterType("MELDERIX.NftPayload",typeof(MELDERIX.NftPayload)); 
 
 // Like the opening message, this only reaches the console when the log level is 2 or higher.
-MELDERIX.DebugTool.Log ("MELDERIX.CPP.InitEx begin...Initlize__1111");
+MELDERIX.DebugTool.Log ("MELDERIX.CPP.InitEx begin...Initialize__1111");
 }
 }
 
@@ -171,7 +171,7 @@ public class HotFixBindingVar{
  /// Runs top to bottom as one sequence of calls with no branches. Each call's arguments pick a
  /// specific overload or generic instantiation.
  /// </summary>
- public static void hhhhh(){
+ public static void KeepBindings(){
 // Loads an asset bundle from an empty byte array, then reads the manifest's bundle list and the
 // dependencies of the bundle named by the empty string.
 var xxx=AssetBundle.LoadFromMemory(new byte[]{});

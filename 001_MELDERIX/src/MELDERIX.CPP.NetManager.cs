@@ -18,7 +18,7 @@ namespace MELDERIX
         // 已发送协议的序列号
         int req;
         //心跳间隔ID
-        Timer heartBeatInterverId;
+        Timer heartBeatIntervalId;
         //心跳超时ID
         Timer heartBeatTimeoutId;
         /// <summary>
@@ -156,7 +156,7 @@ namespace MELDERIX
                 else
                 {
                     //后台主动推的消息，因为没有请求，所以没有callBack,通过通知的方式分发下去
-                    EventDispatcher.Brocast(cmdName, new object[] { decodeMsg });
+                    EventDispatcher.Broadcast(cmdName, new object[] { decodeMsg });
                 }
             }
         }
@@ -216,13 +216,13 @@ namespace MELDERIX
         /// </summary>
         public void heartbeat()
         {
-            if (heartBeatInterverId == null)
+            if (heartBeatIntervalId == null)
             {
-                heartBeatInterverId = new Timer();
-                heartBeatInterverId.AutoReset = false;
-                heartBeatInterverId.Elapsed += heartBeatFun;
+                heartBeatIntervalId = new Timer();
+                heartBeatIntervalId.AutoReset = false;
+                heartBeatIntervalId.Elapsed += heartBeatFun;
             }
-            heartBeatInterverId.Stop();
+            heartBeatIntervalId.Stop();
 
             if (heartBeatTimeoutId == null)
             {
@@ -233,8 +233,8 @@ namespace MELDERIX
             heartBeatTimeoutId.Stop();
 
 
-            heartBeatInterverId.Interval = heartBeatTimeout;
-            heartBeatInterverId.Start();
+            heartBeatIntervalId.Interval = heartBeatTimeout;
+            heartBeatIntervalId.Start();
         }
 
         /// <summary>
@@ -280,10 +280,10 @@ namespace MELDERIX
                 socket.Dispose();
                 RemoveEvents();
             }
-            if (heartBeatInterverId != null)
+            if (heartBeatIntervalId != null)
             {
-                heartBeatInterverId.Stop();
-                heartBeatInterverId = null;
+                heartBeatIntervalId.Stop();
+                heartBeatIntervalId = null;
             }
             if (heartBeatTimeoutId != null)
             {

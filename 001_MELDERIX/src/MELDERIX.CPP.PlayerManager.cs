@@ -274,7 +274,7 @@ namespace MELDERIX
             DebugTool.Log("MELDERIX.PlayerManager.OnChangeSdkState status:" + status + "_data_:" + _data.ToJson());
             if ("app_common_game_add_ai_players" == status)
             {
-                RoomManger.ReqAddAIPlayers(_data);
+                RoomManager.ReqAddAIPlayers(_data);
             }
             else if ("app_common_self_in" == status)//请求加入游戏
             {
@@ -293,12 +293,12 @@ namespace MELDERIX
                     // Uses a callback parked by UI.OnJoin, if any, so the UI caller hears the SDK
                     // result.
                     CallResultDelegate<BaseCallResult> _callback = CPP.UI.GetCallBack("Join");
-                    RoomManger.Join(seatIndex, teamId, isRandom, _callback);
+                    RoomManager.Join(seatIndex, teamId, isRandom, _callback);
                 }
                 else
                 {
                     //离开房间
-                    RoomManger.Exit(null);
+                    RoomManager.Exit(null);
                 }
             }
             else if ("app_common_self_ready" == status)//请求准备
@@ -306,12 +306,12 @@ namespace MELDERIX
                 if (_data.Keys.Contains("isReady") && PlatformUtil.ToBoolean(_data["isReady"]))
                 {
                     //举手我要玩下一盘
-                    RoomManger.Ready(CPP.UI.GetCallBack("Ready"));
+                    RoomManager.Ready(CPP.UI.GetCallBack("Ready"));
                 }
                 else
                 {
                     //取消准备
-                    RoomManger.CancelReady(CPP.UI.GetCallBack("CancelReady"));
+                    RoomManager.CancelReady(CPP.UI.GetCallBack("CancelReady"));
                 }
             }
             else if ("app_common_self_captain" == status)//设置房主
@@ -324,7 +324,7 @@ namespace MELDERIX
                 {
                     seatIndex = p.seatIndex;
                 }
-                RoomManger.TransferCaptain(seatIndex);
+                RoomManager.TransferCaptain(seatIndex);
             }
             else if ("app_common_self_playing" == status)//开始游戏
             {
@@ -335,12 +335,12 @@ namespace MELDERIX
                     // Missing or null report fields become empty strings, as in UI.OnStart.
                     string reportGameInfoExtras = _data.Keys.Contains("reportGameInfoExtras") && _data["reportGameInfoExtras"] != null ? (string)_data["reportGameInfoExtras"] : "";
                     string reportGameInfoKey = _data.Keys.Contains("reportGameInfoKey")&& _data["reportGameInfoKey"]!=null ? (string)_data["reportGameInfoKey"] : "";
-                    RoomManger.GameStart(reportGameInfoExtras, reportGameInfoKey, _callback);
+                    RoomManager.GameStart(reportGameInfoExtras, reportGameInfoKey, _callback);
                 }
                 else
                 {
                     //过程中不允许离开
-                    RoomManger.Escape(null);
+                    RoomManager.Escape(null);
                 }
             }
             else if ("app_common_self_kick" == status)//移除玩家队伍
@@ -352,16 +352,16 @@ namespace MELDERIX
                 {
                     seatIndex = p.seatIndex;
                 }
-                RoomManger.Kickout(seatIndex);
+                RoomManager.Kickout(seatIndex);
             }
             else if ("app_common_self_end" == status)//解散队伍
             {
-                RoomManger.Disband();
+                RoomManager.Disband();
             }
             else if ("app_common_game_reconnect" == status)//重连成功
             {
                 //通知cpp侧
-                EventDispatcher.Brocast("app_common_game_reconnect", new object[] { "" });
+                EventDispatcher.Broadcast("app_common_game_reconnect", new object[] { "" });
             }
         }
     }

@@ -4,7 +4,7 @@ using LitJson;
 namespace MELDERIX
 {
     /// <summary>
-    /// Routes room actions from the host UI to RoomManger; callbacks are parked in callBackMap by
+    /// Routes room actions from the host UI to RoomManager; callbacks are parked in callBackMap by
     /// action name while the base class decides whether it handles the action itself.
     /// </summary>
     class UI : BaseUI
@@ -30,7 +30,7 @@ namespace MELDERIX
                 //删除回调
                 callBackMap.Remove("CancelReady");
                 //调用SDK方法
-                RoomManger.CancelReady(callback);
+                RoomManager.CancelReady(callback);
             }
             // Always false, whichever path handled the request.
             return false;
@@ -50,7 +50,7 @@ namespace MELDERIX
                 //删除回调
                 callBackMap.Remove("Join");
                 //调用SDK方法
-                RoomManger.Join(-1, 1, 0, callback);
+                RoomManager.Join(-1, 1, 0, callback);
             }
             return false;
         }
@@ -67,7 +67,7 @@ namespace MELDERIX
                 //删除回调
                 callBackMap.Remove("Ready");
                 //调用SDK方法
-                RoomManger.Ready(callback);
+                RoomManager.Ready(callback);
             }
             return false;
         }
@@ -99,7 +99,7 @@ namespace MELDERIX
             if (mySelfData == null)
             {
                 // No own data means no ready to cancel, so the room is left directly.
-                RoomManger.Exit(callback);
+                RoomManager.Exit(callback);
                 return;
             }
 
@@ -108,19 +108,19 @@ namespace MELDERIX
             if (mySelfData.state == 0)
             {
                 //退出房间
-                RoomManger.Exit(callback);
+                RoomManager.Exit(callback);
             }
             else
             {
                 //退出准备
-                RoomManger.CancelReady((BaseCallResult result) =>
+                RoomManager.CancelReady((BaseCallResult result) =>
                 {
                     // Exit is sent only after CancelReady succeeds; on failure the caller gets the
                     // same result code and no exit is attempted.
                     if (result.resultCode == 0)
                     {
                         //退出房间
-                        RoomManger.Exit(callback);
+                        RoomManager.Exit(callback);
                     }
                     else if (callback != null)
                     {
@@ -147,7 +147,7 @@ namespace MELDERIX
                 //删除回调
                 callBackMap.Remove("Start");
                 //调用SDK方法
-                RoomManger.GameStart("", "", callback);
+                RoomManager.GameStart("", "", callback);
             }
             // Always false, whichever path handled the request.
             return false;
@@ -166,11 +166,11 @@ namespace MELDERIX
             // joining at that seat; zero or less reports success at once with no request sent.
             if (result == 1)
             {
-                RoomManger.ChangeSeat(seatIndex, callback);
+                RoomManager.ChangeSeat(seatIndex, callback);
             }
             else if (result > 0)
             {
-                RoomManger.Join(seatIndex, 1, 0, callback);
+                RoomManager.Join(seatIndex, 1, 0, callback);
             }
             else
             {
@@ -239,13 +239,13 @@ namespace MELDERIX
         //@param seatIndex 座位ID
         public void Kickout(int seatIndex = 1, CallResultDelegate<BaseCallResult> callBack = null)
         {
-            RoomManger.Kickout(seatIndex, callBack);
+            RoomManager.Kickout(seatIndex, callBack);
         }
 
         //解散队伍
         public void Disband(CallResultDelegate<BaseCallResult> callBack = null)
         {
-            RoomManger.Disband(callBack);
+            RoomManager.Disband(callBack);
         }
 
         /// <summary>

@@ -33,34 +33,34 @@ namespace MELDERIX
         public void onNotifyNetStatus(string dataJson)
         {
             DebugTool.Log("MELDERIX.MelderixMGSDKBridge.onNotifyNetStatus dataJson = " + dataJson);
-            EventDispatcher.Brocast(BaseConst.Event.Sdk.CHANGE_NET_STATUS, JsonMapper.ToObject(dataJson));
+            EventDispatcher.Broadcast(BaseConst.Event.Sdk.CHANGE_NET_STATUS, JsonMapper.ToObject(dataJson));
         }
 
         public void onUpdateCode(string dataJson)
         {
             DebugTool.Log("MELDERIX.MelderixMGSDKBridge.onUpdateCode dataJson = " + dataJson);
-            EventDispatcher.Brocast(BaseConst.Event.Sdk.UPDATE_SDK_LOGIN_CODE, JsonMapper.ToObject(dataJson));
+            EventDispatcher.Broadcast(BaseConst.Event.Sdk.UPDATE_SDK_LOGIN_CODE, JsonMapper.ToObject(dataJson));
         }
 
         public void onChangeState(string state, string dataJson)
         {
             DebugTool.Log("MELDERIX.MelderixMGSDKBridge.onStateChange dataJson = " + dataJson);
-            EventDispatcher.Brocast(BaseConst.Event.Sdk.NTF_STATE_CHANGE, state, JsonMapper.ToObject(dataJson));
+            EventDispatcher.Broadcast(BaseConst.Event.Sdk.NTF_STATE_CHANGE, state, JsonMapper.ToObject(dataJson));
         }
         public void onNotifyDestroyGame(string dataJson)
         {
             DebugTool.Log("MELDERIX.MelderixMGSDKBridge.onNotifyDestroyGame dataJson = " + dataJson);
-            EventDispatcher.Brocast(BaseConst.Event.Sdk.DESTROY_GAME, JsonMapper.ToObject(dataJson));
+            EventDispatcher.Broadcast(BaseConst.Event.Sdk.DESTROY_GAME, JsonMapper.ToObject(dataJson));
         }
         public void onPauseGame(string dataJson)
         {
             DebugTool.Log("MELDERIX.MelderixMGSDKBridge.onPauseGame dataJson = " + dataJson);
-            EventDispatcher.Brocast(BaseConst.Event.Sdk.PAUSE_GAME, JsonMapper.ToObject(dataJson));
+            EventDispatcher.Broadcast(BaseConst.Event.Sdk.PAUSE_GAME, JsonMapper.ToObject(dataJson));
         }
         public void onResumeGame(string dataJson)
         {
             DebugTool.Log("MELDERIX.MelderixMGSDKBridge.onResumeGame dataJson = " + dataJson);
-            EventDispatcher.Brocast(BaseConst.Event.Sdk.RESUME_GAME, JsonMapper.ToObject(dataJson));
+            EventDispatcher.Broadcast(BaseConst.Event.Sdk.RESUME_GAME, JsonMapper.ToObject(dataJson));
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace MELDERIX
                 JsonData result = new JsonData();
                 result["room_id"] = "123222222198";
                 result["code"] = "123";
-                EventDispatcher.Brocast(BaseConst.Event.Sdk.LOGIN_SUCCESS, result);
+                EventDispatcher.Broadcast(BaseConst.Event.Sdk.LOGIN_SUCCESS, result);
             }
         }
 
@@ -92,12 +92,12 @@ namespace MELDERIX
             if (isSuccess)
             {
                 JsonData response = JsonMapper.ToObject(dataJson);
-                EventDispatcher.Brocast(BaseConst.Event.Sdk.LOGIN_SUCCESS, response);
+                EventDispatcher.Broadcast(BaseConst.Event.Sdk.LOGIN_SUCCESS, response);
             }
             else
             {
                 JsonData response = JsonMapper.ToObject(dataJson);
-                EventDispatcher.Brocast(BaseConst.Event.Sdk.LOGIN_FAILE, response);
+                EventDispatcher.Broadcast(BaseConst.Event.Sdk.LOGIN_FAILE, response);
             }
         }
 
@@ -124,7 +124,7 @@ namespace MELDERIX
         public async Task<JsonData> GetSDKInfo()
         {
             string _response = null;
-            bool isGetSuccess = false;
+            bool isDone = false;
 
             DebugTool.Log("MELDERIX.MelderixMGSDKBridge.GetSDKInfo begin!");
             MelderixMGSDK.getSDKInfo((isSuccess, dataJson) => {
@@ -133,9 +133,9 @@ namespace MELDERIX
                     _response = dataJson;
                 }
                 // Set on failure too, so the loop ends either way.
-                isGetSuccess = true;
+                isDone = true;
             });
-            while (!isGetSuccess)
+            while (!isDone)
             {
                 await Task.Delay(100);
             }
@@ -240,7 +240,7 @@ namespace MELDERIX
         public async Task<JsonData> GetGameViewInfo()
         {
             string _response = null;
-            bool isGetSuccess = false;
+            bool isDone = false;
 
             MelderixMGSDK.getGameViewInfo((isSuccess, dataJson) => {
                 if (isSuccess)
@@ -251,10 +251,10 @@ namespace MELDERIX
                 {
                     DebugTool.LogError("MELDERIX.MelderixMGSDKBridge.GetGameViewInfo fail!");
                 }
-                isGetSuccess = true;
+                isDone = true;
 
             });
-            while (!isGetSuccess)
+            while (!isDone)
             {
                 await Task.Delay(100);
             }
@@ -287,16 +287,16 @@ namespace MELDERIX
         public async Task<JsonData> GetGameConfig()
         {
             string _response = null;
-            bool isGetSuccess = false;
+            bool isDone = false;
 
             MelderixMGSDK.getGameCfg((isSuccess, dataJson) => {
                 if (isSuccess)
                 {
                     _response = dataJson;
                 }
-                isGetSuccess = true;
+                isDone = true;
             });
-            while (!isGetSuccess)
+            while (!isDone)
             {
                 await Task.Delay(100);
             }

@@ -7,7 +7,7 @@ namespace MELDERIX
     /// Static entry points for room actions. Each sends one request, reports failures to the host
     /// app, then hands the raw result code to the optional callback.
     /// </summary>
-    class RoomManger
+    class RoomManager
     {
         /// <summary>
         /// 玩家加入游戏
@@ -63,10 +63,10 @@ namespace MELDERIX
         /// <param name="callBack"></param>
         public static void ChangeSeat(int seatIndex,CallResultDelegate<BaseCallResult> callBack = null)
         {
-            DebugTool.Log("MELDERIX.CPP.RoomManger.ChangeSeat 1..." + seatIndex);
+            DebugTool.Log("MELDERIX.CPP.RoomManager.ChangeSeat 1..." + seatIndex);
             ChangeSeatAPI req = new ChangeSeatAPI();
             req.seatIndex = seatIndex;
-            DebugTool.Log("MELDERIX.CPP.RoomManger.ChangeSeat 2..." + seatIndex);
+            DebugTool.Log("MELDERIX.CPP.RoomManager.ChangeSeat 2..." + seatIndex);
             NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.ChangeSeat"), req, (OnNotification1)((_object) =>
             {
                 ChangeSeatReply reply = (ChangeSeatReply)_object;
@@ -242,14 +242,14 @@ namespace MELDERIX
                     robotData.name = robotItem["name"].ToString();
                     robotData.avatar = robotItem["avatar"].ToString();
                     robotData.gender = robotItem["gender"].ToString();
-                    int lever = 1;
-                    // A missing or unparsable level keeps lever 1; the catch guards the lookup.
+                    int level = 1;
+                    // A missing or unparsable level keeps level 1; the catch guards the lookup.
                     try{
-                        if (!int.TryParse(robotItem["level"].ToString(), out lever)) lever = 1;
+                        if (!int.TryParse(robotItem["level"].ToString(), out level)) level = 1;
                     }catch(Exception){
 
                     }
-                    robotData.level = lever;
+                    robotData.level = level;
                     req.bots.Add(robotData);
                 }
                 req.isReady = isReady;
@@ -389,7 +389,7 @@ namespace MELDERIX
                     rsp.resultCode = reply.resultCode;
                     callBack(rsp);
                 }else{
-                    DebugTool.LogError("MELDERIX.RoomManger.Disband resultCode:" + reply.resultCode);
+                    DebugTool.LogError("MELDERIX.RoomManager.Disband resultCode:" + reply.resultCode);
                 }
                 return;
             }));

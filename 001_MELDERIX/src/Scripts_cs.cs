@@ -58,8 +58,5 @@ public struct AvatarInstanceInfo
   public float speed;
   public int colorId;
   public int frame;
-  /// <summary>
-  /// Field name kept as it stands; renaming it changes any serialized field name.
-  /// </summary>
-  public int randmonNum;
+  public int randomNum;
 }

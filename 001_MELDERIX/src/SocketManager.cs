@@ -41,7 +41,7 @@ namespace MELDERIX
 
         public void OnConnected(System.Object _object)
         {
-            EventDispatcher.Brocast(BaseConst.Event.SOCKET.CONNECT_SUC, "");
+            EventDispatcher.Broadcast(BaseConst.Event.SOCKET.CONNECT_SUC, "");
         }
 
         public void OnSocketClose(System.Object _object)
@@ -49,17 +49,17 @@ namespace MELDERIX
             // Dropping the reference makes the next Connect create a new socket instead of reusing
             // a closed one.
             socket = null;
-            EventDispatcher.Brocast(BaseConst.Event.SOCKET.DISCONNECT, "");
+            EventDispatcher.Broadcast(BaseConst.Event.SOCKET.DISCONNECT, "");
         }
 
         public void OnSocketError(System.Object error)
         {
-            EventDispatcher.Brocast(BaseConst.Event.SOCKET.SOCKET_ERROR, error);
+            EventDispatcher.Broadcast(BaseConst.Event.SOCKET.SOCKET_ERROR, error);
         }
 
         public void OnMessage(System.Object data)
         {
-            EventDispatcher.Brocast(BaseConst.Event.SOCKET.MESSAGE, data);
+            EventDispatcher.Broadcast(BaseConst.Event.SOCKET.MESSAGE, data);
         }
 
         public void CloseSocket()
