@@ -143,7 +143,6 @@ namespace MELDERIX
                     if (decodeMsg != null)
                     {
                         OnNotification1 fun = callBackMap[sn]._callBack;
-                        bool isMask = callBackMap[sn]._isMask;
                         if (fun != null)
                         {
                             fun(decodeMsg);

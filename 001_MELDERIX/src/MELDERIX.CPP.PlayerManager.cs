@@ -115,7 +115,7 @@ namespace MELDERIX
                 DateTime dt = now.ToUniversalTime();
                 // Ticks are 100 ns units, so dividing by 10,000,000 gives whole seconds since
                 // 1970.
-                long beginStamp = (long)(dt.Ticks - new DateTime(1970, 1, 1, 0, 0, 0, 0).Ticks) / 10000000;
+                long beginStamp = (dt.Ticks - new DateTime(1970, 1, 1, 0, 0, 0, 0).Ticks) / 10000000;
                 account = beginStamp.ToString();
             }
             string openId = "test_" + account;
@@ -200,7 +200,7 @@ namespace MELDERIX
                     {
                         // 105005 marks an expired code: the host is told through ExpireCode, and
                         // the caller gets the same error shape as other failures.
-                        if ((int)loginGameData["resultCode"] == 105005)
+                        if ((int)loginGameData["resultCode"] == CPP.Const.SERVER_RESULT_CODE.CODE_OVERDUE)
                         {
                             DebugTool.LogError("MELDERIX.PlayerManager.Login fail,resultCode:" + loginGameData["resultCode"] + " code overdue！");
                             MelderixMGSDKBridge.ExpireCode();
@@ -240,7 +240,7 @@ namespace MELDERIX
                 uint resultCode = ((LoginReply)_object).resultCode;
                 // Result 100100 triggers a resend, up to three failures in all; after the third,
                 // and on any other failure, the callback gets the result code as its error.
-                if (resultCode == 100100)
+                if (resultCode == CPP.Const.SERVER_RESULT_CODE.LOGIN_FAILE)
                 {
                     loginFailNum++;
                     //发生3次 UID不存在，放弃

@@ -170,7 +170,7 @@ namespace MELDERIX
         /// <summary>
         /// 玩家编号
         /// </summary>
-        [ProtoMember(1, IsRequired = false, Name="seatIndex", DataFormat = DataFormat.TwosComplement), DefaultValue((int)-1)]
+        [ProtoMember(1, IsRequired = false, Name="seatIndex", DataFormat = DataFormat.TwosComplement), DefaultValue(-1)]
         public int seatIndex
         {
             // Trace: new EnterAPI() has a null backing field and returns -1. After seatIndex = 3

@@ -26,7 +26,7 @@ namespace MELDERIX
             req.seatIndex = seatIndex;
             req.teamId = teamId;
             req.isSeatRandom = isSeatRandom;
-            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Enter"), req, (OnNotification1)((_object) =>
+            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Enter"), req, (_object) =>
             {
                 EnterReply reply = (EnterReply)_object;
                 // A nonzero resultCode means the join failed. Only failures are logged and pushed
@@ -53,7 +53,7 @@ namespace MELDERIX
                     callBack(rsp);
                 }
                 return;
-            }));
+            });
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace MELDERIX
             ChangeSeatAPI req = new ChangeSeatAPI();
             req.seatIndex = seatIndex;
             DebugTool.Log("MELDERIX.CPP.RoomManager.ChangeSeat 2..." + seatIndex);
-            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.ChangeSeat"), req, (OnNotification1)((_object) =>
+            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.ChangeSeat"), req, (_object) =>
             {
                 ChangeSeatReply reply = (ChangeSeatReply)_object;
                 // ChangeSeat sends no failure notice to the app; the callback is the only place
@@ -79,7 +79,7 @@ namespace MELDERIX
                     callBack(rsp);
                 }
                 return;
-            }));
+            });
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace MELDERIX
         public static void Exit(CallResultDelegate<BaseCallResult> callBack = null)
         {
             LeaveAPI req = new LeaveAPI();
-            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Leave"), req, (OnNotification1)((_object) =>
+            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Leave"), req, (_object) =>
             {
                 LeaveReply reply = (LeaveReply)_object;
                 // On a failed leave the app is told with isIn false, meaning the requested state
@@ -109,7 +109,7 @@ namespace MELDERIX
                     callBack(rsp);
                 }
                 return;
-            }));
+            });
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace MELDERIX
             // Ready and CancelReady share the Ready command; only isReady differs, 0 here and 1 in
             // Ready.
             req.isReady = 0;
-            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Ready"), req, (OnNotification1)((_object) =>
+            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Ready"), req, (_object) =>
             {
                 ReadyReply reply = (ReadyReply)_object;
                 if(reply.resultCode != 0)
@@ -143,7 +143,7 @@ namespace MELDERIX
                     callBack(rsp);
                 }
                 return;
-            }));
+            });
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace MELDERIX
         {
             ReadyAPI req = new ReadyAPI();
             req.isReady = 1;
-            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Ready"), req, (OnNotification1)((_object) =>
+            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Ready"), req, (_object) =>
             {
                 ReadyReply reply = (ReadyReply)_object;
                 if(reply.resultCode != 0)
@@ -173,7 +173,7 @@ namespace MELDERIX
                     callBack(rsp);
                 }
                 return;
-            }));
+            });
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace MELDERIX
             StartAPI req = new StartAPI();
             req.reportGameInfoExtras = reportGameInfoExtras;
             req.reportGameInfoKey = reportGameInfoKey;
-            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Start"), req, (OnNotification1)((_object) =>
+            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Start"), req, (_object) =>
             {
                 StartReply reply = (StartReply)_object;
                 // On a failed start the log records isPlaying false, the state actually held,
@@ -212,7 +212,7 @@ namespace MELDERIX
                     callBack(rsp);
                 }
                 return;
-            }));
+            });
             
         }
 
@@ -233,7 +233,7 @@ namespace MELDERIX
                     isReady = (int)data["isReady"];
                 }
                 JoinBotAPI req = new JoinBotAPI();
-                foreach (JsonData robotItem in (data["aiPlayers"] as JsonData))
+                foreach (JsonData robotItem in data["aiPlayers"])
                 {
                     var robotData = new Bot();
                     // userId, name, avatar and gender must be present on every bot entry, or the
@@ -255,7 +255,7 @@ namespace MELDERIX
                 req.isReady = isReady;
                 // The JoinBot reply is always forwarded to the app, success or not, together with
                 // whatever player ids came back.
-                NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.JoinBot"), req, (OnNotification1)((_object) =>
+                NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.JoinBot"), req, (_object) =>
                 {
                     JoinBotReply reply = (JoinBotReply)_object;
                     
@@ -272,7 +272,7 @@ namespace MELDERIX
                     MelderixMGSDKBridge.NotifyAppChangeGameStatus("mg_common_game_add_ai_players", result);
                     
                     return;
-                }));
+                });
             }
         }
 
@@ -284,7 +284,7 @@ namespace MELDERIX
         {
             ChangeCaptainAPI req = new ChangeCaptainAPI();
             req.seatIndex = seatIdx;
-            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.ChangeCaptain"), req, (OnNotification1)((_object) =>
+            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.ChangeCaptain"), req, (_object) =>
             {
                 ChangeCaptainReply reply = (ChangeCaptainReply)_object;
                 // On failure the app receives the captain id as currently known on the client, not
@@ -304,7 +304,7 @@ namespace MELDERIX
                     callBack(rsp);
                 }
                 return;
-            }));
+            });
         }
 
         /// <summary>
@@ -314,7 +314,7 @@ namespace MELDERIX
         public static void Escape(CallResultDelegate<BaseCallResult> callBack = null)
         {
             EscapeAPI req = new EscapeAPI();
-            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Escape"), req, (OnNotification1)((_object) =>
+            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Escape"), req, (_object) =>
             {
                 EscapeReply reply = (EscapeReply)_object;
                 if(reply.resultCode != 0)
@@ -333,7 +333,7 @@ namespace MELDERIX
                     callBack(rsp);
                 }
                 return;
-            }));
+            });
         }
 
         /// <summary>
@@ -345,7 +345,7 @@ namespace MELDERIX
             KickoutAPI req = new KickoutAPI();
             // The seat is sent unsigned; a negative index would wrap to a very large value.
             req.seatIndex = (uint)seatIndex;
-            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Kickout"), req, (OnNotification1)((_object) =>
+            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Kickout"), req, (_object) =>
             {
                 KickoutReply reply = (KickoutReply)_object;
                 if(reply.resultCode != 0)
@@ -366,7 +366,7 @@ namespace MELDERIX
                     callBack(rsp);
                 }
                 return;
-            }));
+            });
         }
 
         /// <summary>
@@ -375,7 +375,7 @@ namespace MELDERIX
         public static void Disband(CallResultDelegate<BaseCallResult> callBack = null)
         {
             DisbandAPI req = new DisbandAPI();
-            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Disband"), req, (OnNotification1)((_object) =>
+            NetManager.Instance.Request(NetManager.Instance.GetCmdId("MELDERIX.Disband"), req, (_object) =>
             {
                 DisbandReply reply = (DisbandReply)_object;
                 // A failed disband is logged only; the app gets no status notice.
@@ -392,7 +392,7 @@ namespace MELDERIX
                     DebugTool.LogError("MELDERIX.RoomManager.Disband resultCode:" + reply.resultCode);
                 }
                 return;
-            }));
+            });
         }
     }
 }

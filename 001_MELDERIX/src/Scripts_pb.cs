@@ -693,8 +693,7 @@ namespace MELDERIX.Util
 
       var memoryStream = new MemoryStream(msgBuf);
       // The result is object; callers cast it to the type named by protoName.
-      var o = ProtoBuf.Serializer.Deserialize(type, memoryStream);
-      return o;
+      return ProtoBuf.Serializer.Deserialize(type, memoryStream);
     }
 
     private static Type GetProto(string name)
