@@ -1,4 +1,4 @@
-// The SDK example: a game's side of 001_MELDERIX (CPP.Init, LoginGame, then room, buttons, sound, notices, lifecycle) against the stand-in login and game servers, printing every callback and every host notice.
+// The SDK example: a game's side of MELDERIX (CPP.Init, LoginGame, then room, buttons, sound, notices, lifecycle) against the stand-in login and game servers, printing every callback and every host notice.
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -1,4 +1,4 @@
-// The SDK layer (001_MELDERIX): one test a job on the SDK example's run, then the rules those jobs rest on, in process against the stand-in servers.
+// The SDK layer (MELDERIX): one test a job on the SDK example's run, then the rules those jobs rest on, in process against the stand-in servers.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
