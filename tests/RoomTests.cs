@@ -271,7 +271,7 @@ namespace Game.Tests
             Assert.True(Rule("PlayStandChatSpine", 5, 0, 40));
             Assert.True(Rule("PlayStandChatSpine", 0, 40, 5));
             Assert.False(Rule("PlayStandChatSpine", 0, 45, 5));
-            Assert.True(Rule("PlayStandLister", 5, 40, 0));
+            Assert.True(Rule("PlayStandListenSpine", 5, 40, 0));
             Assert.True(Rule("PlayChatListenSpine", 11, 20, 39));
             Assert.False(Rule("PlayChatListenSpine", 10, 20, 39));
             Assert.True(Rule("PlayStandGeneralTalkSpine", 51, 60, 70));

@@ -84,7 +84,7 @@ public class AnimMgr : Singleton<AnimMgr>
     }
 
     /** 判断当前播放的是姿态还是交互动作 **/
-    public bool CurAnimisPlaying(BaseAvatar avatar, int priority = (int)ANIM_PRIORITY.ANIM_POS)
+    public bool CurAnimIsPlaying(BaseAvatar avatar, int priority = (int)ANIM_PRIORITY.ANIM_POS)
     {
         // Returns false when the given priority outranks the current one; otherwise true when the
         // current clip is not an n_idle_ clip. Example: current priority 2 in a talk clip, asked
@@ -194,9 +194,9 @@ public class AnimMgr : Singleton<AnimMgr>
     }
 
     /** 延时播放动效 */
-    public void PlayAnimByTriggeDelay(BaseAvatar avatar, string trigger, float delaySecond = 1f, Action action = null)
+    public void PlayAnimByTriggerDelay(BaseAvatar avatar, string trigger, float delaySecond = 1f, Action action = null)
     {
-        avatar.PlayAnimByTriggeDelay(avatar, trigger, delaySecond, action);
+        avatar.PlayAnimByTriggerDelay(avatar, trigger, delaySecond, action);
     }
 
     /** 停止动画延时播放 **/

@@ -7,7 +7,7 @@ using Avatar;
 using UnityEngine;
 using UnityEngine.Networking;
 
-public class ArabicFixtUtil : Singleton<ArabicFixtUtil>
+public class ArabicFixUtil : Singleton<ArabicFixUtil>
 {
     public string GetArabicLag(string str)
     {

@@ -21,9 +21,9 @@ public class DoTweenMgr : Singleton<DoTweenMgr>
         });
     }
 
-    public void DoFade(Image img,float endvalue, float _distance)
+    public void DoFade(Image img,float endvalue, float duration)
     {
-        img.DOFade(endvalue, _distance);
+        img.DOFade(endvalue, duration);
     }
 
     public void DoLocalMove(Transform trs, Vector3 pos, float duration, System.Action func = null, Ease ease = Ease.Linear)
@@ -34,7 +34,7 @@ public class DoTweenMgr : Singleton<DoTweenMgr>
         });
     }
 
-    public void DoLocalScal(Transform trs,float endvalue,float duration, System.Action func = null)
+    public void DoLocalScale(Transform trs,float endvalue,float duration, System.Action func = null)
     {
         trs.DOScale(endvalue, duration).OnComplete(() =>
         {

@@ -142,9 +142,9 @@ using Avatar;
 
                         var values = line.Split('#');
 
-                        DLCInfo dLC = new DLCInfo("", values[0], values[1], int.Parse(values[2]));
+                        DLCInfo info = new DLCInfo("", values[0], values[1], int.Parse(values[2]));
 
-                        this.localDownlistDic[dLC.name] = dLC;
+                        this.localDownlistDic[info.name] = info;
 
                     }
 

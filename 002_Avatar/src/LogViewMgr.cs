@@ -34,9 +34,9 @@ public class LogViewMgr : Singleton<LogViewMgr>
     /// Samples below 20 FPS. A good sample clears the list only while it holds fewer than 10
     /// entries, so once 10 accumulate they stay until the minute report.
     /// </summary>
-    private List<int> _fPsAbnormalLst = new List<int>();
-    private WaitForSeconds _waitTime_10 = null;
-    private WaitForSeconds _waitTime_600 = null;
+    private List<int> _fpsAbnormalList = new List<int>();
+    private WaitForSeconds _waitOneSecond = null;
+    private WaitForSeconds _waitOneMinute = null;
     /// <summary>
     /// Filled by CaptureLogThread in debug mode and handed to the list renderer as its data.
     /// </summary>
@@ -50,14 +50,14 @@ public class LogViewMgr : Singleton<LogViewMgr>
 
     public void Init()
     {
-        _fPsAbnormalLst = new List<int>();
+        _fpsAbnormalList = new List<int>();
         // Requires a Text at Canvas/Version under the UI root; InitData and the FPS display both
         // write to it.
         _versionText = Singleton<UIMgr>.Instance.UIRoot.transform.Find("Canvas/Version").GetComponent<Text>();
         // The sampler waits one second per loop and the report loop waits 60 seconds; both objects
         // are reused on every iteration.
-        _waitTime_10 = new WaitForSeconds(1f);
-        _waitTime_600 = new WaitForSeconds(60f);
+        _waitOneSecond = new WaitForSeconds(1f);
+        _waitOneMinute = new WaitForSeconds(60f);
         InitData();
         Application.logMessageReceivedThreaded += CaptureLogThread;
     }
@@ -96,7 +96,7 @@ public class LogViewMgr : Singleton<LogViewMgr>
     {
         while (true)
         {
-            yield return _waitTime_10;
+            yield return _waitOneSecond;
             ShowGameFpsAndGC();
         }
     }
@@ -134,17 +134,17 @@ public class LogViewMgr : Singleton<LogViewMgr>
 
         if (fps < 20)
         {
-            _fPsAbnormalLst.Add(fps);
+            _fpsAbnormalList.Add(fps);
         }
         else
         {
-            int count = _fPsAbnormalLst.Count;
+            int count = _fpsAbnormalList.Count;
 
             // A short run of 1 to 9 low samples is forgiven by one good sample; a run of 10 or
             // more is kept for the report.
             if (count > 0 && count < 10)
             {
-                _fPsAbnormalLst.Clear();
+                _fpsAbnormalList.Clear();
             }
         }
         _reportFPS = fps < _reportFPS ? fps : _reportFPS;
@@ -156,11 +156,11 @@ public class LogViewMgr : Singleton<LogViewMgr>
     {
         while (true)
         {
-            yield return _waitTime_600;
+            yield return _waitOneMinute;
 
             // Reports only when at least 10 low samples are held; otherwise the worst values keep
             // accumulating into the next minute.
-            if (_fPsAbnormalLst.Count >= 10)
+            if (_fpsAbnormalList.Count >= 10)
             {
                 DebugMgr.Instance.Log(string.Format("日志上报：FPS:{0} Memory:{1} SceneType:{2}  CurRoleNum：{3}", _reportFPS, _reportGCNum / _mB, GameMgr.Instance.SceneType, _curRoleNum));
 
@@ -174,7 +174,7 @@ public class LogViewMgr : Singleton<LogViewMgr>
                 _curRoleNum = float.MinValue;
                 _reportFPS = float.MaxValue;
                 _reportGCNum = float.MinValue;
-                _fPsAbnormalLst.Clear();
+                _fpsAbnormalList.Clear();
             }
         }
     }

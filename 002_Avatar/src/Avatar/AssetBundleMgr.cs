@@ -62,7 +62,7 @@ namespace Avatar
 
         #region 缓存
 
-        public void SetNewManifeset(AssetBundleManifest manifest)
+        public void SetNewManifest(AssetBundleManifest manifest)
         {
             _manifest = manifest;
         }

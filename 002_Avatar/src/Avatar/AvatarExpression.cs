@@ -91,9 +91,9 @@ namespace Avatar
             if (ConfigMgr.Anim2Expression.TryGetValue(animation, out expression))
             {
                 ChangeSpecificExpression(expression);
-                // Anim2BlinkValue is indexed without a check, so every expression in
+                // Expression2BlinkValue is indexed without a check, so every expression in
                 // Anim2Expression needs a blink entry or this throws KeyNotFoundException.
-                _avatar.SetMaxBlinkValue(ConfigMgr.Anim2BlinkValue[expression]);
+                _avatar.SetMaxBlinkValue(ConfigMgr.Expression2BlinkValue[expression]);
             }
             else
             {

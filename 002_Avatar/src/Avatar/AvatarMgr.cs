@@ -10,23 +10,23 @@ namespace Avatar
         /// Colours, blend shapes, pose, seat and decal are all set before CreateAvatar is given the
         /// parts list.
         /// </summary>
-        public BaseAvatar CreateAvatar(UserData.UserModeData data, float scalValue, System.Action<BaseAvatar> OnAvatarReadyAction = null)
+        public BaseAvatar CreateAvatar(UserData.UserModeData data, float scaleValue, System.Action<BaseAvatar> OnAvatarReadyAction = null)
         {
-            var avatr = new BaseAvatar();
-            var avatarPart = avatr.avatarParts;
+            var avatar = new BaseAvatar();
+            var avatarPart = avatar.avatarParts;
             avatarPart.SetPartColor(data.AvatarPartColors);
             Vector3 one = Vector3.one;
-            avatr.SetDefaultScale(one * scalValue);
+            avatar.SetDefaultScale(one * scaleValue);
             avatarPart.SetBlendShapesData(data.BlendShapesData);
-            avatr.OnAvatarReadyAction = OnAvatarReadyAction;
-            avatr.Index = data.index;
-            avatr.CurrentPose = data.Pose;
-            avatr.Seat.Name = data.Seat;
-            avatr.Decal.FaceDecal = data.FaceDecal;
+            avatar.OnAvatarReadyAction = OnAvatarReadyAction;
+            avatar.Index = data.index;
+            avatar.CurrentPose = data.Pose;
+            avatar.Seat.Name = data.Seat;
+            avatar.Decal.FaceDecal = data.FaceDecal;
 
             if (!string.IsNullOrEmpty(data.AnimatorName))
             {
-                avatr.AnimatorName = data.AnimatorName;
+                avatar.AnimatorName = data.AnimatorName;
             }
 
             if (data.HidePartSet != null)
@@ -38,7 +38,7 @@ namespace Avatar
 
             avatarPart.SetRepelResourceData(data.RepelResourceDefaults);
 
-            avatr.CreateAvatar(
+            avatar.CreateAvatar(
                 new string[] {
                     data.Hairstyle,
                     data.Top,
@@ -53,7 +53,7 @@ namespace Avatar
                     string.IsNullOrEmpty(data.Wing)? "n_wing_empty": data.Wing
                 }
             );
-            return avatr;
+            return avatar;
         }
 
         public void ChangePart(BaseAvatar avatar, string partName, UserData.Part partType,
@@ -116,10 +116,10 @@ namespace Avatar
 
             avatar.Gape(valueN);
             // Every call uses the same coroutine name, so the mouth closes 0.2 s after a call.
-            CoroutineHelper.instance.DoFunc("AvatartGapeExit", AvatartGapeExit(avatar), false);
+            CoroutineHelper.instance.DoFunc("AvatarGapeExit", AvatarGapeExit(avatar), false);
         }
 
-        IEnumerator AvatartGapeExit(BaseAvatar avatar)
+        IEnumerator AvatarGapeExit(BaseAvatar avatar)
         {
             yield return new WaitForSeconds(0.2f);
             avatar.Gape(0f);
@@ -129,7 +129,7 @@ namespace Avatar
         /// 播放眨眼动作
         /// </summary>
         /// <param name="avatar"></param>
-        public void AvatartBlinkAction(BaseAvatar avatar)
+        public void AvatarBlinkAction(BaseAvatar avatar)
         {
             avatar.BlinkAction(avatar.AvatarExpression.LeftEyeBlinkSwitch, avatar.AvatarExpression.RightEyeBlinkSwitch);
         }

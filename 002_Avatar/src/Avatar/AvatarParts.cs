@@ -128,7 +128,7 @@ namespace Avatar {
                 childT.gameObject.layer = LayerMask.NameToLayer("UI");
             }
 
-            avatarBody.transform.parent = _avatar.AvatarTranform;
+            avatarBody.transform.parent = _avatar.AvatarTransform;
             avatarBody.transform.localScale = DefaultScale;
             avatarBody.transform.localPosition = Vector3.zero;
             GetBodyAllBones(avatarBody);
@@ -139,7 +139,7 @@ namespace Avatar {
 
             for (int i = 0; i < _avatar.Config.Length; i++) {
                 Singleton<DebugMgr>.Instance.Log("LoadAvatar: GetResPartType :" + _avatar.Config[i], "AVATAR");
-                LoadAvatarCloths(GetResPartType(_avatar.Config[i]), _avatar.Config[i]);
+                LoadAvatarClothes(GetResPartType(_avatar.Config[i]), _avatar.Config[i]);
             }
         }
 
@@ -153,7 +153,7 @@ namespace Avatar {
             }
         }
 
-        public void LoadAvatarCloths(UserData.Part part, string partName) {
+        public void LoadAvatarClothes(UserData.Part part, string partName) {
             // Parts added in 11301 are counted as done without loading on older targets so the
             // completion count still matches the config length.
             if (!Singleton<ChannelMgr>.Instance.IsHigherTargetVersion("11301")) {
@@ -171,7 +171,7 @@ namespace Avatar {
             // An empty choice still loads the default mesh so the slot has an object to show
             // later; it is hidden when all parts are done.
             if (partName.Contains("empty")) {
-                partName = GetDefualtData(part);
+                partName = GetDefaultData(part);
                 EmptyPartSet.Add(part);
             }
             // Cached materials are keyed by material name but looked up by part name, so a hit
@@ -186,11 +186,11 @@ namespace Avatar {
             // itself is missing, only a log is written and no further load is tried.
             Singleton<AssetBundleMgr>.Instance.LoadPartsAsync(partName, partName, mat => {
                 if (mat == null) {
-                    if (partName.Equals(GetDefualtData(part))) {
-                        Singleton<DebugMgr>.Instance.Log(string.Format("LoadAvatarCloths: part {0} {1} {2} default mat is null", part, partName, partName), "AVATAR");
+                    if (partName.Equals(GetDefaultData(part))) {
+                        Singleton<DebugMgr>.Instance.Log(string.Format("LoadAvatarClothes: part {0} {1} {2} default mat is null", part, partName, partName), "AVATAR");
                     } else {
-                        Singleton<DebugMgr>.Instance.Log(string.Format("LoadAvatarCloths: part {0} {1} {2} mat is null", part, partName, partName), "AVATAR");
-                        LoadAvatarCloths(part, GetDefualtData(part));
+                        Singleton<DebugMgr>.Instance.Log(string.Format("LoadAvatarClothes: part {0} {1} {2} mat is null", part, partName, partName), "AVATAR");
+                        LoadAvatarClothes(part, GetDefaultData(part));
                     }
                 } else {
                     CacheClothesMat(mat);
@@ -206,7 +206,7 @@ namespace Avatar {
             ChangeFacePart(_blendShapesData["eye_type"], 100);
         }
 
-        public string GetDefualtData(UserData.Part part) {
+        public string GetDefaultData(UserData.Part part) {
             switch (part) {
                 case UserData.Part.Beard:
                     return "n_beard_1_00";
@@ -454,14 +454,14 @@ namespace Avatar {
                 // Without a saved mouth colour, white at zero intensity is applied so the previous
                 // user's mouth colour is not left on the material.
                 if (!avatarPartColors.TryGetValue(UserData.Part.Mouth, out colorMap)) {
-                    colorMap = _tempMouthColor;
+                    colorMap = _defaultMouthColor;
                 }
 
                 Singleton<AvatarMgr>.Instance.ChangePartColor(_avatar, UserData.Part.Mouth, colorMap);
             }
         }
 
-        private static readonly Dictionary<UserData.ColorKeyEnum, string> _tempMouthColor =
+        private static readonly Dictionary<UserData.ColorKeyEnum, string> _defaultMouthColor =
             new Dictionary<UserData.ColorKeyEnum, string>() {
                 {UserData.ColorKeyEnum._MouthColor, "#FFFFFF"},
                 {UserData.ColorKeyEnum._MouthColorIntensity, "0"},
@@ -662,7 +662,7 @@ namespace Avatar {
                     LoadAvatarClothesSync(mesh, partName, partType, cacheMatObj);
                 } else {
                     Singleton<DebugMgr>.Instance.Log(string.Format("LoadMeshAsync: part {0} {1} {2} mat is null", partType, partName, partName), "AVATAR");
-                    LoadAvatarCloths(partType, GetDefualtData(partType));
+                    LoadAvatarClothes(partType, GetDefaultData(partType));
                     Singleton<DebugMgr>.Instance.Log("mesh meshAssetBundleName:" + meshAssetBundleName + " meshName:" + meshName, "AVATAR");
                 }
             });
@@ -677,7 +677,7 @@ namespace Avatar {
                 childT.gameObject.layer = LayerMask.NameToLayer("UI");
             }
 
-            clothes.transform.parent = _avatar.AvatarTranform;
+            clothes.transform.parent = _avatar.AvatarTransform;
             clothes.transform.localScale = DefaultScale;
             clothes.transform.localPosition = Vector3.zero;
 
@@ -811,8 +811,8 @@ namespace Avatar {
         /// too, the change only ends.
         /// </summary>
         private void ChangePartToDefault(UserData.Part part, string partName, Dictionary<UserData.ColorKeyEnum, string> colorMap) {
-            if (!partName.Equals(GetDefualtData(part))) {
-                ChangePartStraight(part, GetDefualtData(part), colorMap);
+            if (!partName.Equals(GetDefaultData(part))) {
+                ChangePartStraight(part, GetDefaultData(part), colorMap);
             } else {
                 ApplyHideSet();
             }

@@ -73,7 +73,7 @@ namespace Avatar
                     Singleton<AnimMgr>.Instance.PlayRoleAnimByTrigger(avatar, "n_checkstandseat", false, false);
                 }
                 // 如果有待移除的座椅则停止移除协程
-                Framework.CoroutineHelper.instance.StopAllCouroutine("DelayRemoveSeat");
+                Framework.CoroutineHelper.instance.StopAllCoroutine("DelayRemoveSeat");
                 // 已有座椅，并处于坐下动作则检查待切换姿势是否与座椅匹配
                 if (Enabled && IsSeated(avatar.CurrentPose))
                 {
@@ -93,14 +93,14 @@ namespace Avatar
                 // First() throws if the controller has no clip with this name.
                 var stand = avatar.Animator.runtimeAnimatorController.animationClips.First(x => x.name.Equals("n_armchair_stand"));
                 avatar.Animator.CrossFade("n_armchair_stand", 0);
-                Singleton<AnimMgr>.Instance.PlayAnimByTriggeDelay(avatar, trigger, stand.length, action);
+                Singleton<AnimMgr>.Instance.PlayAnimByTriggerDelay(avatar, trigger, stand.length, action);
                 return true;
             }
             else if (currentAnim.StartsWith("n_idle_sidechair"))
             {
                 var stand = avatar.Animator.runtimeAnimatorController.animationClips.First(x => x.name.Equals("n_sidechair_stand"));
                 avatar.Animator.CrossFade("n_sidechair_stand", 0);
-                Singleton<AnimMgr>.Instance.PlayAnimByTriggeDelay(avatar, trigger, stand.length, action);
+                Singleton<AnimMgr>.Instance.PlayAnimByTriggerDelay(avatar, trigger, stand.length, action);
                 return true;
             }
             return false;
@@ -120,10 +120,10 @@ namespace Avatar
                 if (!avatar.Seat.Enabled || AvailablePoseList.Count > 0 && !AvailablePoseList.Contains(pose))
                 {
                     // The indexer throws KeyNotFoundException when the seated pose has no entry in
-                    // PropSeat2PoseDic.
-                    var seat = ConfigMgr.PropSeat2PoseDic[pose];
+                    // Pose2SeatDic.
+                    var seat = ConfigMgr.Pose2SeatDic[pose];
                     // A removal still pending would destroy the seat loaded here.
-                    Framework.CoroutineHelper.instance.StopAllCouroutine("DelayRemoveSeat");
+                    Framework.CoroutineHelper.instance.StopAllCoroutine("DelayRemoveSeat");
                     Load(avatar, seat);
 
                     // The host app is told which seat was chosen, so its selection matches the
@@ -212,7 +212,7 @@ namespace Avatar
                     {
                         var newObj = UnityEngine.Object.Instantiate(meshObj);
                         newObj.layer = LayerMask.NameToLayer("UI"); // 为兼容场景中Avatar渲染使用ShowInRoom中UI类型相机，设置物体层
-                        newObj.transform.parent = avatar.AvatarTranform;
+                        newObj.transform.parent = avatar.AvatarTransform;
                         newObj.transform.localScale = avatar.avatarParts.DefaultScale;
                         newObj.transform.localPosition = Vector3.zero;
                         newObj.transform.localEulerAngles = new Vector3(0, 180, 0); // 保证坐椅与Avatar朝向一致
@@ -266,8 +266,8 @@ namespace Avatar
                 if (IsSeated(currentPose) || IsInteracted(currentPose))
                 {
                     Singleton<AnimMgr>.Instance.ChangePose(avatar, poseToGo, 0);
-                    float delayDesotrySeat = IsSeated(currentPose) ? _delayWhenSeated : _delayWhenStand;
-                    Framework.CoroutineHelper.instance.DoFunc("DelayRemoveSeat", DelayRemoveSeat( delayDesotrySeat), false);
+                    float delayDestroySeat = IsSeated(currentPose) ? _delayWhenSeated : _delayWhenStand;
+                    Framework.CoroutineHelper.instance.DoFunc("DelayRemoveSeat", DelayRemoveSeat( delayDestroySeat), false);
                 }
                 else
                 {

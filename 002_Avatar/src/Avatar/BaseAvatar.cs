@@ -26,7 +26,7 @@ namespace Avatar
         /// overshoot 0..100 so the end checks can be met.
         /// </summary>
         private float _maxBlinkValue = 101;
-        private float _blinkInteralTime = 0;
+        private float _blinkIntervalTime = 0;
         private float _blinkMaxTime = 4;
 
         private Dictionary<string, bool> _idleAnimationBool = new Dictionary<string, bool>();
@@ -50,11 +50,11 @@ namespace Avatar
         public string CurrentPose;
 
         private GameObject _avatar;
-        public Transform AvatarTranform
+        public Transform AvatarTransform
         {
-            get { return _avatarTranform; }
+            get { return _avatarTransform; }
         }
-        private Transform _avatarTranform;
+        private Transform _avatarTransform;
 
         private string[] _config;
         public string[] Config
@@ -127,7 +127,7 @@ namespace Avatar
             // LoadAvatarAnimatorSync.
             _avatar.SetActive(false);
 
-            _avatarTranform = _avatar.transform;
+            _avatarTransform = _avatar.transform;
 
 
 
@@ -237,13 +237,13 @@ namespace Avatar
         /// </summary>
         /// <param name="trigger"></param>
         /// <param name="delaySecond"></param>
-        public void PlayAnimByTriggeDelay(BaseAvatar avatar, string trigger, float delaySecond = 1, Action action = null)
+        public void PlayAnimByTriggerDelay(BaseAvatar avatar, string trigger, float delaySecond = 1, Action action = null)
         {
             // Only the latest delayed-trigger coroutine is kept. Starting a new one loses the
             // handle to any earlier one.
-            _delayAminCoroutine = CoroutineHelper.instance.DoFunc("DelayPlayAnimByTrigger", DelayPlayAnimByTrigger(avatar, trigger, delaySecond, action));
+            _delayAnimCoroutine = CoroutineHelper.instance.DoFunc("DelayPlayAnimByTrigger", DelayPlayAnimByTrigger(avatar, trigger, delaySecond, action));
         }
-        private UnityEngine.Coroutine _delayAminCoroutine;
+        private UnityEngine.Coroutine _delayAnimCoroutine;
 
         private UnityEngine.Coroutine _delayPoseCoroutine;
 
@@ -258,7 +258,7 @@ namespace Avatar
         /// </summary>
         public void StopAnimDelayCoroutine()
         {
-            CoroutineHelper.instance.StopCoroutine("DelayPlayAnimByTrigger", _delayAminCoroutine);
+            CoroutineHelper.instance.StopCoroutine("DelayPlayAnimByTrigger", _delayAnimCoroutine);
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace Avatar
             // one.
             if (_curPlayAnimPriority > 3)
             {
-                if (Singleton<AnimMgr>.Instance.CurAnimisPlaying(this, 3))
+                if (Singleton<AnimMgr>.Instance.CurAnimIsPlaying(this, 3))
                 {
                     return;
                 }
@@ -395,9 +395,9 @@ namespace Avatar
         public void Blink(bool leftEye, bool rightEye)
         {
             // 间隔时间
-            _blinkInteralTime += Time.deltaTime;
+            _blinkIntervalTime += Time.deltaTime;
 
-            if (_blinkInteralTime > _blinkMaxTime)
+            if (_blinkIntervalTime > _blinkMaxTime)
             {
                 if (_isBlink)
                 {
@@ -420,7 +420,7 @@ namespace Avatar
                     {
                         _isBlink = true;
                         // reset time when a blink cycle finish
-                        _blinkInteralTime = 0;
+                        _blinkIntervalTime = 0;
 
                         // The integer Range excludes 8, so the wait is 5, 6 or 7 seconds.
                         _blinkMaxTime = UnityEngine.Random.Range(5, 8);
@@ -496,8 +496,8 @@ namespace Avatar
         /// <summary>
         /// 修改角色表情
         /// </summary>
-        /// <param name="meaterial"></param>
-        public void ChangeSeatInterfaceMaterials(string meaterial)
+        /// <param name="materialName"></param>
+        public void ChangeSeatInterfaceMaterials(string materialName)
         {
             var mate = avatarParts.BodySmr.materials;
             Material material;
@@ -517,16 +517,16 @@ namespace Avatar
 
             // Effect materials are cached by name. Only the first material slot is replaced, and
             // it is tinted with the skin colour.
-            if (_seatInterfaceEffDic.TryGetValue(meaterial, out material))
+            if (_seatInterfaceEffDic.TryGetValue(materialName, out material))
             {
                 SetBodySmrMaterial(material, mate);
             }
             else
             {
-                Singleton<AssetBundleMgr>.Instance.LoadResAsync<Material>("avatar/" + QUANORIX_GameDefine.AvatarBodyName.n_body_1.ToString(), meaterial, (Material _mat) =>
+                Singleton<AssetBundleMgr>.Instance.LoadResAsync<Material>("avatar/" + QUANORIX_GameDefine.AvatarBodyName.n_body_1.ToString(), materialName, (Material _mat) =>
                   {
                       // The same effect may be asked for again before its first load ends.
-                      _seatInterfaceEffDic[meaterial] = _mat;
+                      _seatInterfaceEffDic[materialName] = _mat;
                       SetBodySmrMaterial(_mat, mate);
                   });
             }
@@ -540,7 +540,7 @@ namespace Avatar
 
             // Two coroutines run together. One fades "_lifecycle" from 1 to 0.1 over the duration,
             // and the other restores the original materials after 2 seconds.
-            CoroutineHelper.instance.DoFunc("SetmatLifecycle", SetmatLifecycle(_mat));
+            CoroutineHelper.instance.DoFunc("SetMatLifecycle", SetMatLifecycle(_mat));
 
             // An earlier effect's restore is dropped, so it cannot cut this one short.
             CoroutineHelper.instance.StopCoroutine("RestoreHeadMaterial", _restoreHeadCoroutine);
@@ -558,7 +558,7 @@ namespace Avatar
         /// </summary>
         /// <param name="mater"></param>
         /// <returns></returns>
-        System.Collections.IEnumerator SetmatLifecycle(Material mater)
+        System.Collections.IEnumerator SetMatLifecycle(Material mater)
         {
             // Each fade keeps its own timer, so overlapping effects each fade over the full duration.
             float timer = 0f;

@@ -117,20 +117,20 @@ namespace Avatar
             }
         }
 
-        public void SetOrthograpHicSize(VirtualCameraType campraType, float value)
+        public void SetOrthographicSize(VirtualCameraType cameraType, float value)
         {
             // An unregistered camera type is ignored without any error.
-            if (_virtualCameraDic.ContainsKey(campraType.ToString()))
+            if (_virtualCameraDic.ContainsKey(cameraType.ToString()))
             {
-                _virtualCameraDic[campraType.ToString()].m_Lens.OrthographicSize = value;
+                _virtualCameraDic[cameraType.ToString()].m_Lens.OrthographicSize = value;
             }
         }
 
-        public void SetOrthograpPosition(VirtualCameraType campraType, Vector3 pos)
+        public void SetOrthographicPosition(VirtualCameraType cameraType, Vector3 pos)
         {
-            if (_virtualCameraDic.ContainsKey(campraType.ToString()))
+            if (_virtualCameraDic.ContainsKey(cameraType.ToString()))
             {
-                _virtualCameraDic[campraType.ToString()].transform.localPosition = pos;
+                _virtualCameraDic[cameraType.ToString()].transform.localPosition = pos;
             }
         }
 

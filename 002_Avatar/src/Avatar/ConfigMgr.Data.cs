@@ -23,10 +23,10 @@ namespace Avatar
                 JsonData config = JsonMapper.ToObject(File.ReadAllText(path));
 
                 // 九个座位的位置 "x_y_z", 以座位序号为键
-                _setCfgDic = new Dictionary<int, string>();
+                _seatCfgDic = new Dictionary<int, string>();
                 foreach (var item in ReadStringDic(config["seat_positions"]))
                 {
-                    _setCfgDic.Add(int.Parse(item.Key), item.Value);
+                    _seatCfgDic.Add(int.Parse(item.Key), item.Value);
                 }
 
                 // 闭眼的表情
@@ -35,12 +35,12 @@ namespace Avatar
 
                 // 动作/姿势 => 表情, 表情 => 眨眼最大值
                 _anim2Expression = ReadStringDic(config["anim_expressions"]);
-                _anim2BlinkValue = new Dictionary<string, float>();
+                _expression2BlinkValue = new Dictionary<string, float>();
                 JsonData blinkValues = config["expression_blink_values"];
                 foreach (string key in blinkValues.Keys)
                 {
                     JsonData value = blinkValues[key];
-                    _anim2BlinkValue.Add(key, value.IsDouble ? (float)(double)value : (int)value);
+                    _expression2BlinkValue.Add(key, value.IsDouble ? (float)(double)value : (int)value);
                 }
 
                 // 座椅模型 => 可用姿势, 坐姿 => 默认座椅
@@ -50,7 +50,7 @@ namespace Avatar
                 {
                     _prop2PoseDic.Add(key, ReadStringList(propPoses[key]));
                 }
-                _propSeat2PoseDic = ReadStringDic(config["pose_seats"]);
+                _pose2SeatDic = ReadStringDic(config["pose_seats"]);
 
                 // 麦克风
                 _handledMicrophoneList = ReadStringList(config["handled_microphones"]);

@@ -268,10 +268,7 @@ namespace Avatar
         public const string N_MASK_EMPTY = "n_mask_empty";
         public const string N_EYELASH_EMPTY = "n_eyelash_empty";
         public const string N_EYEBROW_EMPTY = "n_eyebrow_empty";
-        /// <summary>
-        /// The constant name is misspelled but its value is spelled correctly; search by value.
-        /// </summary>
-        public const string N_HEADWAER_EMPTY = "n_headwear_empty";
+        public const string N_HEADWEAR_EMPTY = "n_headwear_empty";
         public const string N_WING_EMPTY = "n_wing_empty";
         /// <summary>
         /// The chair placeholder uses the "p_" prefix, not "n_" like the others.
@@ -362,9 +359,9 @@ namespace Avatar
 		public const string GAPE_01 = "gape_01";
 		public const string GAPE_02 = "gape_02";
 		/// <summary>
-		/// The constant name is misspelled, but the value "Wing" is the capitalised object name.
+		/// The value "Wing" is the capitalised object name.
 		/// </summary>
-		public const string WING_CAEML = "Wing";
+		public const string WING_CAMEL = "Wing";
 		public const string UI = "UI";
 
 
@@ -430,8 +427,8 @@ namespace Avatar
 		public const string TIME_OUT_DESC = "Request Timeout";
 		public const int NO_RESOURCE_CODE = 404;// No Resource Code
 		public const string NO_RESOURCE_DESC = "No Available Resource";
-		public const int NOT_SUPPROTED_POSE_CODE = 402;
-		public const string NOT_SUPPROTED_POSE_DESC = "Pose Not Supported";
+		public const int NOT_SUPPORTED_POSE_CODE = 402;
+		public const string NOT_SUPPORTED_POSE_DESC = "Pose Not Supported";
 
 		//HotFix Version
 		public const string PROFILE_SCENE_APP_VERSION = "10600";

@@ -30,7 +30,7 @@ namespace Avatar
             // Local-time epoch. All timings here are milliseconds since this point, so they shift
             // with the time zone but differences between them stay valid.
             _dateTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            // Init must run before StartTime or LogTime; otherwise _dateTime is DateTime.MinValue
+            // Init must run before RecordCostTime or LogTime; otherwise _dateTime is DateTime.MinValue
             // and the values are huge.
             _startTime = (long)(DateTime.Now - _dateTime).TotalMilliseconds;
         }
@@ -68,10 +68,9 @@ namespace Avatar
 
 
         /// <summary>
-        /// Despite the name, this stores the elapsed time since Init in CostTime; it does not start
-        /// a timer.
+        /// Stores the elapsed time since Init in CostTime; it does not start a timer.
         /// </summary>
-        public void StartTime()
+        public void RecordCostTime()
         {
             _costTime = (long)(DateTime.Now - _dateTime).TotalMilliseconds - _startTime;
         }

@@ -20,7 +20,7 @@ namespace Avatar
         private string assetBundlePath = "/assetbundles/";
         private string mainAssetBundleName = "assetbundles";
         private List<string> downlistData = new List<string>();
-        private int _retryInteralTime = 5;
+        private int _retryIntervalTime = 5;
         private int needCopyFilesCount = 0;
         private int updateUserCount = 0;
         private int _updateReStartTime = 30;
@@ -31,7 +31,7 @@ namespace Avatar
         private const string ASSETBUNDLES = "assetbundles";
         private const string DOWNLIST = "downlist.cfg";
         private const string UNITY_DOWNLOAD = "unity_download";
-        private const string _defulatServerResVersion = "100";
+        private const string _defaultServerResVersion = "100";
         string[] allLocalAssets;
         #endregion
 
@@ -182,8 +182,8 @@ namespace Avatar
             bool needDownload = true;
             if (diffResList.ContainsKey(meshAssetBundleCacheName))
             {
-                HotfixMgr.DLCInfo patrInfo = diffResList[meshAssetBundleCacheName];
-                if (GetFileMD5Record(meshAssetBundleName).Equals(patrInfo.md5))
+                HotfixMgr.DLCInfo partInfo = diffResList[meshAssetBundleCacheName];
+                if (GetFileMD5Record(meshAssetBundleName).Equals(partInfo.md5))
                 {
                     if (assetNames != null)
                     {
@@ -238,11 +238,11 @@ namespace Avatar
             downloadList.Add(ASSETBUNDLES);
 
             string downloadTempPathName = fileName;
-            string downloadTmepPath = Singleton<FileUtils>.GetInstance().GetWritePath(Path.Combine(UNITY_DOWNLOAD, downloadTempPathName));
-            if (Directory.Exists(downloadTmepPath))
+            string downloadTempPath = Singleton<FileUtils>.GetInstance().GetWritePath(Path.Combine(UNITY_DOWNLOAD, downloadTempPathName));
+            if (Directory.Exists(downloadTempPath))
             {
-                Directory.Delete(downloadTmepPath,true);
-                Singleton<DebugMgr>.Instance.Log("删除原有文件夹:" + downloadTmepPath, "AVATAR");
+                Directory.Delete(downloadTempPath,true);
+                Singleton<DebugMgr>.Instance.Log("删除原有文件夹:" + downloadTempPath, "AVATAR");
             }
 
             List<string> tempDownloadList = new List<string>();
@@ -295,7 +295,7 @@ namespace Avatar
                 string _filePath = downloadList[i];
                 string _fullFilePath = Singleton<FileUtils>.Instance.GetFileUpdateAssetsPath(_filePath);
                 string _fileName = Path.GetFileName(_filePath);
-                string _sourceFilePath = Path.Combine(downloadTmepPath, _fileName);
+                string _sourceFilePath = Path.Combine(downloadTempPath, _fileName);
                 if (File.Exists(_fullFilePath))
                 {
                     Singleton<DebugMgr>.Instance.Log("删除文件:" + _fullFilePath, "AVATAR");
@@ -323,10 +323,10 @@ namespace Avatar
                 UpdateLocalResList(downloadLocalResDic);
             }
 
-            if (Directory.Exists(downloadTmepPath))
+            if (Directory.Exists(downloadTempPath))
             {
-                Directory.Delete(downloadTmepPath, true);
-                Singleton<DebugMgr>.Instance.Log("删除文件夹:" + downloadTmepPath, "AVATAR");
+                Directory.Delete(downloadTempPath, true);
+                Singleton<DebugMgr>.Instance.Log("删除文件夹:" + downloadTempPath, "AVATAR");
             }
 
             for (int i = 0; i < downloadList.Count; i++)
@@ -355,7 +355,7 @@ namespace Avatar
         /// </summary>
         public void Init()
         {
-            SetDefulatServerResVersion();
+            SetDefaultServerResVersion();
             if (IsNeedCopyAppAssets(Singleton<GameMgr>.Instance.AppVersion))
             {
                 Singleton<DebugMgr>.Instance.Log("---拷贝本地的资源---", "AVATAR");
@@ -396,11 +396,11 @@ namespace Avatar
             return true;
         }
 
-        private void SetDefulatServerResVersion()
+        private void SetDefaultServerResVersion()
         {
             if (PlayerPrefs.GetString(SERVER_RES_VERSION).Equals(string.Empty))
             {
-                PlayerPrefs.SetString(SERVER_RES_VERSION, _defulatServerResVersion);
+                PlayerPrefs.SetString(SERVER_RES_VERSION, _defaultServerResVersion);
             }
         }
 
@@ -642,7 +642,7 @@ namespace Avatar
 
                     AssetBundle bundle = AssetBundle.LoadFromFile(filePath);
                     AssetBundleManifest manifest = bundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
-                    Singleton<AssetBundleMgr>.Instance.SetNewManifeset(manifest);
+                    Singleton<AssetBundleMgr>.Instance.SetNewManifest(manifest);
 
                     string[] dependencies = manifest.GetAllDependencies(abName);
                     callback?.Invoke(dependencies, request.downloadHandler.data);
@@ -827,7 +827,7 @@ namespace Avatar
                     {
                         userPartInfoDic.Add(userId,curPartList);
                     }            
-                    if (Singleton<GameMgr>.Instance.IsDevModel())
+                    if (Singleton<GameMgr>.Instance.IsDevMode())
                     {
                         StringBuilder sb = new StringBuilder();
                         sb.Append(string.Format("{0}{1}{2}\n", "用户:", userId, "需要下载的资源列表"));
@@ -871,8 +871,8 @@ namespace Avatar
                     if (request.result == UnityWebRequest.Result.ConnectionError ||
                         request.result == UnityWebRequest.Result.ProtocolError)
                     {
-                        Singleton<DebugMgr>.Instance.Log($"下载失败:{serverResVersionUrl}\n{_retryInteralTime}后重试", "AVATAR");
-                        yield return new WaitForSeconds(_retryInteralTime);
+                        Singleton<DebugMgr>.Instance.Log($"下载失败:{serverResVersionUrl}\n{_retryIntervalTime}后重试", "AVATAR");
+                        yield return new WaitForSeconds(_retryIntervalTime);
                        
                     }
                     else
@@ -920,8 +920,8 @@ namespace Avatar
                         if (request.result == UnityWebRequest.Result.ConnectionError ||
                             request.result == UnityWebRequest.Result.ProtocolError)
                         {
-                            Singleton<DebugMgr>.Instance.Log($"下载失败:{downlistUrl}\n{_retryInteralTime}后重试", "AVATAR");
-                            yield return new WaitForSeconds(_retryInteralTime);
+                            Singleton<DebugMgr>.Instance.Log($"下载失败:{downlistUrl}\n{_retryIntervalTime}后重试", "AVATAR");
+                            yield return new WaitForSeconds(_retryIntervalTime);
                             
                         }
                         else
@@ -1089,8 +1089,8 @@ namespace Avatar
                         if (request.result == UnityWebRequest.Result.ConnectionError ||
                             request.result == UnityWebRequest.Result.ProtocolError)
                         {
-                            Singleton<DebugMgr>.Instance.Log($"下载失败:{_fileUrl}\n{_retryInteralTime}后重试", "AVATAR");
-                            yield return new WaitForSeconds(_retryInteralTime);
+                            Singleton<DebugMgr>.Instance.Log($"下载失败:{_fileUrl}\n{_retryIntervalTime}后重试", "AVATAR");
+                            yield return new WaitForSeconds(_retryIntervalTime);
                             
                         }
                         else
@@ -1161,8 +1161,8 @@ namespace Avatar
                     if (request.result == UnityWebRequest.Result.ConnectionError ||
                         request.result == UnityWebRequest.Result.ProtocolError)
                     { 
-                        Singleton<DebugMgr>.Instance.Log($"下载失败:{serverMainAssetBundleUrl}\n{_retryInteralTime}后重试", "AVATAR");
-                        yield return new WaitForSeconds(_retryInteralTime);
+                        Singleton<DebugMgr>.Instance.Log($"下载失败:{serverMainAssetBundleUrl}\n{_retryIntervalTime}后重试", "AVATAR");
+                        yield return new WaitForSeconds(_retryIntervalTime);
                     }
                     else
                     {
@@ -1187,7 +1187,7 @@ namespace Avatar
                         AssetBundle bundle = AssetBundle.LoadFromFile(filePath);
                         // 更新主清单文件
                         AssetBundleManifest manifest = bundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
-                        Singleton<AssetBundleMgr>.Instance.SetNewManifeset(manifest);
+                        Singleton<AssetBundleMgr>.Instance.SetNewManifest(manifest);
                         Singleton<DebugMgr>.Instance.Log("更新主清单文件完毕", "AVATAR");
                         bundle.Unload(false);
                         Singleton<DebugMgr>.Instance.Log("更新主清单文件完毕1", "AVATAR");
@@ -1307,7 +1307,7 @@ namespace Avatar
                 UserData.UserModeData userModeData = Singleton<GameRoomMgr>.Instance.GetUserDataByIndex(userIndex);
                 if (!string.IsNullOrEmpty(userModeData.id))
                 {
-                    BaseAvatar baseAvatar = Singleton<GameRoomMgr>.Instance.GetBaseAvatarDic(userIndex);
+                    BaseAvatar baseAvatar = Singleton<GameRoomMgr>.Instance.GetBaseAvatar(userIndex);
                     if (baseAvatar != null)
                     {
                         Singleton<DebugMgr>.Instance.Log("清空用户的部位缓存", "AVATAR");

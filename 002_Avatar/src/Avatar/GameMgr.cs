@@ -68,7 +68,7 @@ namespace Avatar
             return string.Compare(Singleton<GameMgr>.Instance.SceneType, sceneType) == 0;
         }
 
-        public bool IsDevModel()
+        public bool IsDevMode()
         {
             // Only the exact string "1" enables dev mode.
             return _isNetDebug.Equals("1");

@@ -26,18 +26,18 @@ namespace Avatar
             EventMgr.Instance.AddListener("dummy_load_all_seats_info", DummyLoadAllSeatsInfo);
             EventMgr.Instance.AddListener("dummy_voice_room_basic_data", DummyRoomData);
             EventMgr.Instance.AddListener("mg_gameviewinfo_callback", GameViewInfoCallBack);
-            EventMgr.Instance.AddListener("GameRoomInitFinishCallBack", RoomInifFinish);
+            EventMgr.Instance.AddListener("GameRoomInitFinishCallBack", RoomInitFinish);
             // The reply arrives as "dummy_voice_room_basic_data" and is handled by DummyRoomData,
             // which sets the background.
             MelderixMgr.Instance.SendNativeMessage("dummy_voice_room_basic_data", null);
         }
-        private void RoomInifFinish(string strName, object udata)
+        private void RoomInitFinish(string strName, object udata)
         { 
             // Guards against a repeated init-finished event registering every listener a second
             // time, which would run each handler twice per message.
             if (true == isAddEvent)
             {
-                DebugMgr.Instance.Log("RoomInifFinish 1", "AVATAR");
+                DebugMgr.Instance.Log("RoomInitFinish 1", "AVATAR");
                 isAddEvent = false;
                 AddEvent();
                 // Seat data is requested only after AddEvent, because the seat handlers must
@@ -89,7 +89,7 @@ namespace Avatar
             EventMgr.Instance.RemoveListener("mg_gameviewinfo_callback", GameViewInfoCallBack);
             EventMgr.Instance.RemoveListener("dummy_talk", DummyTalk);
             EventMgr.Instance.RemoveListener("OnResumeGame", OnResumeGame);
-            EventMgr.Instance.RemoveListener("GameRoomInitFinishCallBack", RoomInifFinish);
+            EventMgr.Instance.RemoveListener("GameRoomInitFinishCallBack", RoomInitFinish);
             EventMgr.Instance.RemoveListener("dummy_seat_interaction", DummySeatInteraction);
             EventMgr.Instance.RemoveListener("RoleLongClickEvent", RoleLongClickEvent);
         }
@@ -177,7 +177,7 @@ namespace Avatar
             DebugMgr.Instance.Log("DummyRoomData=>2", "AVATAR");
         }
         
-        private void DummySeatGiftAnimation(string evetnName, object udata)
+        private void DummySeatGiftAnimation(string eventName, object udata)
         {
             JsonData data = udata as JsonData;
             DebugMgr.Instance.Log("DummySeatGiftAnimation => " + data.ToJson(), "AVATAR");
@@ -200,7 +200,7 @@ namespace Avatar
             DebugMgr.Instance.Log("DummyUpdateHeartValues " + data.ToJson(), "AVATAR");
             GameRoomMgr.Instance.SetRoleHeart(data);
         }
-        private void DummyPkTeam(string evetnName, object udata)
+        private void DummyPkTeam(string eventName, object udata)
         {
             JsonData data = udata as JsonData;
             DebugMgr.Instance.Log("DummyPkTeam " + data.ToJson(), "AVATAR");

@@ -91,7 +91,7 @@ namespace Avatar
 
         private float _recHeight;
 
-        private float _roleNodelHolderNum = 0;//the number of create node holder obj
+        private float _roleNodeHolderNum = 0;//the number of create node holder obj
 
         private bool _isInitRefreshPanel = true;
 
@@ -100,7 +100,7 @@ namespace Avatar
         private float gameviewHeight = -1;
 
         private JsonData _red_team;
-        private JsonData _blud_team;
+        private JsonData _blue_team;
 
         private float _avatarNum = 0;
 
@@ -111,7 +111,7 @@ namespace Avatar
         private WaitForSeconds _waitTime_6;
         private WaitForSeconds _waitTime10;
 
-        private GameObject _psStartBg;
+        private GameObject _pkStartBg;
 
         private int _setGameViewPosSchedule = 0;
         private int _closeMelderixLoadSchedule = 0;
@@ -127,7 +127,7 @@ namespace Avatar
 
         private List<BaseAvatar> _baseAvatarList = new List<BaseAvatar>();
 
-        private Transform _canVas;
+        private Transform _canvas;
 
         private float _curAvatarNum = 0;
 
@@ -135,7 +135,7 @@ namespace Avatar
 
         private int _appVersion_10502 = 10502;
 
-        private float _talkMinecibel = 30;
+        private float _talkMinDecibel = 30;
 
         private Dictionary<string, Sprite> _spriteDic = new Dictionary<string, Sprite>();
         private Queue<SpriteInfo> _spriteQueue = new Queue<SpriteInfo>();
@@ -277,19 +277,19 @@ namespace Avatar
 
             uiRoot.Find("AvatarRoot").gameObject.SetActive(false);
 
-            _canVas = uiRoot.Find(CANVAS);
+            _canvas = uiRoot.Find(CANVAS);
 
-            GameObject _recHeightObj = _canVas.Find("recheight").gameObject;
+            GameObject _recHeightObj = _canvas.Find("recheight").gameObject;
             _recHeightObj.SetActive(false);
 
-            _psStartBg = _canVas.Find("pkStart").gameObject;
-            _psStartBg.SetActive(false);
+            _pkStartBg = _canvas.Find("pkStart").gameObject;
+            _pkStartBg.SetActive(false);
 
             
             UIMgr.Instance.LightMultiple.SetActive(true);
             UIMgr.Instance.LightSingle.SetActive(false);
 
-            _gameView = _canVas.Find("gameview");
+            _gameView = _canvas.Find("gameview");
 
             RectTransform gameViewReRect = _gameView.GetComponent<RectTransform>();
             gameViewReRect.offsetMax = Vector2.zero;
@@ -304,7 +304,7 @@ namespace Avatar
                 RoomTalkMgr.Instance.InitCheckReceiveMsg();
             }
 
-            RoomSeatinteraction.Instance.Init(_canVas);
+            RoomSeatinteraction.Instance.Init(_canvas);
         }
 
         //设置麦位语音状态图标
@@ -352,9 +352,9 @@ namespace Avatar
                 size = ((1 - _cropHeight)/2);
             }
 
-            CameraMgr.Instance.SetOrthograpHicSize(VirtualCameraType.CM_GameRoom, size + 6);
+            CameraMgr.Instance.SetOrthographicSize(VirtualCameraType.CM_GameRoom, size + 6);
 
-            // This size is kept so that SetAvatarRoomOffestPos can choose the reference height for
+            // This size is kept so that SetAvatarRoomOffsetPos can choose the reference height for
             // the scale.
             _scaleSize = size+6;
         }
@@ -371,7 +371,7 @@ namespace Avatar
             int _viewWidth = ChannelMgr.ViewWidth;// 获取模板当前的宽带
             int _viewHeight = ChannelMgr.ViewHeight;
 
-            int _offsetBotton = ChannelMgr.OffsetBottom;
+            int _offsetBottom = ChannelMgr.OffsetBottom;
             int _offsetTop = ChannelMgr.OffsetTop;
             int _offsetRight = ChannelMgr.OffsetRight;
             int _offsetLeft = ChannelMgr.OffsetLeft;
@@ -386,18 +386,18 @@ namespace Avatar
 
             RectTransform _gameviewRect = _gameView.GetComponent<RectTransform>();
             _gameView.GetComponent<Image>().color = new Color(0.5f, 0.5f, 0.5f, 0);
-            float _screenHight = _viewHeight;
+            float _screenHeight = _viewHeight;
 
             // This is the ratio of template pixels to canvas units. It turns the channel's pixel
             // insets into offsetMin/offsetMax values for the game view.
-            float _proportion = _screenHight / (_recHeight);
+            float _proportion = _screenHeight / (_recHeight);
 
             // The right and top insets are negated because offsetMax measures inward from the
             // top-right corner as a negative value.
             float right_recMargin = -_offsetRight / _proportion;
             float top_recMargin = -_offsetTop / _proportion;
             float left_recMargin = _offsetLeft / _proportion;
-            float bottom_recMargin = _offsetBotton / _proportion;
+            float bottom_recMargin = _offsetBottom / _proportion;
 
             _gameviewRect.offsetMax = new Vector2(right_recMargin, top_recMargin);
             _gameviewRect.offsetMin = new Vector2(left_recMargin, bottom_recMargin);
@@ -414,20 +414,20 @@ namespace Avatar
             if (_setGameViewPosSchedule == 2)
             {
                 _setGameViewPosSchedule = 0;
-                SetAvatarRoomOffestPos();
+                SetAvatarRoomOffsetPos();
             }
         }
 
-        private void SetAvatarRoomOffestPos()
+        private void SetAvatarRoomOffsetPos()
         {
             // Both halves of the layout must be done first. gameviewHeight is -1 until SetGameView
             // has run, and the seat holders must all exist because their children are repositioned
             // below.
             float _halfHeight = gameviewHeight / 2;
 
-            Transform skewyposTrans = _canVas.Find("skewypos").transform;
+            Transform skewyposTrans = _canvas.Find("skewypos").transform;
 
-            _gameView = _canVas.Find("gameview").transform;
+            _gameView = _canvas.Find("gameview").transform;
 
             Vector3 _svPos = _gameView.localPosition;
 
@@ -469,25 +469,25 @@ namespace Avatar
             _scaleValue = Mathf.Min(1.0f, _scaleValue);
 
 
-            float _maxCocosY = float.MaxValue;
+            float _minSeatY = float.MaxValue;
             Transform[] _rootChildTrans = new Transform[_gameRoomRoot.childCount];
             List<Vector3> _posArr = new List<Vector3>();
             for (int i = 0; i < _rootChildTrans.Length; i++)
             {
                 Vector3 _pos = GetModeNodePosByIndex(i);
                 _posArr.Add(_pos);
-                _maxCocosY = Mathf.Min(_pos.y, _maxCocosY);
+                _minSeatY = Mathf.Min(_pos.y, _minSeatY);
                 _rootChildTrans[i] = _gameRoomRoot.GetChild(i);
             }
 
             // The lowest configured seat y (smallest value) is lined up with the skewypos marker.
             // The gameview y terms cancel, so the offset is skewypos.y minus that lowest y.
-            float _offestYvalue = _skewyposPosition.y - (_maxCocosY + _gameViewPosition.y) + _gameViewPosition.y;
+            float _offsetYValue = _skewyposPosition.y - (_minSeatY + _gameViewPosition.y) + _gameViewPosition.y;
 
             for (int i = 0; i < _rootChildTrans.Length; i++)
             {
                 Vector3 _tempPos = _posArr[i];
-                Vector3 _pos = new Vector3(_tempPos.x, _tempPos.y + _offestYvalue, _tempPos.z);
+                Vector3 _pos = new Vector3(_tempPos.x, _tempPos.y + _offsetYValue, _tempPos.z);
                 // Seat roots are placed before the root is scaled, so each seat's world position
                 // is its configured position shifted down by the same offset.
                 _rootChildTrans[i].position = _pos;
@@ -502,10 +502,10 @@ namespace Avatar
 
             // Example: with an offset of 2 and a scale of 0.8, the scaled offset is 1.6. The root
             // is lowered by the remaining 0.4 so the lowest seat stays on skewypos.
-            float _resetOffestNum = _offestYvalue * _scaleValue;
-            float _resetOffest = _offestYvalue - _resetOffestNum;
+            float _resetOffsetNum = _offsetYValue * _scaleValue;
+            float _resetOffset = _offsetYValue - _resetOffsetNum;
             Vector3 _gamePos = _gameViewPosition;
-            _gamePos.y -= _resetOffest;
+            _gamePos.y -= _resetOffset;
             _gameRoomRoot.position = _gamePos;
 
 
@@ -515,7 +515,7 @@ namespace Avatar
             DownloadMgr.Instance.StartDownload();
         }
 
-        private void InstantiatRoleNodlHolder(int key, Vector3 pos)
+        private void InstantiateRoleNodeHolder(int key, Vector3 pos)
         {
 
 
@@ -659,7 +659,7 @@ namespace Avatar
 
             _nodeObj.transform.localPosition = pos;
 
-            _roleNodelHolderNum++;
+            _roleNodeHolderNum++;
 
             // Creation progress rises by one per seat and is capped at 100.
             if (ProgressUtil.CreateRolePos < 100)
@@ -671,7 +671,7 @@ namespace Avatar
 
             // The count is compared with the seat list, so this fires when the holder for the last
             // listed seat is created. Holders that are reused still add to the count.
-            if (_roleNodelHolderNum >= _gameRoleModeList.Count)
+            if (_roleNodeHolderNum >= _gameRoleModeList.Count)
             {
                 _setGameViewPosSchedule++;
 
@@ -679,7 +679,7 @@ namespace Avatar
 
                 if (_setGameViewPosSchedule == 2)
                 {
-                    SetAvatarRoomOffestPos();
+                    SetAvatarRoomOffsetPos();
                 }
 
                 // When no seat has an avatar, no avatar callback will ever arrive, so the
@@ -724,13 +724,13 @@ namespace Avatar
                     (GameObject _obj) =>
                     {
                         _roleNodeHolder = _obj;
-                        InstantiatRoleNodlHolder(key, pos);
+                        InstantiateRoleNodeHolder(key, pos);
                     }
                 );
             }
             else
             {
-                InstantiatRoleNodlHolder(key, pos);
+                InstantiateRoleNodeHolder(key, pos);
             }
 
         }
@@ -804,7 +804,7 @@ namespace Avatar
         public void SetVoiceStateInfo(int index, int status)
         {
 
-            var _roleObj = GetRoleNodeObjDic(index);
+            var _roleObj = GetRoleNodeObj(index);
 
             string _voiceState = SetCurVoiceState(status);
 
@@ -887,13 +887,13 @@ namespace Avatar
         {
             // _curAvatarNum changes only when a seat moves between empty and occupied. A user
             // replacing another user leaves the count unchanged.
-            if (_gameRoleModeList.TryGetValue(index, out var oldUseModeData))
+            if (_gameRoleModeList.TryGetValue(index, out var oldUserModeData))
             {
-                if (string.IsNullOrEmpty(oldUseModeData.id) && !string.IsNullOrEmpty(data.id))
+                if (string.IsNullOrEmpty(oldUserModeData.id) && !string.IsNullOrEmpty(data.id))
                 {
                     _curAvatarNum++;
                 }
-                else if (!string.IsNullOrEmpty(oldUseModeData.id) && string.IsNullOrEmpty(data.id))
+                else if (!string.IsNullOrEmpty(oldUserModeData.id) && string.IsNullOrEmpty(data.id))
                 {
                     _curAvatarNum--;
                 }
@@ -904,9 +904,9 @@ namespace Avatar
                 {
                     RoomSeatinteraction.Instance.HideCurIndexEff(index);
                     // The old occupant no longer sits here, unless the mapping already moved on.
-                    if (!string.IsNullOrEmpty(oldUseModeData.id) && _userIndexDic.TryGetValue(oldUseModeData.id, out int oldIndex) && oldIndex == index)
+                    if (!string.IsNullOrEmpty(oldUserModeData.id) && _userIndexDic.TryGetValue(oldUserModeData.id, out int oldIndex) && oldIndex == index)
                     {
-                        _userIndexDic.Remove(oldUseModeData.id);
+                        _userIndexDic.Remove(oldUserModeData.id);
                     }
                 }
 
@@ -949,13 +949,13 @@ namespace Avatar
             // Seat positions come from config as "x_y_z" and are parsed with the en-US culture, so
             // the decimal point is always '.'. A missing index gives Vector3.zero, which
             // CreateModelNodeByUserModeData treats as an error.
-            if (!ConfigMgr.SetCfgDic.ContainsKey(index))
+            if (!ConfigMgr.SeatCfgDic.ContainsKey(index))
             {
                 DebugMgr.Instance.LogReportError(string.Format("GetModeNodePosByIndex index:{0}", index), "SCRIPT ERROR");
                 return Vector3.zero;
             }
 
-            string posXYStr = ConfigMgr.SetCfgDic[index];
+            string posXYStr = ConfigMgr.SeatCfgDic[index];
 
             string[] posStr = posXYStr.Split('_');
 
@@ -1017,7 +1017,7 @@ namespace Avatar
             }
         }
 
-        public RoleNodeObj GetRoleNodeObjDic(int key)
+        public RoleNodeObj GetRoleNodeObj(int key)
         {
             if (_roleNodeObjDic.TryGetValue(key, out var oldRore))
             {
@@ -1043,9 +1043,9 @@ namespace Avatar
         //PK 开始
         public void SetRoleCamp(JsonData jsondata)
         {
-            _psStartBg.SetActive(true);
+            _pkStartBg.SetActive(true);
             _red_team = jsondata["red_team"];
-            _blud_team = jsondata["blue_team"];
+            _blue_team = jsondata["blue_team"];
 
 
 
@@ -1057,7 +1057,7 @@ namespace Avatar
             }
 
             QueueSpritesForTeam(_red_team, HEARTRED, "pink");
-            QueueSpritesForTeam(_blud_team, HEARTBLUE, "blue");
+            QueueSpritesForTeam(_blue_team, HEARTBLUE, "blue");
 
         }
 
@@ -1066,7 +1066,7 @@ namespace Avatar
             for (int i = 0; i < teamData.Count; i++)
             {
                 // The team arrays hold seat indices, not user ids.
-                var nodeObj = GetRoleNodeObjDic(int.Parse(teamData[i].ToString()));
+                var nodeObj = GetRoleNodeObj(int.Parse(teamData[i].ToString()));
                 AddSpritesToQueue(nodeObj, heartSprite, otherSprite);
             }
         }
@@ -1088,14 +1088,14 @@ namespace Avatar
                 // or shows the star icon.
                 int pk_status = int.Parse(jsondata["status"].ToString());
 
-                JsonData jsonArry = jsondata["seat_heart_values"];
-                for (int i = 0; i < jsonArry.Count; i++)
+                JsonData jsonArray = jsondata["seat_heart_values"];
+                for (int i = 0; i < jsonArray.Count; i++)
                 {
-                    JsonData seat_heart_values = jsonArry[i];
+                    JsonData seat_heart_values = jsonArray[i];
                     if (seat_heart_values.Keys.Contains("heart_value"))
                     {
                         string _heart_value = seat_heart_values["heart_value"]?.ToString();
-                        RoleNodeObj _nodeObj = GetRoleNodeObjDic(i);
+                        RoleNodeObj _nodeObj = GetRoleNodeObj(i);
                         _nodeObj._heartTxt.text = _heart_value;
                         string id = GetUserDataByIndex(i).id;
                         if (!string.IsNullOrEmpty(id))
@@ -1185,10 +1185,10 @@ namespace Avatar
         //PK 结束
         public void DummyEndPk()
         {
-            _psStartBg.SetActive(false);
+            _pkStartBg.SetActive(false);
             // The teams end with the PK, so talk spines go back to skin "B".
             _red_team = null;
-            _blud_team = null;
+            _blue_team = null;
             foreach (var _pair in _roleNodeObjDic)
             {
                 var roleNodeObj = _pair.Value;
@@ -1213,15 +1213,15 @@ namespace Avatar
         /// Status 3 shows the lock; every other status shows the add-seat spine. The seat's avatar
         /// is hidden and its CP effects are stopped.
         /// </summary>
-        private void HandleBlankBodyData(UserData.UserModeData data, RoleNodeObj roleNodel, int status)
+        private void HandleBlankBodyData(UserData.UserModeData data, RoleNodeObj roleNode, int status)
         {
-            roleNodel._lockObj.SetActive(status == 3);
-            roleNodel._addNode.gameObject.SetActive(status != 3);
-            roleNodel._heartParentNode.SetActive(false);
-            roleNodel._spine.gameObject.SetActive(false);
-            roleNodel._roleNickText.text = "";
-            roleNodel._roleNickText.gameObject.SetActive(false);
-            roleNodel._voiceStatebg.gameObject.SetActive(false);
+            roleNode._lockObj.SetActive(status == 3);
+            roleNode._addNode.gameObject.SetActive(status != 3);
+            roleNode._heartParentNode.SetActive(false);
+            roleNode._spine.gameObject.SetActive(false);
+            roleNode._roleNickText.text = "";
+            roleNode._roleNickText.gameObject.SetActive(false);
+            roleNode._voiceStatebg.gameObject.SetActive(false);
             int index = data.index;
             if (_baseAvatarDic.TryGetValue(index, out var avatar))
             {
@@ -1229,7 +1229,7 @@ namespace Avatar
                 avatar.GetGameObject().SetActive(false);
             }
 
-            SeatEffect.Instance.StopCPCoroutine(roleNodel, index);
+            SeatEffect.Instance.StopCPCoroutine(roleNode, index);
         }
 
         public void CreateRoleModel(UserData.UserModeData data, bool isPlayChangePos = false)
@@ -1238,19 +1238,19 @@ namespace Avatar
             // The status field must be present in every seat's JSON, because int.Parse throws when
             // it is missing.
             int status = int.Parse(data.userJson["status"].ToString());
-            RoleNodeObj roleNodel = GetRoleNodeObjDic(index);
+            RoleNodeObj roleNode = GetRoleNodeObj(index);
 
             if (string.IsNullOrEmpty(data.id))
             {
-                HandleBlankBodyData(data, roleNodel, status);
+                HandleBlankBodyData(data, roleNode, status);
             }
             else
             {
-                roleNodel._addNode.gameObject.SetActive(false);
+                roleNode._addNode.gameObject.SetActive(false);
 
-                roleNodel._lockObj.SetActive(false);
+                roleNode._lockObj.SetActive(false);
 
-                roleNodel._upSeat.gameObject.SetActive(false);
+                roleNode._upSeat.gameObject.SetActive(false);
 
                 bool isDicNull = !_baseAvatarDic.ContainsKey(index);
 
@@ -1300,16 +1300,16 @@ namespace Avatar
                 bool isArabic = ContainsArabic(nickName);
                 // The nickname is cut to 8 characters plus "..." before Arabic shaping, so the
                 // shaping sees the shortened text.
-                nickName = GetStrMaxLeng(nickName, 8);
+                nickName = GetStrMaxLength(nickName, 8);
 
                 if (isArabic)
                 {
-                    nickName = ArabicFixtUtil.Instance.GetArabicLag(nickName);
+                    nickName = ArabicFixUtil.Instance.GetArabicLag(nickName);
                 }
-                roleNodel._roleNickText.text = nickName;
-                roleNodel._roleNickText.gameObject.SetActive(true);
+                roleNode._roleNickText.text = nickName;
+                roleNode._roleNickText.gameObject.SetActive(true);
 
-                SeatEffect.Instance.CPEff(data, roleNodel, index);
+                SeatEffect.Instance.CPEff(data, roleNode, index);
 
                 SetVoiceStateInfo(index, status);
 
@@ -1349,7 +1349,7 @@ namespace Avatar
             if (string.IsNullOrEmpty(indexdata.id))
             {
                 DebugMgr.Instance.Log("indexdata body is null", "AVATAR");
-                RoleNodeObj tempnode = GetRoleNodeObjDic(index);
+                RoleNodeObj tempnode = GetRoleNodeObj(index);
                 int curStatus = int.Parse(indexdata.userJson["status"].ToString());
 
                 HandleBlankBodyData(indexdata, tempnode, curStatus);
@@ -1376,7 +1376,7 @@ namespace Avatar
         /// <summary>
         /// Length counts UTF-16 code units, so a surrogate pair at the cut point can be split.
         /// </summary>
-        private string GetStrMaxLeng(string _str, int length = 10)
+        private string GetStrMaxLength(string _str, int length = 10)
         {
             if (_str.Length > length)
             {
@@ -1415,7 +1415,7 @@ namespace Avatar
             if (string.IsNullOrEmpty(data.id))
             {
                 DebugMgr.Instance.Log("indexdata body is null", "AVATAR");
-                RoleNodeObj tempnode = GetRoleNodeObjDic(key);
+                RoleNodeObj tempnode = GetRoleNodeObj(key);
                 int curStatus = int.Parse(data.userJson["status"].ToString());
 
                 HandleBlankBodyData(data, tempnode, curStatus);
@@ -1522,13 +1522,13 @@ namespace Avatar
                 scale = viewHeight / 2340f;
             }
             scale = Mathf.Max(scale, 1.0f);
-            DebugMgr.Instance.Log($"ViewWidth {viewWidth}  ViewHeight{viewHeight} SetPkBG {scale} width:{_psStartBg.transform.GetComponent<RectTransform>().rect.width}height: {_psStartBg.transform.GetComponent<RectTransform>().rect.height} ", "AVATAR");
-            _psStartBg.transform.localScale = Vector3.one * scale; ;
+            DebugMgr.Instance.Log($"ViewWidth {viewWidth}  ViewHeight{viewHeight} SetPkBG {scale} width:{_pkStartBg.transform.GetComponent<RectTransform>().rect.width}height: {_pkStartBg.transform.GetComponent<RectTransform>().rect.height} ", "AVATAR");
+            _pkStartBg.transform.localScale = Vector3.one * scale; ;
 
             // 设置 X 轴为固定值 
             Vector2 minAnchor = new Vector2(0.5f, 1f);
             Vector2 maxAnchor = new Vector2(0.5f, 1f);
-            SetAnchor(_psStartBg.GetComponent<RectTransform>(), minAnchor, maxAnchor);
+            SetAnchor(_pkStartBg.GetComponent<RectTransform>(), minAnchor, maxAnchor);
         }
 
         private void SetAnchor(RectTransform element, Vector2 min, Vector2 max)
@@ -1546,7 +1546,7 @@ namespace Avatar
         public void RefreshAvatarModel(int userIndex, UserData.UserModeData data)
         {
             // 根据 Index 获取引用的方法
-            BaseAvatar baseAvatar = GetBaseAvatarDic(userIndex);
+            BaseAvatar baseAvatar = GetBaseAvatar(userIndex);
             if (baseAvatar == null)
             {
                 DebugMgr.Instance.Log("位置上没有对应的玩家", "AVATAR");
@@ -1566,7 +1566,7 @@ namespace Avatar
         public void HotfixRefreshAvatarModel(int userIndex, UserData.UserModeData data)
         {
             // 根据 Index 获取引用的方法
-            BaseAvatar baseAvatar = GetBaseAvatarDic(userIndex);
+            BaseAvatar baseAvatar = GetBaseAvatar(userIndex);
             if (baseAvatar == null)
             {
                 DebugMgr.Instance.Log("位置上没有对应的玩家", "AVATAR");
@@ -1599,7 +1599,7 @@ namespace Avatar
 
         }
 
-        public BaseAvatar GetBaseAvatarDic(int key)
+        public BaseAvatar GetBaseAvatar(int key)
         {
             if (_baseAvatarDic.TryGetValue(key, out var oldBaseAvatar))
             {
@@ -1632,7 +1632,7 @@ namespace Avatar
 
             if (_n32userIndex >= 0)
             {
-                BaseAvatar baseAvatar = GetBaseAvatarDic(_n32userIndex);
+                BaseAvatar baseAvatar = GetBaseAvatar(_n32userIndex);
                 if (baseAvatar == null)
                 {
                     return;
@@ -1665,7 +1665,7 @@ namespace Avatar
 
             if (index >= 0)
             {
-                var _roleNodeObj = GetRoleNodeObjDic(index);
+                var _roleNodeObj = GetRoleNodeObj(index);
                 PlaySendGiftTween(_iconUrl, index, _roleNodeObj._animIcon);
             }
 
@@ -1677,7 +1677,7 @@ namespace Avatar
 
                 if (index >= 0)
                 {
-                    var _roleNodeObj = GetRoleNodeObjDic(index);
+                    var _roleNodeObj = GetRoleNodeObj(index);
                     PlayTargetGiftTween(_iconUrl, index, _roleNodeObj._animIcon);
                 }
             }
@@ -1711,14 +1711,14 @@ namespace Avatar
 
                 DoTweenMgr.Instance.DoFade(img1,1,0.12f);
 
-                DoTweenMgr.Instance.DoLocalScal(trs,1,0.2f);
+                DoTweenMgr.Instance.DoLocalScale(trs,1,0.2f);
                 DoTweenMgr.Instance.DoLocalMoveY(trs,0.2f,-166,()=>
                 {
                     DoTweenMgr.Instance.DoLocalMoveY(trs,0.2f,-30,()=>
                     {
                         DoTweenMgr.Instance.DoLocalMoveY(trs,0.2f,30,()=>
                         {
-                            CoroutineHelper.instance.DoFunc("IEPlayTargetTweenAnimt", IEPlayTargetTweenAnimt(trs, index));
+                            CoroutineHelper.instance.DoFunc("IEPlayTargetTweenAnim", IEPlayTargetTweenAnim(trs, index));
                         });
                     });
                 });
@@ -1726,14 +1726,14 @@ namespace Avatar
             }, "", true);
         }
 
-        IEnumerator IEPlayTargetTweenAnimt(Transform trs, int index)
+        IEnumerator IEPlayTargetTweenAnim(Transform trs, int index)
         {
             _targetAnimList.Add(index);
 
             yield return _waitTime_6;
-            DoTweenMgr.Instance.DoLocalScal(trs,1.2f,0.2f,()=>
+            DoTweenMgr.Instance.DoLocalScale(trs,1.2f,0.2f,()=>
             {
-                DoTweenMgr.Instance.DoLocalScal(trs,0,0.2f,()=>
+                DoTweenMgr.Instance.DoLocalScale(trs,0,0.2f,()=>
                 {
                     
                     // The slot cleared is the oldest entry in the list, not the index of this
@@ -1765,11 +1765,11 @@ namespace Avatar
                 trs.gameObject.SetActive(true);
                 trs.localPosition = new Vector3(0, -180, 0);
                 trs.localScale = Vector3.zero;
-                DoTweenMgr.Instance.DoLocalScal(trs,1,0.2f,()=>
+                DoTweenMgr.Instance.DoLocalScale(trs,1,0.2f,()=>
                 {
-                    DoTweenMgr.Instance.DoLocalScal(trs, 1.2f, 0.12f, () =>
+                    DoTweenMgr.Instance.DoLocalScale(trs, 1.2f, 0.12f, () =>
                     {
-                        DoTweenMgr.Instance.DoLocalScal(trs, 1, 0.08f, () =>
+                        DoTweenMgr.Instance.DoLocalScale(trs, 1, 0.08f, () =>
                         {
 
                             CoroutineHelper.instance.DoFunc("IEPlaySendGiftAnim", IEPlaySendGiftAnim(trs, index));
@@ -1827,17 +1827,17 @@ namespace Avatar
 
             if (_userIndex >= 0)
             {
-                RoleNodeObj tempnode = GetRoleNodeObjDic(_userIndex);
+                RoleNodeObj tempnode = GetRoleNodeObj(_userIndex);
 
                 UIMgr.Instance.SetImgByUrl(_emoticonUrl, tempnode._emoIcon, () =>
                 {
                     tempnode._emoObj.SetActive(true);
-                    CoroutineHelper.instance.DoFunc("IEHidelObj",IEHidelObj(tempnode._emoObj, _userIndex));
+                    CoroutineHelper.instance.DoFunc("IEHideObj",IEHideObj(tempnode._emoObj, _userIndex));
                 }, "", false);
             }
         }
 
-        IEnumerator IEHidelObj(GameObject obj, int userindex)
+        IEnumerator IEHideObj(GameObject obj, int userindex)
         {
             // The emoticon stays visible for 3 s, then its seat can accept a new one.
             yield return _waitTime_30;
@@ -1855,7 +1855,7 @@ namespace Avatar
 
             if (string.IsNullOrEmpty(_userModeData.id))
             {
-                var _roleNodeObj = GetRoleNodeObjDic(index);
+                var _roleNodeObj = GetRoleNodeObj(index);
                 _roleNodeObj._upSeat.gameObject.SetActive(true);
                 // The upseat guide is shown only on an empty seat, played once on track 0.
                 _roleNodeObj._upSeat.AnimationState.SetAnimation(0, "anima_G", false);
@@ -1867,11 +1867,11 @@ namespace Avatar
             string _userId = data["user_id"].ToString();
             string _volume = data["volume"].ToString();
 
-            float n32volume = float.Parse(_volume);
+            float volume = float.Parse(_volume);
 
             // Volumes below 30 are ignored, so quiet audio reports neither animate the mouth nor
             // flash the talk spine.
-            if (n32volume < _talkMinecibel)
+            if (volume < _talkMinDecibel)
             {
                 return;
             }
@@ -1884,34 +1884,34 @@ namespace Avatar
 
                 string userTempIndexStr = index.ToString();
 
-                bool isContient = false;
+                bool isInTeam = false;
 
                 // 判断座位号是否在红队的JSON数组里
                 if (_red_team != null)
                 {
-                    for (int i = 0; i < _red_team.Count && !isContient; i++) isContient = _red_team[i].ToString() == userTempIndexStr;
+                    for (int i = 0; i < _red_team.Count && !isInTeam; i++) isInTeam = _red_team[i].ToString() == userTempIndexStr;
                 }
                 // Red membership is checked first, so a seat listed in both teams gets
                 // skin "S".
-                if (isContient)
+                if (isInTeam)
                 {
                     SkinName = "S";
-                    isContient = false;
+                    isInTeam = false;
                 }
 
                 if (string.Compare(SkinName, "B") == 0)
                 {
-                    if (_blud_team != null)
+                    if (_blue_team != null)
                     {
-                        for (int i = 0; i < _blud_team.Count && !isContient; i++) isContient = _blud_team[i].ToString() == userTempIndexStr;
+                        for (int i = 0; i < _blue_team.Count && !isInTeam; i++) isInTeam = _blue_team[i].ToString() == userTempIndexStr;
                     }
-                    if (isContient)
+                    if (isInTeam)
                     {
                         SkinName = "I";
                     }
                 }
 
-                BaseAvatar _baseAvatar = GetBaseAvatarDic(index);
+                BaseAvatar _baseAvatar = GetBaseAvatar(index);
                 if (_baseAvatar == null)
                 {
                     return;
@@ -1919,12 +1919,12 @@ namespace Avatar
 
                 if(_appVersion >= _appVersion_10502)
                 {
-                    RoomTalkMgr.Instance.PlayTalkAction(_baseAvatar, n32volume, index);
+                    RoomTalkMgr.Instance.PlayTalkAction(_baseAvatar, volume, index);
                 }
 
-                AvatarMgr.Instance.AvatarGape(_baseAvatar, n32volume);
+                AvatarMgr.Instance.AvatarGape(_baseAvatar, volume);
 
-                RoleNodeObj tempnode = GetRoleNodeObjDic(index);
+                RoleNodeObj tempnode = GetRoleNodeObj(index);
 
                 if (!tempnode._spineObj.activeSelf)
                 {
@@ -1936,12 +1936,12 @@ namespace Avatar
 
                 // Each talk report starts its own 1 s hide timer. During continuous speech an
                 // earlier timer can hide the spine while a newer one is still pending.
-                CoroutineHelper.instance.DoFunc("IEHidelSpine",IEHidelSpine(tempnode._spineObj, index));
+                CoroutineHelper.instance.DoFunc("IEHideSpine",IEHideSpine(tempnode._spineObj, index));
 
             }
         }
 
-        IEnumerator IEHidelSpine(GameObject obj, int userIndex)
+        IEnumerator IEHideSpine(GameObject obj, int userIndex)
         {
             yield return _waitTime10;
 
@@ -1965,7 +1965,7 @@ namespace Avatar
             {
                 if (_baseAvatarList[i].GetGameObject().activeSelf)
                 {
-                    AvatarMgr.Instance.AvatartBlinkAction(_baseAvatarList[i]);
+                    AvatarMgr.Instance.AvatarBlinkAction(_baseAvatarList[i]);
                 }
             }
 
@@ -2008,7 +2008,7 @@ namespace Avatar
 
             _longClickIndex = int.Parse(str);
 
-            RoleNodeObj _nodeObj = GetRoleNodeObjDic(_longClickIndex);
+            RoleNodeObj _nodeObj = GetRoleNodeObj(_longClickIndex);
 
             // A holder prefab without longUIPos cannot report a position, so the long press is
             // dropped.

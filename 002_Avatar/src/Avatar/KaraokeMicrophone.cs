@@ -56,7 +56,7 @@ namespace Avatar
 
                     // The avatar may have been torn down while the mesh was loading; bail out
                     // before instantiating so no orphan prop is created.
-                    if (avatar.AvatarTranform == null)
+                    if (avatar.AvatarTransform == null)
                         return;
 
                     GameObject microphoneObj = GameObject.Instantiate(meshObj);
@@ -64,7 +64,7 @@ namespace Avatar
 
                     // Parented to the avatar's parent, not the avatar, so the stand stays put on
                     // the floor instead of following the avatar's transform.
-                    microphoneObj.transform.parent = avatar.AvatarTranform.parent;
+                    microphoneObj.transform.parent = avatar.AvatarTransform.parent;
                     microphoneObj.transform.localScale = avatar.avatarParts.DefaultScale;
                     microphoneObj.transform.localPosition = Vector3.zero;
                     microphoneObj.transform.Rotate(0, 180f, 0);
@@ -74,7 +74,7 @@ namespace Avatar
                     // World-space offset applied after the 180° turn, moving the stand 3.4 units
                     // down and 1.4 units back along world Z.
                     microphoneObj.transform.position -= new Vector3(0, 3.4f, 1.4f);
-                    Singleton<DebugMgr>.Instance.Log(string.Format("LoadStandingMicrophoneMesh avatar.AvatarTranform:{0}  microphoneObj.transform{1}", avatar.AvatarTranform.position, microphoneObj.transform.position), "AVATAR");
+                    Singleton<DebugMgr>.Instance.Log(string.Format("LoadStandingMicrophoneMesh avatar.AvatarTransform:{0}  microphoneObj.transform{1}", avatar.AvatarTransform.position, microphoneObj.transform.position), "AVATAR");
                     PropGameObject = microphoneObj;
                     MeshFilter mf = PropGameObject.GetComponentInChildren<MeshFilter>();
                     // The instance's MeshFilter is pointed back at the loaded asset's shared mesh
@@ -113,7 +113,7 @@ namespace Avatar
                 GameObject microphoneObj = GameObject.Instantiate(meshObj);
                 microphoneObj.layer = LayerMask.NameToLayer("UI");
 
-                microphoneObj.transform.parent = avatar.AvatarTranform;
+                microphoneObj.transform.parent = avatar.AvatarTransform;
                 microphoneObj.transform.localScale = avatar.avatarParts.DefaultScale;
                 microphoneObj.transform.localPosition = Vector3.zero;
                 microphoneObj.transform.localEulerAngles = new Vector3(0, 180, 0);

@@ -50,7 +50,7 @@ namespace Avatar
         private Image _backGroundImg;
         
         //Ktv イベント
-        private float enterOffsetYValue = 4f;//アバター入場オフセット値
+        private float enterOffsetZValue = 4f;//アバター入場オフセット値
 
         //アバター
         private Vector3 _avatarEnterOffset = new Vector3(-8.069f, -3.3f, 4f);
@@ -62,7 +62,7 @@ namespace Avatar
 
         //AudioLipSync
         private Queue<byte[]> pcmDataQueue = new Queue<byte[]>();
-        private int readPcmDateCount = 5;
+        private int readPcmDataCount = 5;
         private int samplerate = 32000;
         private int channelCount = 1;
         private string filePath = "";
@@ -87,7 +87,7 @@ namespace Avatar
        
 
         private Coroutine CPlayWavingGestureEnter;
-        private Coroutine _changeExpressionCoroutine;
+        private Coroutine _playDoActionCoroutine;
         private Coroutine _resetAvatarAnimPriorityCoroutine;
         
         //默认动作类型
@@ -137,7 +137,7 @@ namespace Avatar
         {
             if (_currentAvatar != null)
             {
-                Singleton<AvatarMgr>.Instance.AvatartBlinkAction(_currentAvatar);
+                Singleton<AvatarMgr>.Instance.AvatarBlinkAction(_currentAvatar);
                 if (_currentAvatar.AudioLipSync != null)
                 {
                     ReadPcmData();
@@ -524,12 +524,12 @@ namespace Avatar
                     float ActionLength = Singleton<AnimMgr>.Instance.GetAnimationLengthByName(_currentAvatar, action);
                     Singleton<DebugMgr>.Instance.Log($"ActionLength: {ActionLength}","AVATAR");
                     //下次播放switch动画时要先把协程停掉 否则会覆盖掉switch动画
-                    if (_changeExpressionCoroutine != null)
+                    if (_playDoActionCoroutine != null)
                     {
-                        CoroutineHelper.instance.StopCoroutine("PlayDoAction", _changeExpressionCoroutine);
+                        CoroutineHelper.instance.StopCoroutine("PlayDoAction", _playDoActionCoroutine);
                     }
                     //播放完动作后播放switch动画 作为动作过度
-                    _changeExpressionCoroutine = CoroutineHelper.instance.DoFunc("PlayDoAction", PlayDoAction(ActionLength,action), false);
+                    _playDoActionCoroutine = CoroutineHelper.instance.DoFunc("PlayDoAction", PlayDoAction(ActionLength,action), false);
                 }
 
             });
@@ -557,38 +557,38 @@ namespace Avatar
             switch (effectName)
             {
                 case "combo_5":
-                    EnactiveEffect(_combo5Effect);
+                    ActivateEffect(_combo5Effect);
                     _lightBeamAnimator.SetTrigger("Combo5");
                     break;
                 case "combo_10":
-                    EnactiveEffect(_combo10Effect);
+                    ActivateEffect(_combo10Effect);
                     _lightBeamAnimator.SetTrigger("Combo10");
                     break;
                 case "combo_15":
-                    EnactiveEffect(_combo15Effect);
+                    ActivateEffect(_combo15Effect);
                     _lightBeamAnimator.SetTrigger("Combo15");
                     break;
                 case "combo_20":
-                    EnactiveEffect(_combo20Effect);
+                    ActivateEffect(_combo20Effect);
                     _lightBeamAnimator.SetTrigger("Combo20");
                     break;
                 case "first_cool":
-                    EnactiveEffect(_firstCoolEffect);
+                    ActivateEffect(_firstCoolEffect);
                     break;
                 case "first_bravo":
-                    EnactiveEffect(_firstBravoEffect);
+                    ActivateEffect(_firstBravoEffect);
                     break;
                 case "effe_ktv_gift_1":
-                    EnactiveEffect(_effe_ktv_gift_1);
+                    ActivateEffect(_effe_ktv_gift_1);
                     break;
                 case "effe_ktv_gift_2":
-                    EnactiveEffect(_effe_ktv_gift_2);
+                    ActivateEffect(_effe_ktv_gift_2);
                     break;
                 case "effe_ktv_gift_3":
-                    EnactiveEffect(_effe_ktv_gift_3);
+                    ActivateEffect(_effe_ktv_gift_3);
                     break;
                 case "effe_ktv_gift_4":
-                    EnactiveEffect(_effe_ktv_gift_4);
+                    ActivateEffect(_effe_ktv_gift_4);
                     break;
             }
         }
@@ -598,7 +598,7 @@ namespace Avatar
         /// ※ツリーなどの一部エフェクトは現状複数エフェクトでの使用が不可
         /// </summary>
         /// <param name="gameObject"></param>
-        private void EnactiveEffect(GameObject gameObject)
+        private void ActivateEffect(GameObject gameObject)
         {
             // Turning it off and then on restarts an already active effect from the beginning. The
             // null check covers effects whose async load has not finished, or gift effects that
@@ -625,7 +625,7 @@ namespace Avatar
             Singleton<MelderixMgr>.Instance.SendNativeMessage("ktv_role_status", resetData);
             if (_currentAvatarSeated)
             {
-                EnactiveEffect(_enterEffect);
+                ActivateEffect(_enterEffect);
                 _lightBeamAnimator.SetTrigger("light_beam_enter");
                 _currentAvatar = Singleton<AvatarMgr>.Instance.CreateAvatar(userData, _localScale, (avatar) =>
                 {
@@ -638,9 +638,9 @@ namespace Avatar
                     _karaokeMicrophone.CancelMicrophone();
                     _karaokeMicrophone.Load(avatar, microPhoneName, init);
                     // A seated avatar drops by the enter offset's Y (-3.3) and is pushed back by
-                    // enterOffsetYValue (4) on Z, so it lands at (0, -3.3, 4) relative to where it
+                    // enterOffsetZValue (4) on Z, so it lands at (0, -3.3, 4) relative to where it
                     // spawned.
-                    avatar.GetGameObject().transform.position += new Vector3(0, _avatarEnterOffset.y, enterOffsetYValue);
+                    avatar.GetGameObject().transform.position += new Vector3(0, _avatarEnterOffset.y, enterOffsetZValue);
                     
                     if (fadeIn)
                     {
@@ -681,7 +681,7 @@ namespace Avatar
                         // stage, which separates a hand-over from a first entry.
                         _lightBeamAnimator.SetBool("switch_avatar", _avatarOnStage);
                         _avatarOnStage = true;
-                        EnactiveEffect(_enterEffect);
+                        ActivateEffect(_enterEffect);
                         //玩家发送播放动作
                         if (Singleton<ChannelMgr>.Instance.IsHigherTargetVersion("11100"))
                         {
@@ -785,7 +785,7 @@ namespace Avatar
                         }
                         else
                         {
-                            avatar.GetGameObject().transform.position += new Vector3(0, _avatarEnterOffset.y, enterOffsetYValue);
+                            avatar.GetGameObject().transform.position += new Vector3(0, _avatarEnterOffset.y, enterOffsetZValue);
                             // Jumps the light straight to its looping state, since no enter
                             // transition was played.
                             _lightBeamAnimator.Play("loop", 0);
@@ -1106,7 +1106,7 @@ namespace Avatar
         {
         }
 
-        public void WrtiePcmData(string data)
+        public void WritePcmData(string data)
         {
             File.WriteAllText(filePath, data + "\n", Encoding.UTF8);
         }

@@ -25,7 +25,7 @@ namespace Avatar
         /// </summary>
         private BaseAvatar _backupAvatar;
         /// <summary>
-        /// Counts ready callbacks until it reaches AvatartToCreateCount, then goes back to zero for
+        /// Counts ready callbacks until it reaches AvatarToCreateCount, then goes back to zero for
         /// the next batch.
         /// </summary>
         private int _countdown = 0;
@@ -78,7 +78,7 @@ namespace Avatar
             if (_currentAvatar != null)
             {
                 Singleton<InputMgr>.Instance.HandleRoleRotationEvent(_currentAvatar);
-                Singleton<AvatarMgr>.Instance.AvatartBlinkAction(_currentAvatar);
+                Singleton<AvatarMgr>.Instance.AvatarBlinkAction(_currentAvatar);
             }
         }
 
@@ -344,7 +344,7 @@ namespace Avatar
         {
             Singleton<DebugMgr>.Instance.Log($"RecordAvatarData Start", "AVATAR");
             var userModeData = CloneCurrentAvatarData();
-            return Singleton<AvatarMgr>.Instance.CreateAvatar(userModeData, 3.5f, RecordAvatartCallback);
+            return Singleton<AvatarMgr>.Instance.CreateAvatar(userModeData, 3.5f, RecordAvatarCallback);
         }
 
         /// <summary>
@@ -442,7 +442,7 @@ namespace Avatar
             return userModeData;
         }
 
-        private void RecordAvatartCallback(BaseAvatar baseAvatar)
+        private void RecordAvatarCallback(BaseAvatar baseAvatar)
         {
             baseAvatar.GetGameObject().SetActive(false);
         }
@@ -474,7 +474,7 @@ namespace Avatar
         {
             Interlocked.Increment(ref _countdown);
             Singleton<MelderixMgr>.Instance.UpdateLoadingProgress(ProgressUtil.CreateDefaultAvatar + _countdown);
-            if (_countdown == Singleton<UserMgr>.Instance.AvatartToCreateCount)
+            if (_countdown == Singleton<UserMgr>.Instance.AvatarToCreateCount)
             {
                 _countdown = 0;
                 // With several avatars the first one is shown and no backup is built, so reset
@@ -495,8 +495,8 @@ namespace Avatar
                     //头像单人唱的正交相机
                     Camera.main.GetComponent<CinemachineBrain>().m_DefaultBlend = new CinemachineBlendDefinition(CinemachineBlendDefinition.Style.Linear, 0);
                     Singleton<CameraMgr>.Instance.CameraTransform(VirtualCameraType.CM_Profile);
-                    Singleton<CameraMgr>.Instance.SetOrthograpHicSize(VirtualCameraType.CM_Profile, 4.15f);
-                    Singleton<CameraMgr>.Instance.SetOrthograpPosition(VirtualCameraType.CM_Profile, new Vector3(0, 3.4f, -5f));
+                    Singleton<CameraMgr>.Instance.SetOrthographicSize(VirtualCameraType.CM_Profile, 4.15f);
+                    Singleton<CameraMgr>.Instance.SetOrthographicPosition(VirtualCameraType.CM_Profile, new Vector3(0, 3.4f, -5f));
                     Singleton<InputMgr>.Instance.RotationScale = 2;
                     Singleton<MelderixMgr>.Instance.CloseLoading();
                 }

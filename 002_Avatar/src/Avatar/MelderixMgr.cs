@@ -220,13 +220,13 @@ namespace Avatar
 			MelderixMGSDKBridge.NotifyGameLoadCompleted();
             // 根据 github 文档描述：在加载完成之后，需要立即调用这个函数，用来告诉平台，游戏已经开始，现在是可交互状态。
             MelderixMGSDKBridge.NotifyGameStarted();
-            DebugMgr.GetInstance().StartTime();
+            DebugMgr.GetInstance().RecordCostTime();
         }
 
         /// <summary>
         /// 分块加载，下一阶段
         /// </summary>
-		private System.Collections.IEnumerator NextStepCorouine(float progress)
+		private System.Collections.IEnumerator NextStepCoroutine(float progress)
         {
             // Does the same as NextStep, but as a coroutine that yields one frame after reporting.
             loadingStep++;
@@ -246,7 +246,7 @@ namespace Avatar
             MelderixMGSDKBridge.NotifyGameLoadCompleted();
             // 根据 github 文档描述：在加载完成之后，需要立即调用这个函数，用来告诉平台，游戏已经开始，现在是可交互状态。
             MelderixMGSDKBridge.NotifyGameStarted();
-            DebugMgr.GetInstance().StartTime();
+            DebugMgr.GetInstance().RecordCostTime();
 		}
 		
 		

@@ -32,22 +32,22 @@ namespace Avatar
         private Vector3 _loveSpineCenterPos;
         private Vector3 _posYDown15;
         private Vector3 _posYDown100;
-        private Vector3 _posYDonw335ZDown2;
-        private Vector3 _scal_05;
+        private Vector3 _posYDown335ZDown2;
+        private Vector3 _scale_05;
 
         private const string SEATTOMATOMATERIAL = "seatTomato";
 
         private const string SEATBOMBMATERIAL = "seatBomb";
 
-        private Transform _canVas;
+        private Transform _canvas;
         /// <summary>
         /// The canvas is used as the parent for thrown tomatoes, so set it before the first
         /// ThrowTomatoes call.
         /// </summary>
-        public void Init(Transform canVas)
+        public void Init(Transform canvas)
         {
             InitData();
-            _canVas = canVas;
+            _canvas = canvas;
         }
 
         /// <summary>
@@ -69,12 +69,12 @@ namespace Avatar
             _loveSpineLeftPos = new Vector3(55, -125.1f, -2f);
             _loveSpineRightPos = new Vector3(-35.7f, -122.1f, -2);
             _loveSpineCenterPos = new Vector3(0, -122.1f, -2);
-            _scal_05 = Vector3.one * 0.5f;
+            _scale_05 = Vector3.one * 0.5f;
             _posYDown15 = new Vector3(0, -15, 0);
             _posYDown100 = new Vector3(0, -100, 0);
             // This is where thrown gift boxes and bombs land, in the local space of the seat's
             // _topNodel.
-            _posYDonw335ZDown2 = new Vector3(0f, -335f, -2f);
+            _posYDown335ZDown2 = new Vector3(0f, -335f, -2f);
 
         }
         /// <summary>
@@ -126,7 +126,7 @@ namespace Avatar
 
             if (isNull)
             {
-                CreatSeatSpine(seatIndex, type, sendIndex);
+                CreateSeatSpine(seatIndex, type, sendIndex);
             }
             else {
                 this.PlaySeatInterfaceEff(seatIndex, type, sendIndex);
@@ -225,7 +225,7 @@ namespace Avatar
             else
             {
                 loveSpineObj.transform.localPosition = pos;
-                loveSpineObj.transform.localScale = _scal_05;
+                loveSpineObj.transform.localScale = _scale_05;
                 loveSpine.AnimationState.ClearTrack(0);
                 loveSpineObj.SetActive(true);
                 var spineAnim = loveSpine.AnimationState.SetAnimation(0, "animation", false);
@@ -235,10 +235,10 @@ namespace Avatar
                 {
                     duration = SpineAnimation.Duration;
                 }
-                // The couple-heart flag is cleared only by HidelObjByDuration, after the clip's
+                // The couple-heart flag is cleared only by HideObjByDuration, after the clip's
                 // length. If the clip is missing, the duration is 0 and the flag clears on the
                 // next frame.
-                CoroutineHelper.instance.DoFunc("HidelObjByDuration", HidelObjByDuration(duration, loveSpineObj, seatIndex, type, posType));
+                CoroutineHelper.instance.DoFunc("HideObjByDuration", HideObjByDuration(duration, loveSpineObj, seatIndex, type, posType));
             }
 
         }
@@ -252,7 +252,7 @@ namespace Avatar
         {
             yield return _waitTime_15;
             loveSpineObj.transform.localPosition = pos;
-            loveSpineObj.transform.localScale = _scal_05;
+            loveSpineObj.transform.localScale = _scale_05;
             loveSpine.AnimationState.ClearTrack(0);
             loveSpineObj.SetActive(true);
             var spineAnim = loveSpine.AnimationState.SetAnimation(0, "animation", false);
@@ -263,7 +263,7 @@ namespace Avatar
                 duration = SpineAnimation.Duration;
             }
             // endIndex is the receiving seat, not the seat the heart belongs to.
-            var roleNodeObjs = GameRoomMgr.Instance.GetRoleNodeObjDic(endIndex);
+            var roleNodeObjs = GameRoomMgr.Instance.GetRoleNodeObj(endIndex);
             yield return _waitTime_18;
             DoTweenMgr.Instance.DoMove(loveSpineObj.transform , roleNodeObjs._longUIPos.position,1f,()=> {
                 Framework.CoroutineHelper.instance.DoFunc("MoveSpineEnd", MoveSpineEnd(seatIndex, loveSpineObj));
@@ -271,7 +271,7 @@ namespace Avatar
         }
 
         /// <summary>
-        /// Only the single-heart flag is cleared here; the couple heart uses HidelObjByDuration.
+        /// Only the single-heart flag is cleared here; the couple heart uses HideObjByDuration.
         /// </summary>
         private IEnumerator MoveSpineEnd(int seatIndex, GameObject loveSpineObj)
         {
@@ -282,7 +282,7 @@ namespace Avatar
 
         }
 
-        private IEnumerator HidelObjByDuration(float duration, GameObject obj, int seatIndex, ESEATSPINE type, int endIndex)
+        private IEnumerator HideObjByDuration(float duration, GameObject obj, int seatIndex, ESEATSPINE type, int endIndex)
         {
             yield return new WaitForSeconds(duration);
             cpLoveSpinePlayState[seatIndex] = false;
@@ -315,7 +315,7 @@ namespace Avatar
             {
                 return;
             }
-            var roleObj = GameRoomMgr.Instance.GetBaseAvatarDic(seatIndex);
+            var roleObj = GameRoomMgr.Instance.GetBaseAvatar(seatIndex);
             var currentAnim = AnimMgr.Instance.GetCurrentAnimationName(roleObj);
             if (IsChairIdle(currentAnim))
             {
@@ -331,8 +331,8 @@ namespace Avatar
             // The splash material is applied one second before the particle's main duration ends.
             // For example, a 2.5 s system switches material at 1.5 s. If the duration is under 1
             // s, the wait is negative and the switch happens on the next frame.
-            float coroutinTime = particle.main.duration - 1f;
-            Framework.CoroutineHelper.instance.DoFunc("PlayTomatoShaer", PlayTomatoShaer(seatIndex, coroutinTime, matName));
+            float coroutineTime = particle.main.duration - 1f;
+            Framework.CoroutineHelper.instance.DoFunc("PlayTomatoShader", PlayTomatoShader(seatIndex, coroutineTime, matName));
         }
 
         /// <summary>
@@ -346,10 +346,10 @@ namespace Avatar
         /// name is a material key passed to ChangeSeatInterfaceMaterials. The avatar is looked up
         /// again after the wait because the seat may have been emptied in the meantime.
         /// </summary>
-        IEnumerator PlayTomatoShaer(int seatIndex ,float duration ,string name)
+        IEnumerator PlayTomatoShader(int seatIndex ,float duration ,string name)
         {
             yield return new WaitForSeconds(duration);
-            var baseAvatar = GameRoomMgr.Instance.GetBaseAvatarDic(seatIndex);
+            var baseAvatar = GameRoomMgr.Instance.GetBaseAvatar(seatIndex);
             if (baseAvatar != null)
             {
                 baseAvatar.ChangeSeatInterfaceMaterials(name);
@@ -381,7 +381,7 @@ namespace Avatar
             // The item pops from scale 0 to 0.3 in 0.1 s while flying. timeScale 0 plus a manual
             // LateUpdate shows the first animation frame frozen until it lands.
             skeleton.transform.localScale = Vector3.zero;
-            DoTweenMgr.Instance.DoLocalScal(skeleton.transform, 0.3f, 0.1f);
+            DoTweenMgr.Instance.DoLocalScale(skeleton.transform, 0.3f, 0.1f);
             skeleton.gameObject.SetActive(true);
             skeleton.timeScale = 0f;
             skeleton.LateUpdate();
@@ -402,21 +402,21 @@ namespace Avatar
                     skeleton.transform.position = screenPosition;
                 }
                 Vector3 localGiftBoxPos = skeleton.transform.transform.localPosition;
-                var moveToMes = GenerateParabolicCurve(localGiftBoxPos, _posYDonw335ZDown2, 1f);
+                var pathPoints = GenerateParabolicCurve(localGiftBoxPos, _posYDown335ZDown2, 1f);
                 // The host seat's text label is hidden 0.8 s into the 1 s flight so the landing
                 // item covers it. PlaySeatSpineEnd shows the label again.
                 if (seatIndex == 0)
                 {
-                    Framework.CoroutineHelper.instance.DoFunc("HidelNodeHostTxtObj", HidelNodeHostTxtObj());
+                    Framework.CoroutineHelper.instance.DoFunc("HideNodeHostTxtObj", HideNodeHostTxtObj());
                 }
-                DoTweenMgr.Instance.DoLocalPath(skeleton.transform, moveToMes, 1f, () =>
+                DoTweenMgr.Instance.DoLocalPath(skeleton.transform, pathPoints, 1f, () =>
                 {
                     MoveFinishCallBack(skeleton, seatIndex, type, sendIndex);
                 }, Ease.OutQuad);
             }
             else
             {
-                var nodeObj = GameRoomMgr.Instance.GetRoleNodeObjDic(sendIndex);
+                var nodeObj = GameRoomMgr.Instance.GetRoleNodeObj(sendIndex);
                 var giftPosStartPos = nodeObj._longUIPos.position;
                 skeleton.transform.position = giftPosStartPos;
                 Vector3 localGiftBoxPos = skeleton.transform.transform.localPosition;
@@ -424,22 +424,22 @@ namespace Avatar
                 // of the seat nodes during flight.
                 localGiftBoxPos.z = -5;
                 skeleton.transform.transform.localPosition = localGiftBoxPos;
-                var moveToMes = GenerateParabolicCurve(localGiftBoxPos, _posYDonw335ZDown2, 1f);
+                var pathPoints = GenerateParabolicCurve(localGiftBoxPos, _posYDown335ZDown2, 1f);
                 if (seatIndex == 0)
                 {
-                    Framework.CoroutineHelper.instance.DoFunc("HidelNodeHostTxtObj", HidelNodeHostTxtObj());
+                    Framework.CoroutineHelper.instance.DoFunc("HideNodeHostTxtObj", HideNodeHostTxtObj());
                 }
-                DoTweenMgr.Instance.DoLocalPath(skeleton.transform, moveToMes, 1f, () =>
+                DoTweenMgr.Instance.DoLocalPath(skeleton.transform, pathPoints, 1f, () =>
                 {
                     MoveFinishCallBack(skeleton, seatIndex, type, sendIndex);
                 }, Ease.OutQuad);
             }
         }
 
-        private IEnumerator HidelNodeHostTxtObj()
+        private IEnumerator HideNodeHostTxtObj()
         {
             yield return _waitTime_8;
-            var node = GameRoomMgr.Instance.GetRoleNodeObjDic(0);
+            var node = GameRoomMgr.Instance.GetRoleNodeObj(0);
             node._hostTxtObj.SetActive(false);
         }
 
@@ -483,7 +483,7 @@ namespace Avatar
             }
             if (seatIndex == 0)
             {
-                var node = GameRoomMgr.Instance.GetRoleNodeObjDic(0);
+                var node = GameRoomMgr.Instance.GetRoleNodeObj(0);
                 node._hostTxtObj.SetActive(true);
             }
             skeleton.gameObject.SetActive(false);
@@ -494,7 +494,7 @@ namespace Avatar
         /// </summary>
         /// <param name="seatIndex"></param>
         /// <param name="type"></param>
-        private void CreatSeatSpine(int seatIndex, ESEATSPINE type , int sendIndex)
+        private void CreateSeatSpine(int seatIndex, ESEATSPINE type , int sendIndex)
         {
             string abName = string.Empty;
             string abPath  = ROLENODEHOLDER_PATH ;
@@ -536,7 +536,7 @@ namespace Avatar
                     DebugMgr.Instance.LogError(abPath + "  " + abName + " is Null", "SCRIPT ERROR");
                     return;
                 }
-                var nodeObjs = GameRoomMgr.Instance.GetRoleNodeObjDic(seatIndex);
+                var nodeObjs = GameRoomMgr.Instance.GetRoleNodeObj(seatIndex);
                 var roleNodeInfo = GameRoomMgr.Instance.GetRoleNodeInfo(seatIndex);
                 // The instance belongs to the seat node and is destroyed along with it.
                 GameObject eff = UnityEngine.Object.Instantiate(_obj , nodeObjs._topNodel.transform) ;
@@ -624,13 +624,13 @@ namespace Avatar
         /// Must run for a seat before ThrowDart on that seat. Otherwise _childNodesDic has no entry
         /// for that seat and the indexer in GetRangeParentNode throws.
         /// </summary>
-        public void GetSeatBodyNodes(int setaIndex, BaseAvatar avatar)
+        public void GetSeatBodyNodes(int seatIndex, BaseAvatar avatar)
         {
             // The seat's buckets are scanned anew, so a previous avatar's bones are dropped.
-            _childNodesDic.Remove(setaIndex);
+            _childNodesDic.Remove(seatIndex);
             var avatarGobj = avatar.GetGameObject();
             Transform hips = avatarGobj.transform.Find("n_body_1/Hips").transform;
-            FindChildNodes(setaIndex, hips, 0);
+            FindChildNodes(seatIndex, hips, 0);
         }
 
 
@@ -882,11 +882,11 @@ namespace Avatar
             trs.localRotation = Quaternion.Euler(randomX, randomZ, 0);
 
             // The coroutine key includes the seat index.
-            CoroutineHelper.instance.DoFunc($"HidelDart{seatIndex}", HidelDart(obj));
+            CoroutineHelper.instance.DoFunc($"HideDart{seatIndex}", HideDart(obj));
 
         }
 
-        IEnumerator HidelDart(GameObject obj)
+        IEnumerator HideDart(GameObject obj)
         {
             yield return _waitTime_30;
             obj.SetActive(false);
@@ -945,7 +945,7 @@ namespace Avatar
             return null;
         }
 
-        GameObject _tommatoes;
+        GameObject _tomatoes;
         /// <summary>
         /// One tomato per seat at a time. The flag is cleared when the tomato lands, or when no
         /// target is found.
@@ -966,11 +966,11 @@ namespace Avatar
             var tomatoes = GetTomatoes();
             if (tomatoes == null)
             {
-                if (_tommatoes == null)
+                if (_tomatoes == null)
                 {
                     Singleton<AssetBundleMgr>.Instance.LoadResAsync<GameObject>("ui/tomatoes", "Tomatoes", delegate (GameObject _obj)
                     {
-                        _tommatoes = _obj;
+                        _tomatoes = _obj;
                         if (_obj == null)
                         {
                             DebugMgr.Instance.LogError("Tomatoes is Null", "SCRIPT ERROR");
@@ -978,7 +978,7 @@ namespace Avatar
                             playTomatoState[seatIndex] = false;
                             return;
                         }
-                        GameObject newTomatoes = UnityEngine.Object.Instantiate(_tommatoes, _canVas);
+                        GameObject newTomatoes = UnityEngine.Object.Instantiate(_tomatoes, _canvas);
 
                         _tomatoesLst.Add(newTomatoes);
                         SetTomatoInfo(newTomatoes, seatIndex);
@@ -986,7 +986,7 @@ namespace Avatar
                 }
                 else
                 {
-                    GameObject newTomatoes = UnityEngine.Object.Instantiate(_tommatoes, _canVas);
+                    GameObject newTomatoes = UnityEngine.Object.Instantiate(_tomatoes, _canvas);
 
                     _tomatoesLst.Add(newTomatoes);
                     SetTomatoInfo(newTomatoes, seatIndex);
@@ -1016,7 +1016,7 @@ namespace Avatar
 
             if (!_seatRoleEyeTrs.ContainsKey(seatIndex))
             {
-                target = GameRoomMgr.Instance.GetRoleNodeObjDic(seatIndex)._topNodel.transform;
+                target = GameRoomMgr.Instance.GetRoleNodeObj(seatIndex)._topNodel.transform;
                 _seatRoleEyeTrs.Add(seatIndex, target);
 
             }
@@ -1037,7 +1037,7 @@ namespace Avatar
             // Aims slightly below the top node, and a further unit lower when the avatar is seated
             // in an idle chair pose, so the hit lines up with the lowered particle.
             targetPos.y -= 0.2f;
-            var roleObj = GameRoomMgr.Instance.GetBaseAvatarDic(seatIndex);
+            var roleObj = GameRoomMgr.Instance.GetBaseAvatar(seatIndex);
             var currentAnim = AnimMgr.Instance.GetCurrentAnimationName(roleObj);
             DebugMgr.Instance.Log("currentAnim:"+currentAnim,"AVATAR");
             if (IsChairIdle(currentAnim))
@@ -1055,7 +1055,7 @@ namespace Avatar
 
 
             // Shrinks from 3x to 1x over the same 0.5 s as the move, which sells the perspective.
-            DoTweenMgr.Instance.DoLocalScal(tomatoes.transform , 1f, 0.5f);
+            DoTweenMgr.Instance.DoLocalScale(tomatoes.transform , 1f, 0.5f);
 
         }
 
@@ -1063,9 +1063,9 @@ namespace Avatar
         /// Returns false when the seat has no avatar or the animation manager refuses the trigger.
         /// Priority 5 is used for all interactions here.
         /// </summary>
-        private bool PlayInteracationAnim(int seatIndex, string trigger, bool interrupt = false, bool feedback = false, int priority = 5, Action action = null)
+        private bool PlayInteractionAnim(int seatIndex, string trigger, bool interrupt = false, bool feedback = false, int priority = 5, Action action = null)
         {
-            var roleObj = GameRoomMgr.Instance.GetBaseAvatarDic(seatIndex);
+            var roleObj = GameRoomMgr.Instance.GetBaseAvatar(seatIndex);
             if (roleObj == null) return false;
             bool state = AnimMgr.Instance.PlaySeatInteractionAnim(roleObj, trigger , interrupt,  feedback, priority, action);
 
@@ -1107,7 +1107,7 @@ namespace Avatar
 
            // The heart effect is started only if the gesture animation was accepted, so a busy
            // avatar gets neither.
-           bool state = PlayInteracationAnim(sendIndex, "n_admire_draw_heart",false,false,5,null);
+           bool state = PlayInteractionAnim(sendIndex, "n_admire_draw_heart",false,false,5,null);
             if (state==true)
                 PlaySeatInteractionSpine(sendIndex, ESEATSPINE.LOVESPINE, targetIndex);
         }
@@ -1127,19 +1127,19 @@ namespace Avatar
 
             string sendAnim = sendPos.x > targetPos.x ? "n_hand_heart_gesture_l" : "n_hand_heart_gesture_r";
             string targetAnim = targetPos.x > sendPos.x ? "n_hand_heart_gesture_l" : "n_hand_heart_gesture_r";
-            BaseAvatar sendAvatar = GameRoomMgr.Instance.GetBaseAvatarDic(sendIndex);
+            BaseAvatar sendAvatar = GameRoomMgr.Instance.GetBaseAvatar(sendIndex);
 
             bool sendPlay = false;
             bool targetPlay = false;
             if (sendAvatar != null)
             {
-                sendPlay = AnimMgr.Instance.CurAnimisPlaying(sendAvatar, 5);
+                sendPlay = AnimMgr.Instance.CurAnimIsPlaying(sendAvatar, 5);
             }
 
-            BaseAvatar targetAvatar = GameRoomMgr.Instance.GetBaseAvatarDic(targetIndex);
+            BaseAvatar targetAvatar = GameRoomMgr.Instance.GetBaseAvatar(targetIndex);
             if (targetAvatar != null)
             {
-                targetPlay = AnimMgr.Instance.CurAnimisPlaying(targetAvatar, 5);
+                targetPlay = AnimMgr.Instance.CurAnimIsPlaying(targetAvatar, 5);
             }
       
             if (sendPlay || targetPlay)
@@ -1147,8 +1147,8 @@ namespace Avatar
                 DebugMgr.Instance.Log($"sendPlay:{sendPlay} targetPlay:{targetPlay}", "AVATAR");
                 return;
             }
-            this.PlayInteracationAnim(sendIndex, sendAnim, false , false , 5 , null);
-            this.PlayInteracationAnim(targetIndex, targetAnim, false , false , 5 , null);
+            this.PlayInteractionAnim(sendIndex, sendAnim, false , false , 5 , null);
+            this.PlayInteractionAnim(targetIndex, targetAnim, false , false , 5 , null);
             Framework.CoroutineHelper.instance.DoFunc("IEPlaySeatInteractionSpine", IEPlaySeatInteractionSpine(sendPos , targetPos, sendIndex, targetIndex));
         }
 
@@ -1183,7 +1183,7 @@ namespace Avatar
                 }
             // The throw starts from the sender's animation callback, after a further 1.15 s delay,
             // so the item leaves roughly at the release frame.
-            var state =   PlayInteracationAnim(sendIndex, "n_drop_bombs",false, false, 5, () => {
+            var state =   PlayInteractionAnim(sendIndex, "n_drop_bombs",false, false, 5, () => {
                 Framework.CoroutineHelper.instance.DoFunc("IEPlaySendGift", IEPlaySendGift(targetIndex, ESEATSPINE.SEATSPINE_GIFTBOX , sendIndex));
             });
         }
@@ -1211,7 +1211,7 @@ namespace Avatar
                 {
                     return;
                 }
-            var state = PlayInteracationAnim(sendIndex, "n_drop_bombs", false, false, 5, () => {
+            var state = PlayInteractionAnim(sendIndex, "n_drop_bombs", false, false, 5, () => {
                 Framework.CoroutineHelper.instance.DoFunc("IEPlaySendGift", IEPlaySendGift(targetIndex, ESEATSPINE.SEATSPINE_BOMBS,sendIndex));
             });
         }

@@ -108,7 +108,7 @@ namespace Avatar
                         _talkAction_0_40_1 = TALKCOOLINGTIME;
                     }, 1);
                 }
-                else if (PlayStandLister(value_2, value_1, value_0))
+                else if (PlayStandListenSpine(value_2, value_1, value_0))
                 {
                     Singleton<AnimMgr>.Instance.PlayRoleTalkAnimByTrigger(_currentAvatar, "n_stand_listen", () =>
                     {
@@ -142,22 +142,22 @@ namespace Avatar
         /// </summary>
         private bool PlayStandChatSpine(float value_0, float value_1, float value_2)
         {
-            bool blag = false;
+            bool matched = false;
             if (_talkAction_0_40_1 <= 0)
             {
-                blag = value_1 == 0 && value_2 >= _talkDecibel_40 || value_0 == 0 && value_1 == _talkDecibel_40;
+                matched = value_1 == 0 && value_2 >= _talkDecibel_40 || value_0 == 0 && value_1 == _talkDecibel_40;
             }
-            return blag;
+            return matched;
         }
         //判断分贝从大于40降为0
-        private bool PlayStandLister(float value_0, float value_1, float value_2)
+        private bool PlayStandListenSpine(float value_0, float value_1, float value_2)
         {
-            bool blag = false;
+            bool matched = false;
             if (_talkAction_40_0_1 <= 0)
             {
-                blag = value_1 >= _talkDecibel_40 && value_2 == 0 || value_0 >= _talkDecibel_40 && value_1 == 0;
+                matched = value_1 >= _talkDecibel_40 && value_2 == 0 || value_0 >= _talkDecibel_40 && value_1 == 0;
             }
-            return blag;
+            return matched;
         }
 
         /// <summary>
@@ -166,14 +166,14 @@ namespace Avatar
         /// </summary>
         private bool PlayChatListenSpine(float value_0, float value_1, float value_2)
         {
-            bool blag = false;
+            bool matched = false;
             if (_talkAction_10_40_3 <= 0)
             {
-                blag = value_0 < _talkDecibel_40 && value_0 > _talkDecibel_10
+                matched = value_0 < _talkDecibel_40 && value_0 > _talkDecibel_10
                     && value_1 < _talkDecibel_40 && value_1 > _talkDecibel_10 
                     && value_2 < _talkDecibel_40 && value_2 > _talkDecibel_10;
             }
-            return blag;
+            return matched;
         }
 
         /// <summary>
@@ -181,14 +181,14 @@ namespace Avatar
         /// </summary>
         private bool PlayStandGeneralTalkSpine(float value_0, float value_1, float value_2)
         {
-            bool blag = false;
+            bool matched = false;
             if (_talkAction_50_3 <= 0)
             {
-                blag = value_0 > _talkDecibel_50
+                matched = value_0 > _talkDecibel_50
                     && value_1 > _talkDecibel_50
                     && value_2 > _talkDecibel_50;
             }
-            return blag;
+            return matched;
         }
 
         public void InitCheckReceiveMsg()

@@ -22,7 +22,7 @@ public class SceneMgr : Singleton<SceneMgr>
     /// <summary>
     /// Holds the most recently loaded scene bundle. Both load paths and Dispose use it.
     /// </summary>
-    private AssetBundle _scene = null;
+    private AssetBundle _sceneBundle = null;
     private string _mainSceneAssetBundleName = "scene/main";
 
     private string _mainSceneName = "Main";
@@ -79,7 +79,7 @@ public class SceneMgr : Singleton<SceneMgr>
         // Reports the start of scene loading to the host before the bundle loads.
         MelderixMgr.GetInstance().UpdateLoadingProgress(ProgressUtil.SceneLoadStart);
         // This loads <updatePath>/assetbundles/scene/main synchronously.
-        _scene = AssetBundle.LoadFromFile(FileUtils.GetInstance().GetUpdatePath() + "/assetbundles/" + _mainSceneAssetBundleName);
+        _sceneBundle = AssetBundle.LoadFromFile(FileUtils.GetInstance().GetUpdatePath() + "/assetbundles/" + _mainSceneAssetBundleName);
         
         CoroutineHelper.instance.DoFunc("SceneLoadAsync", SceneLoadAsync(sceneName),true);
     }
@@ -115,13 +115,13 @@ public class SceneMgr : Singleton<SceneMgr>
         // its bundle is released once it is up and its completion starts the views, so a load of
         // the loaded Main is refused (reported as error 500). An earlier scene's bundle is unloaded
         // first, so it does not stay in memory.
-        if (!targetScene.IsValid() || (_scene == null && sceneName != _mainSceneName))
+        if (!targetScene.IsValid() || (_sceneBundle == null && sceneName != _mainSceneName))
         {
-            if (_scene != null)
+            if (_sceneBundle != null)
             {
-                _scene.Unload(false);
+                _sceneBundle.Unload(false);
             }
-            _scene = AssetBundle.LoadFromFile(FileUtils.GetInstance().GetUpdatePath() + "/assetbundles/" + sceneAssetBundleName);
+            _sceneBundle = AssetBundle.LoadFromFile(FileUtils.GetInstance().GetUpdatePath() + "/assetbundles/" + sceneAssetBundleName);
 
         }
         CoroutineHelper.instance.DoFunc("SceneLoadAsync", SceneLoadAsync(sceneName), true);
@@ -137,8 +137,8 @@ public class SceneMgr : Singleton<SceneMgr>
             case "Main":
                 // Unload(false) frees the bundle but keeps objects already built from it, so the
                 // new Main scene stays intact.
-                _scene.Unload(false);
-                _scene = null;
+                _sceneBundle.Unload(false);
+                _sceneBundle = null;
                 EventMgr.GetInstance().Emit(EventConst.mainSceneLoadCompleted,null);
                 break;
             default:
@@ -149,11 +149,11 @@ public class SceneMgr : Singleton<SceneMgr>
     public void Dispose()
     {
         UnsubscribeEventListener();
-        if (_scene != null)
+        if (_sceneBundle != null)
         {
             // Unload(true) also destroys every object loaded from the bundle.
-            _scene.Unload(true);
-            _scene = null;
+            _sceneBundle.Unload(true);
+            _sceneBundle = null;
         }
         DebugMgr.GetInstance().Log("SceneMgr Dispose", "AVATAR");
     }

@@ -101,7 +101,7 @@ namespace Avatar
             }
         }
 
-        public void StopCPCoroutine(GameRoomMgr.RoleNodeObj roleNodel, int index)
+        public void StopCPCoroutine(GameRoomMgr.RoleNodeObj roleNode, int index)
         {
             if (_cPCoroutineDic.TryGetValue(index, out Coroutine value2))
             {
@@ -115,23 +115,23 @@ namespace Avatar
                 _curIndexCPEff[index] = -1;
             }
 
-            HidelCpEffAndSeatEffRoot(roleNodel, false, false);
+            HideCpEffAndSeatEffRoot(roleNode, false, false);
         }
         /// <summary>
         /// 隐藏CP特效，显示光环幻彩等根节点
         /// </summary>
-        /// <param name="roleNodel"></param>
+        /// <param name="roleNode"></param>
         /// <param name="isShowCpEff"></param>
         /// <param name="isShowSeatEff"></param>
-        private void HidelCpEffAndSeatEffRoot(GameRoomMgr.RoleNodeObj roleNodel, bool isShowCpEff, bool isShowSeatEff)
+        private void HideCpEffAndSeatEffRoot(GameRoomMgr.RoleNodeObj roleNode, bool isShowCpEff, bool isShowSeatEff)
         {
-            GameObject cpRoot = roleNodel._cpSpineGroup;
+            GameObject cpRoot = roleNode._cpSpineGroup;
             if (cpRoot != null)
             {
                 cpRoot.SetActive(isShowCpEff);
             }
 
-            GameObject seatRoot = roleNodel._seatSpineGroup;
+            GameObject seatRoot = roleNode._seatSpineGroup;
             if (seatRoot != null)
             {
                 seatRoot.SetActive(isShowSeatEff);
@@ -148,7 +148,7 @@ namespace Avatar
             SkeletonGraphic skeletonGraphic = null;
 
             //设置光环幻彩为不可见,先设置不可见，避免在麦位启用光环幻彩
-            HidelCpEffAndSeatEffRoot(roleNodeObj, false, false);
+            HideCpEffAndSeatEffRoot(roleNodeObj, false, false);
             // Ids above 4 go to seat effects; ids 1 to 4 select a CP spine object at position id -
             // 1.
             if (useid > 4)
@@ -208,7 +208,7 @@ namespace Avatar
 
             // Only one of the two roots is shown, so a CP effect and a seat effect never show
             // together on one seat.
-            HidelCpEffAndSeatEffRoot(roleNodeObj, !isSeatEff, isSeatEff);
+            HideCpEffAndSeatEffRoot(roleNodeObj, !isSeatEff, isSeatEff);
             var ani = graphic.Skeleton.Data.FindAnimation("animation");
             float delayLate = 0;
             if (ani != null)
@@ -278,16 +278,16 @@ namespace Avatar
 
             //麦位上的特效
             SkeletonGraphic seatSpineRoot = roleNodeObj._seatSpineRoot;
-            string meterialName = resName + "_Material";
+            string materialName = resName + "_Material";
             // Names waiting to load go into a FIFO queue, and each callback takes the head; this
             // assumes loads finish in the order they were asked for. A cached name leaves the
             // queue at once from its tail, where it was just added.
-            _materialNameLst.Add(meterialName);
+            _materialNameLst.Add(materialName);
             // Cleared first so a half-swapped graphic is never drawn with one old and one new
             // asset; IEPlayCPEff waits until both are set.
             seatSpineRoot.material = null;
             seatSpineRoot.skeletonDataAsset = null;
-            if (_seatSpineMaterial.TryGetValue(meterialName, out Material material))
+            if (_seatSpineMaterial.TryGetValue(materialName, out Material material))
             {
                 seatSpineRoot.material = material;
                 _recordsSeatEffDataDic[index]++;
@@ -295,7 +295,7 @@ namespace Avatar
             }
             else
             {
-                Singleton<AssetBundleMgr>.Instance.LoadResAsync(ROLENODEHOLDER_PATH, meterialName, (Material _obj) =>
+                Singleton<AssetBundleMgr>.Instance.LoadResAsync(ROLENODEHOLDER_PATH, materialName, (Material _obj) =>
                 {
                     if (_obj != null)
                     {
@@ -323,7 +323,7 @@ namespace Avatar
                         // request never plays.
                         _materialNameLst.RemoveAt(0);
                         _recordsSeatEffDataDic[index] = 0;
-                        Singleton<DebugMgr>.Instance.Log("meterialName is Null " + meterialName, "AVATAR");
+                        Singleton<DebugMgr>.Instance.Log("materialName is Null " + materialName, "AVATAR");
                     }
                 });
             }
@@ -387,52 +387,52 @@ namespace Avatar
         /// </summary>
         private string GetSeatSpineDataName(int useid)
         {
-            string meterialName = string.Empty;
+            string materialName = string.Empty;
             switch (useid)
             {
                 case SPOTLIGHT:
                     {
-                        meterialName = "jgd";
+                        materialName = "jgd";
                         break;
                     }
                 case MONEYFLY:
                     {
-                        meterialName = "qian";
+                        materialName = "qian";
                         break;
                     }
                 case STARPHANTOM:
                     {
-                        meterialName = "qipao";
+                        materialName = "qipao";
                         break;
                     }
                 case DANCENOTES:
                     {
-                        meterialName = "yinfu";
+                        materialName = "yinfu";
                         break;
                     }
                 case VIP_GUANGXIAN:
                     {
-                        meterialName = "guangxian";
+                        materialName = "guangxian";
                         break;
                     }
                 case VIP_LIUGUANGJIAN:
                     {
-                        meterialName = "liuguangjian";
+                        materialName = "liuguangjian";
                         break;
                     }
                 case VIP_YUMAO:
                     {
-                        meterialName = "yumao";
+                        materialName = "yumao";
                         break;
                     }
                 case VIP_CHIBANG:
                     {
-                        meterialName = "chibang";
+                        materialName = "chibang";
                         break;
                     }
             }
 
-            return meterialName;
+            return materialName;
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Avatar
 
         public Dictionary<string, UserData.UserModeData> UserModeDic = new Dictionary<string, UserData.UserModeData>();
 
-        public int AvatartToCreateCount = 0;
+        public int AvatarToCreateCount = 0;
 
         /// <summary>
         /// "dummy_defaults" replaces every stored avatar, keyed by array position, and creates them
@@ -25,9 +25,9 @@ namespace Avatar
         {
             if (jsonData.Keys.Contains("dummy_defaults")) //默认
             {
-                var id = jsonData["dummy_defaults"].ToJson();
+                var defaultsJson = jsonData["dummy_defaults"].ToJson();
                 UserModeDic.Clear();
-                JsonData jsonArray = JsonMapper.ToObject(id);
+                JsonData jsonArray = JsonMapper.ToObject(defaultsJson);
 
                 for (var i = 0; i < jsonArray.Count; i++)
                 {
@@ -54,17 +54,17 @@ namespace Avatar
         public void SetCurUserData(JsonData jsonData)
         {
             // Only one avatar, the local user's, is waiting to be created on this path.
-            AvatartToCreateCount = 1;
+            AvatarToCreateCount = 1;
             var userinfo = jsonData["user_dummy_info"].ToJson();
-            JsonData jsonData2 = JsonMapper.ToObject(userinfo);
-            var userModeData2 = JsonMapper.ToObject<UserModeData>(userinfo);
-            userModeData2.userJson = jsonData2;
-            userModeData2.index = 0;
-            userModeData2 = AnalysisUserData(jsonData2, userModeData2);
+            JsonData userJson = JsonMapper.ToObject(userinfo);
+            var userModeData = JsonMapper.ToObject<UserModeData>(userinfo);
+            userModeData.userJson = userJson;
+            userModeData.index = 0;
+            userModeData = AnalysisUserData(userJson, userModeData);
 
             // Stored as the current user before the event fires, so listeners already see it.
-            SetRoleMode(userModeData2);
-            Singleton<EventMgr>.Instance.Emit("create_avatar", userModeData2);
+            SetRoleMode(userModeData);
+            Singleton<EventMgr>.Instance.Emit("create_avatar", userModeData);
         }
 
         public void SetRoleMode(UserData.UserModeData data)
@@ -75,7 +75,7 @@ namespace Avatar
         public void CreateModel()
         {
             // Set before emitting, so listeners can count down as each avatar finishes.
-            AvatartToCreateCount = UserModeDic.Count;
+            AvatarToCreateCount = UserModeDic.Count;
             foreach (KeyValuePair<string, UserData.UserModeData> item in UserModeDic)
             {
                 Singleton<EventMgr>.Instance.Emit("create_avatar", item.Value);
@@ -170,12 +170,12 @@ namespace Avatar
                 // makes the indexer throw.
                 string mouth =(string) jsondata["mouth_color_values"][0];
                 
-                JsonData MatchJsonData =  JsonMapper.ToObject(mouth);
+                JsonData mouthColorJson =  JsonMapper.ToObject(mouth);
                 partsMap[UserData.Part.Mouth] = new Dictionary<ColorKeyEnum, string>
                 {
-                    { UserData.ColorKeyEnum._MouthColor, MatchJsonData["mouthColor"].ToString()},
-                    { UserData.ColorKeyEnum._MouthColorIntensity, MatchJsonData["mouthColorIntensity"].ToString()},
-                    { UserData.ColorKeyEnum._MouthSmoothIntensity,  MatchJsonData["mouthSmoothIntensity"].ToString()}
+                    { UserData.ColorKeyEnum._MouthColor, mouthColorJson["mouthColor"].ToString()},
+                    { UserData.ColorKeyEnum._MouthColorIntensity, mouthColorJson["mouthColorIntensity"].ToString()},
+                    { UserData.ColorKeyEnum._MouthSmoothIntensity,  mouthColorJson["mouthSmoothIntensity"].ToString()}
                 };
             }
             

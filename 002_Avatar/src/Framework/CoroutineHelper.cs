@@ -1,7 +1,7 @@
 /*
  * Runs coroutines for classes that are not MonoBehaviours. The routines run on one hidden
  * GameObject that survives scene loads; if the engine has destroyed it, the next call makes a new
- * one. Each routine is filed under the name it was started with, so StopAllCouroutine(name) stops
+ * one. Each routine is filed under the name it was started with, so StopAllCoroutine(name) stops
  * every routine of that name. A global routine is not filed, so no group stop ends it.
  */
 using System.Collections;
@@ -107,7 +107,7 @@ public class CoroutineHelper
     /// <summary>
     /// 停止该名称下的所有协程
     /// </summary>
-    public void StopAllCouroutine(string name)
+    public void StopAllCoroutine(string name)
     {
         List<Coroutine> group;
         if (!_groups.TryGetValue(name, out group)) return;
