@@ -94,9 +94,7 @@ public class AnimMgr : Singleton<AnimMgr>
             return false;
         }
         string curAnimName = GetCurrentAnimationName(avatar);
-        bool isIdle = !curAnimName.StartsWith("n_idle_");
-
-        return isIdle;
+        return !curAnimName.StartsWith("n_idle_");
     }
 
     /** 播放动画 **/
@@ -110,7 +108,7 @@ public class AnimMgr : Singleton<AnimMgr>
         {
             if (feedback)
             {
-                MelderixMgr.Instance.SendTemplateErrorMessage(404, "No Available Resource");
+                MelderixMgr.Instance.SendTemplateErrorMessage(Constant.NO_RESOURCE_CODE, Constant.NO_RESOURCE_DESC);
             }
             return false;
         }
@@ -128,7 +126,7 @@ public class AnimMgr : Singleton<AnimMgr>
         {
             if (feedback)
             {
-                MelderixMgr.Instance.SendTemplateErrorMessage(400, "Unavailable Status");
+                MelderixMgr.Instance.SendTemplateErrorMessage(Constant.UNAVAILABLE_STATUS_CODE, Constant.UNAVAILABLE_STATUS_DESC);
             }
             return false;
         }
@@ -163,7 +161,7 @@ public class AnimMgr : Singleton<AnimMgr>
         {
             // Here a missing pose always reports 404, with no feedback flag, and falls back to
             // n_idle_1 at the same priority.
-            MelderixMgr.Instance.SendTemplateErrorMessage(404, "No Available Resource");
+            MelderixMgr.Instance.SendTemplateErrorMessage(Constant.NO_RESOURCE_CODE, Constant.NO_RESOURCE_DESC);
             avatar.ChangePose("n_idle_1", priority: priority);
             return;
         }

@@ -11,7 +11,6 @@ public class ArabicFixUtil : Singleton<ArabicFixUtil>
 {
     public string GetArabicLag(string str)
     {
-        string laggedFlipedStringFixed = ArabicSupport.ArabicFixer.Fix(str, false, false);
-        return laggedFlipedStringFixed;
+        return ArabicSupport.ArabicFixer.Fix(str, false, false);
     }
 }

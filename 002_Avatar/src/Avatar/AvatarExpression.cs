@@ -100,7 +100,7 @@ namespace Avatar
                 ClearExpression();
                 // With no configured expression the blink cap goes to 101, above the 100 used for
                 // full blend-shape weights elsewhere in this class.
-                _avatar.SetMaxBlinkValue(101f);
+                _avatar.SetMaxBlinkValue(Constant.DefaultMaxBlinkValue);
             }
         }
 

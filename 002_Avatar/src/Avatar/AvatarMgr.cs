@@ -15,8 +15,7 @@ namespace Avatar
             var avatar = new BaseAvatar();
             var avatarPart = avatar.avatarParts;
             avatarPart.SetPartColor(data.AvatarPartColors);
-            Vector3 one = Vector3.one;
-            avatar.SetDefaultScale(one * scaleValue);
+            avatar.SetDefaultScale(Vector3.one * scaleValue);
             avatarPart.SetBlendShapesData(data.BlendShapesData);
             avatar.OnAvatarReadyAction = OnAvatarReadyAction;
             avatar.Index = data.index;

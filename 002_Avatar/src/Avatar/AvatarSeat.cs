@@ -36,7 +36,7 @@ namespace Avatar
 
                         Singleton<DebugMgr>.Instance.Log("Material not exist " + seatName, "AVATAR");
                         // 告诉Unity错误信息 
-                        Singleton<MelderixMgr>.Instance.SendTemplateErrorMessage(404, "No Available Resource");
+                        Singleton<MelderixMgr>.Instance.SendTemplateErrorMessage(Constant.NO_RESOURCE_CODE, Constant.NO_RESOURCE_DESC);
                         // 服装显示完成数累加 
                         if (initRole)
                         {
@@ -192,7 +192,7 @@ namespace Avatar
 
                         Singleton<DebugMgr>.Instance.Log("Material not exist " + seatName, "AVATAR");
                         // 告诉Unity错误信息 
-                        Singleton<MelderixMgr>.Instance.SendTemplateErrorMessage(404, "No Available Resource");
+                        Singleton<MelderixMgr>.Instance.SendTemplateErrorMessage(Constant.NO_RESOURCE_CODE, Constant.NO_RESOURCE_DESC);
                         // 服装显示完成数累加 
                         if (initRole)
                         {

@@ -25,7 +25,7 @@ namespace Avatar
         /// Blink weights ramp toward _maxBlinkValue (default 101) and back toward -1. Both targets
         /// overshoot 0..100 so the end checks can be met.
         /// </summary>
-        private float _maxBlinkValue = 101;
+        private float _maxBlinkValue = Constant.DefaultMaxBlinkValue;
         private float _blinkIntervalTime = 0;
         private float _blinkMaxTime = 4;
 
@@ -200,7 +200,7 @@ namespace Avatar
             Animator = avatarParts.AvatarBody.GetComponentInChildren<Animator>();
 
 
-            Animator.runtimeAnimatorController = UnityEngine.Object.Instantiate(obj) as RuntimeAnimatorController;
+            Animator.runtimeAnimatorController = UnityEngine.Object.Instantiate(obj);
 
 
             // Every bool parameter is recorded so that pose changes can clear all of them.
@@ -510,7 +510,6 @@ namespace Avatar
                 for (int i = 0; i < mate.Length; i++)
                 {
                     normalBodyMaterial[i] = mate[i];
-                    mate[i] = mate[i];
 
                 }
             }

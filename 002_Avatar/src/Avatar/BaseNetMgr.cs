@@ -58,9 +58,7 @@ public class BaseNetMgr : Singleton<BaseNetMgr>
         // The received object must be a ByteBuffer, or the cast throws.
         ByteBuffer byteBuf = (ByteBuffer)data;
         byte[] bytes = byteBuf.ToBytes();
-        Message taskData = (Message)ProtobufHelper.Deserialize(bytes, typeof(Message));
-        
-        return taskData;
+        return (Message)ProtobufHelper.Deserialize(bytes, typeof(Message));
     }
 
     public byte[] GetDecodeData(string data){        

@@ -572,8 +572,7 @@ namespace Avatar
             string _updateFileName = Path.GetFileName(Singleton<FileUtils>.GetInstance().GetFileUpdateAssetsPath(fileName));
             PlayerPrefs.SetString(_updateFileName, md5);
             // 例如：AssetBundles#16be382404a00ddb9ed1cc9394f890a2#21018#main
-            string _fileInfo = string.Format("{0}#{1}#{2}#{3}\n", fileName, md5, fileLength,_updateFileName);
-            return _fileInfo;
+            return string.Format("{0}#{1}#{2}#{3}\n", fileName, md5, fileLength,_updateFileName);
         }
 
         private void CreateDownlistFile()
@@ -1023,7 +1022,7 @@ namespace Avatar
             
             for (int i = 0; i < allUserAllDependencyList.Count; i++)
             {
-                dependenceSb.Append(string.Format("<{0}>:", i)).Append(allUserAllDependencyList[i]).Append("\n"); ;
+                dependenceSb.Append(string.Format("<{0}>:", i)).Append(allUserAllDependencyList[i]).Append("\n");
             }
             Singleton<DebugMgr>.Instance.Log($"所有需要下载依赖文件:\n{dependenceSb}", "AVATAR");
             
@@ -1063,7 +1062,7 @@ namespace Avatar
             StringBuilder downloadSb = new StringBuilder();
             for (int i = 0; i < downloadFileList.Count; i++)
             {
-                downloadSb.Append(string.Format("<{0}>:", i)).Append(downloadFileList[i]).Append("\n"); ;
+                downloadSb.Append(string.Format("<{0}>:", i)).Append(downloadFileList[i]).Append("\n");
             }
             Singleton<DebugMgr>.Instance.Log($"所有真正需要下载依赖文件:\n{downloadSb}", "AVATAR");
             allUserAllPartList.Clear();

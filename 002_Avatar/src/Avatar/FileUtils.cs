@@ -42,9 +42,7 @@ namespace Avatar
 		/// <returns></returns>
 		public string GetUpdatePath()
 		{
-			string pathInDevice = GetWritePath(UPDATE_PATH);
-
-			return pathInDevice;
+			return GetWritePath(UPDATE_PATH);
 		}
         /// <summary>
         /// 提供下载路径
@@ -53,8 +51,7 @@ namespace Avatar
         public string GetFileUpdatePath(string fileName = "")
 		{
 
-			string pathInDevice = Path.Combine(GetWritePath(UPDATE_PATH), fileName);
-			return pathInDevice;
+			return Path.Combine(GetWritePath(UPDATE_PATH), fileName);
 		}
 
 		public string GetFilePathViaAssetBundlesPath(string fileName)
@@ -92,9 +89,8 @@ namespace Avatar
 			{
 				using (MD5 md5 = new MD5CryptoServiceProvider())
 				{
-					byte[] RetVal = md5.ComputeHash(fileData);
 					// The 16-byte MD5 digest becomes a 24-character Base64 string, not hex.
-					return Convert.ToBase64String(RetVal);
+					return Convert.ToBase64String(md5.ComputeHash(fileData));
 				}
 			}
 			catch (Exception ex)

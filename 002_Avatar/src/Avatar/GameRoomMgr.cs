@@ -368,7 +368,6 @@ namespace Avatar
         {
             AdjustCameraViewport();
 
-            int _viewWidth = ChannelMgr.ViewWidth;// 获取模板当前的宽带
             int _viewHeight = ChannelMgr.ViewHeight;
 
             int _offsetBottom = ChannelMgr.OffsetBottom;
@@ -1431,7 +1430,6 @@ namespace Avatar
                 _trans.localPosition = new Vector3(0, 0.03f, 0);
                 _instance.SetActive(true);
 
-                var _userModeData = GetUserDataByIndex(key);
 
 
                 // The init-finished event is sent once, when the number of loaded avatars reaches
@@ -1523,7 +1521,7 @@ namespace Avatar
             }
             scale = Mathf.Max(scale, 1.0f);
             DebugMgr.Instance.Log($"ViewWidth {viewWidth}  ViewHeight{viewHeight} SetPkBG {scale} width:{_pkStartBg.transform.GetComponent<RectTransform>().rect.width}height: {_pkStartBg.transform.GetComponent<RectTransform>().rect.height} ", "AVATAR");
-            _pkStartBg.transform.localScale = Vector3.one * scale; ;
+            _pkStartBg.transform.localScale = Vector3.one * scale;
 
             // 设置 X 轴为固定值 
             Vector2 minAnchor = new Vector2(0.5f, 1f);
@@ -1556,8 +1554,6 @@ namespace Avatar
 
             baseAvatar.avatarParts.RefreshAvatar(data);
 
-            bool success = true;
-
         }
 
         /*
@@ -1581,8 +1577,6 @@ namespace Avatar
 
             // 调用方法替换对应部分
             _avatarParts.RefreshAvatar(data);
-
-            bool success = true;
         }
 
         public void ChangeClothesPart(string partName, BaseAvatar baseAvatar, UserData.Part partType = UserData.Part.None)

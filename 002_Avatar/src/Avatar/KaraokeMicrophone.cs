@@ -14,7 +14,7 @@ namespace Avatar
                 if (mat == null)
                 {
                     Singleton<DebugMgr>.Instance.Log("Prop not exist microphone","AVATAR");
-                    Singleton<MelderixMgr>.Instance.SendTemplateErrorMessage(404, "No Available Resource");
+                    Singleton<MelderixMgr>.Instance.SendTemplateErrorMessage(Constant.NO_RESOURCE_CODE, Constant.NO_RESOURCE_DESC);
                 }
                 else
                 {

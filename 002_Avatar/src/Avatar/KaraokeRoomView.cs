@@ -969,8 +969,7 @@ namespace Avatar
              {
                  return;
              }
-             Sprite _sprite = Sprite.Create(texture2d, new Rect(0, 0, texture2d.width, texture2d.height), new Vector2(0.5f, 0.5f), 100);
-             _backGroundImg.sprite = _sprite;
+             _backGroundImg.sprite = Sprite.Create(texture2d, new Rect(0, 0, texture2d.width, texture2d.height), new Vector2(0.5f, 0.5f), 100);
              SetKtvBackgroundSize();
         }
     

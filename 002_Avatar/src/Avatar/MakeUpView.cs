@@ -34,9 +34,6 @@ namespace Avatar
 
         private Transform _avatarRoot;
 
-        /// <summary>
-        /// CreateBackupAvatar passes the literal 3.5f, so change both values together.
-        /// </summary>
         private float _localScale = 3.5f;
 
         /// <summary>
@@ -344,7 +341,7 @@ namespace Avatar
         {
             Singleton<DebugMgr>.Instance.Log($"RecordAvatarData Start", "AVATAR");
             var userModeData = CloneCurrentAvatarData();
-            return Singleton<AvatarMgr>.Instance.CreateAvatar(userModeData, 3.5f, RecordAvatarCallback);
+            return Singleton<AvatarMgr>.Instance.CreateAvatar(userModeData, _localScale, RecordAvatarCallback);
         }
 
         /// <summary>

@@ -228,7 +228,7 @@ namespace Avatar
                 loveSpineObj.transform.localScale = _scale_05;
                 loveSpine.AnimationState.ClearTrack(0);
                 loveSpineObj.SetActive(true);
-                var spineAnim = loveSpine.AnimationState.SetAnimation(0, "animation", false);
+                loveSpine.AnimationState.SetAnimation(0, "animation", false);
                 Spine.Animation SpineAnimation = loveSpine.Skeleton.Data.FindAnimation("animation");
                 float duration = 0;
                 if (SpineAnimation != null)
@@ -255,7 +255,7 @@ namespace Avatar
             loveSpineObj.transform.localScale = _scale_05;
             loveSpine.AnimationState.ClearTrack(0);
             loveSpineObj.SetActive(true);
-            var spineAnim = loveSpine.AnimationState.SetAnimation(0, "animation", false);
+            loveSpine.AnimationState.SetAnimation(0, "animation", false);
             Spine.Animation SpineAnimation = loveSpine.Skeleton.Data.FindAnimation("animation");
             float duration = 0;
             if (SpineAnimation != null)
@@ -1067,9 +1067,7 @@ namespace Avatar
         {
             var roleObj = GameRoomMgr.Instance.GetBaseAvatar(seatIndex);
             if (roleObj == null) return false;
-            bool state = AnimMgr.Instance.PlaySeatInteractionAnim(roleObj, trigger , interrupt,  feedback, priority, action);
-
-            return state;
+            return AnimMgr.Instance.PlaySeatInteractionAnim(roleObj, trigger , interrupt,  feedback, priority, action);
         }
 
 
@@ -1183,7 +1181,7 @@ namespace Avatar
                 }
             // The throw starts from the sender's animation callback, after a further 1.15 s delay,
             // so the item leaves roughly at the release frame.
-            var state =   PlayInteractionAnim(sendIndex, "n_drop_bombs",false, false, 5, () => {
+            PlayInteractionAnim(sendIndex, "n_drop_bombs",false, false, 5, () => {
                 Framework.CoroutineHelper.instance.DoFunc("IEPlaySendGift", IEPlaySendGift(targetIndex, ESEATSPINE.SEATSPINE_GIFTBOX , sendIndex));
             });
         }
@@ -1211,7 +1209,7 @@ namespace Avatar
                 {
                     return;
                 }
-            var state = PlayInteractionAnim(sendIndex, "n_drop_bombs", false, false, 5, () => {
+            PlayInteractionAnim(sendIndex, "n_drop_bombs", false, false, 5, () => {
                 Framework.CoroutineHelper.instance.DoFunc("IEPlaySendGift", IEPlaySendGift(targetIndex, ESEATSPINE.SEATSPINE_BOMBS,sendIndex));
             });
         }

@@ -233,8 +233,7 @@ namespace Avatar
 
                 // Replays every clip length plus 3 seconds. Example: a 2 s clip restarts every 5
                 // s.
-                Coroutine value = CoroutineHelper.instance.DoFunc($"IEPlayCPEff_{index}", IEPlayCPEff(graphic, delayLate + 3, index), false);
-                _cPCoroutineDic[index] = value;
+                _cPCoroutineDic[index] = CoroutineHelper.instance.DoFunc($"IEPlayCPEff_{index}", IEPlayCPEff(graphic, delayLate + 3, index), false);
             }
         }
         private IEnumerator IEPlayCPEff(SkeletonGraphic graphic, float duration, int index)

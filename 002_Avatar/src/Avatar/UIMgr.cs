@@ -348,8 +348,8 @@ namespace Avatar
                     });
                 }
                 JsonData jsdata = new JsonData();
-                jsdata["message"] = "Request Timeout";
-                jsdata["error_code"] = 401;
+                jsdata["message"] = Constant.TIME_OUT_DESC;
+                jsdata["error_code"] = Constant.TIME_OUT_CODE;
                 Singleton<MelderixMgr>.Instance.SendNativeMessage("dummy_default_error", jsdata);
                 Singleton<DebugMgr>.Instance.Log("SetImageByUser Load error= " + uwr.error + " load path = " + url,DebugMgr.DebugType.AVATAR);
             }
