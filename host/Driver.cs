@@ -17,13 +17,13 @@ namespace Host
         /// <summary>Where each sent message and dump line is written (the example prints them).</summary>
         public Action<string> Output = line => { };
 
-        /// <summary>The project root: the folder that holds 002_Avatar.</summary>
+        /// <summary>The project root: the folder that holds Avatar.</summary>
         public static string Root
         {
             get
             {
                 for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-                    if (Directory.Exists(Path.Combine(d.FullName, "002_Avatar"))) return d.FullName;
+                    if (Directory.Exists(Path.Combine(d.FullName, "Avatar"))) return d.FullName;
                 return Directory.GetCurrentDirectory();
             }
         }
@@ -34,10 +34,10 @@ namespace Host
         /// <summary>Sets the paths and the host SDK's outlet, then calls main.Main as the host app does.</summary>
         public void Start(string persistentPath, string paramsJson = "{}")
         {
-            Resources = new StandIn.ResourceServer(Path.Combine(Root, "stubs", "Host", "resources"), Path.Combine(Root, "002_Avatar", "StreamingAssets", "assetbundles"));
+            Resources = new StandIn.ResourceServer(Path.Combine(Root, "stubs", "Host", "resources"), Path.Combine(Root, "Avatar", "StreamingAssets", "assetbundles"));
             UnityEngine.Networking.UnityWebRequest.HostMap["static.example"] = "127.0.0.1:" + Resources.Port;
             EngineLoop.Install();
-            Application.streamingAssetsPath = Path.Combine(Root, "002_Avatar", "StreamingAssets");
+            Application.streamingAssetsPath = Path.Combine(Root, "Avatar", "StreamingAssets");
             Application.persistentDataPath = Path.GetFullPath(persistentPath);
             Directory.CreateDirectory(Application.persistentDataPath);
             PlayerPrefs.Reload();

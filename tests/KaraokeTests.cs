@@ -199,7 +199,7 @@ namespace Game.Tests
         [Fact]
         public void OnlyNamesInTheHandHeldListAreHandHeld()
         {
-            Application.streamingAssetsPath = Path.Combine(Host.Driver.Root, "002_Avatar", "StreamingAssets");
+            Application.streamingAssetsPath = Path.Combine(Host.Driver.Root, "Avatar", "StreamingAssets");
             var type = typeof(KaraokeMicrophone).GetMethod("GetTypeByName", BindingFlags.NonPublic | BindingFlags.Instance);
             object Of(string n) => type.Invoke(new KaraokeMicrophone(), new object[] { n });
             Assert.Equal(KaraokeMicrophone.MicroPhoneType.Handled, Of("microphone_1"));
@@ -210,7 +210,7 @@ namespace Game.Tests
         [Fact]
         public void PcmRowsAreParsedWithADotWhateverTheLocaleAndWalkedInTurn()
         {
-            Application.streamingAssetsPath = Path.Combine(Host.Driver.Root, "002_Avatar", "StreamingAssets");
+            Application.streamingAssetsPath = Path.Combine(Host.Driver.Root, "Avatar", "StreamingAssets");
             var rows = ConfigMgr.KtvPcmDataList;
             var saved = rows.ToList();
             var culture = CultureInfo.CurrentCulture;

@@ -233,7 +233,7 @@ namespace Game.Tests
         [Fact]
         public void SeatPositionsParseFromConfig()
         {
-            Application.streamingAssetsPath = Path.Combine(Host.Driver.Root, "002_Avatar", "StreamingAssets");
+            Application.streamingAssetsPath = Path.Combine(Host.Driver.Root, "Avatar", "StreamingAssets");
             var room = new GameRoomMgr();
             Assert.Equal(new Vector3(0.9f, 0.6f, 0), room.GetModeNodePosByIndex(3));
             Assert.Equal(new Vector3(-2.7f, -1.4f, 0), room.GetModeNodePosByIndex(5));
