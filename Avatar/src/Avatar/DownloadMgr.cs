@@ -724,14 +724,14 @@ namespace Avatar
                     while ((line = sr.ReadLine()) != null)
                     {
                         string[] sArray = line.Split('#');
-                        HotfixMgr.DLCInfo md5 = new HotfixMgr.DLCInfo("", sArray[0], sArray[1], int.Parse(sArray[2]), "");
-                        if (resDic.ContainsKey(md5.name))
+                        HotfixMgr.DLCInfo info = new HotfixMgr.DLCInfo("", sArray[0], sArray[1], int.Parse(sArray[2]), "");
+                        if (resDic.ContainsKey(info.name))
                         {
-                            resDic[md5.name] = md5;
+                            resDic[info.name] = info;
                         }
                         else
                         {
-                            resDic.Add(md5.name, md5);
+                            resDic.Add(info.name, info);
                         }
                     }
                 }
