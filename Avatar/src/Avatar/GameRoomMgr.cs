@@ -1883,7 +1883,7 @@ namespace Avatar
                 // 判断座位号是否在红队的JSON数组里
                 if (_red_team != null)
                 {
-                    for (int i = 0; i < _red_team.Count && !isInTeam; i++) isInTeam = _red_team[i].ToString() == userTempIndexStr;
+                    isInTeam = IsSeatInTeam(_red_team, userTempIndexStr);
                 }
                 // Red membership is checked first, so a seat listed in both teams gets
                 // skin "S".
@@ -1897,7 +1897,7 @@ namespace Avatar
                 {
                     if (_blue_team != null)
                     {
-                        for (int i = 0; i < _blue_team.Count && !isInTeam; i++) isInTeam = _blue_team[i].ToString() == userTempIndexStr;
+                        isInTeam = IsSeatInTeam(_blue_team, userTempIndexStr);
                     }
                     if (isInTeam)
                     {
@@ -1933,6 +1933,18 @@ namespace Avatar
                 CoroutineHelper.instance.DoFunc("IEHideSpine",IEHideSpine(tempnode._spineObj, index));
 
             }
+        }
+
+        /// <summary>
+        /// True when the team's JSON array lists the seat number.
+        /// </summary>
+        private bool IsSeatInTeam(JsonData team, string seat)
+        {
+            for (int i = 0; i < team.Count; i++)
+            {
+                if (team[i].ToString() == seat) return true;
+            }
+            return false;
         }
 
         IEnumerator IEHideSpine(GameObject obj, int userIndex)

@@ -61,7 +61,6 @@ namespace Avatar
         private string _assetBundleName = "ktv_effect/ktv_effect";
 
         //AudioLipSync
-        private Queue<byte[]> pcmDataQueue = new Queue<byte[]>();
         private int readPcmDataCount = 5;
         private int samplerate = 32000;
         private int channelCount = 1;
@@ -1079,10 +1078,9 @@ namespace Avatar
             JsonData pcmData = (JsonData) udata;
             string data = pcmData["data"].ToString();
             byte[] wavBytes = Convert.FromBase64String(data);
-            // Each decoded chunk passes through the queue to ConvertPCMData, so the queue does not
-            // grow. Invalid base64 makes Convert throw a FormatException.
-            pcmDataQueue.Enqueue(wavBytes);
-            ConvertPCMData(pcmDataQueue.Dequeue());
+            // Each decoded chunk goes straight to ConvertPCMData. Invalid base64 makes Convert
+            // throw a FormatException.
+            ConvertPCMData(wavBytes);
         }
         public void ConvertPCMData(byte[] pcmData)
         {
